@@ -1,0 +1,10 @@
+namespace Sage.Data.CRE.Transactional
+{
+	internal class ErrFile
+	{
+		
+		public ErrFile()
+		{
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace Sage.Data.CRE.Transactional
+{
+    class FldFile
+    {
+    }
+}

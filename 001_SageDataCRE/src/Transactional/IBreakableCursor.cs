@@ -1,0 +1,7 @@
+namespace Sage.Data.CRE.Transactional
+{
+    internal interface IBreakableCursor
+    {
+        void Break();
+    }
+}

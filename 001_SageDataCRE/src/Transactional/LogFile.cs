@@ -1,0 +1,9 @@
+namespace Sage.Data.CRE.Transactional
+{
+    internal class LogFile
+    {
+        public LogFile()
+        {
+        }
+    }
+}

@@ -1,0 +1,53 @@
+namespace Sage.Data.CRE.Transactional {
+
+	using System;
+
+	internal sealed class Validations {
+		private Validations() {}
+
+		public static void ClosedConnectState(ConnectState state) {
+			switch (state) {
+				case ConnectState.Closed:
+					return;
+				case ConnectState.Open:
+					throw new InvalidOperationException("Operation is not valid when connection state is open.");
+				default:
+					throw new ArgumentException("ConnectState is not valid.", "state");
+			}
+		}
+
+		public static void OpenConnectState(ConnectState state) {
+			switch (state) {
+				case ConnectState.Open:
+					return;
+				case ConnectState.Closed:
+					throw new InvalidOperationException("Operation is not valid when connection state is closed.");
+				default:
+					throw new ArgumentException("ConnectState is not valid.", "state");
+			}
+		}
+
+		public static void OpenCursorState(CursorState state) {
+			switch (state) {
+				case CursorState.Normal:
+					return;
+				case CursorState.Closed:
+					throw new InvalidOperationException("Operation is not valid when cursor state is closed.");
+				case CursorState.Broken:
+					throw new InvalidOperationException("Operation is not valid when cursor state is broken.");
+				default:
+					throw new ArgumentException("CursorState is not valid.", "state");
+			}
+		}
+		
+		///<summary>
+		///A method to make sure that a NoKey index is not passed when an index
+		///based operation is requested.
+		///</summary>
+		public static void NoKeyNotAllowed(int indexNum) {
+			if(indexNum == -1) {
+				throw new InvalidOperationException("Operation is not valid with NoKey index.");
+			}
+		}
+	}
+}

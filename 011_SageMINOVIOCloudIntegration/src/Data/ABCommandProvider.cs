@@ -1,0 +1,11 @@
+using Sage.Data.CRE.Interfaces;
+
+namespace Sage.MINOVIO.CloudIntegration.Data
+{
+    public class ABCommandProvider: CommandProviderBase
+    {
+        public ABCommandProvider() : base("tsPath://Shared/Sage.MINOVIO.ABStoredProcedures.dll", "Sage.MINOVIO.ABStoredProcedures.StoredProcedures")
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Sage.Data.CRE.Interfaces;
+
+namespace Sage.MINOVIO.CloudIntegration.Data
+{
+    public class PRCommandProvider: CommandProviderBase
+    {
+        public PRCommandProvider() : base("tsPath://Shared/Sage.Data.CRE.Payroll.StoredProcedures.dll", "Sage.Data.CRE.Payroll.StoredProcedures")
+        {
+        }
+    }
+}
