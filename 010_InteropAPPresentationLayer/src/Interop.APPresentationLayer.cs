@@ -60,7 +60,6 @@ namespace Interop.APPresentationLayer
 
     public void Dispose()
     {
-      this.Finalize();
       GC.SuppressFinalize((object) this);
     }
   }
