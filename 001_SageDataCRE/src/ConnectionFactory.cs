@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 
-namespace Sage.Data.CRE
+namespace Sage.Data.CRE.Transactional
 {
     public sealed class ConnectionFactory
     {

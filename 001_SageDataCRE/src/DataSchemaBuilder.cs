@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Globalization;
-using Sage.Data.SDMDException;
 namespace Sage.Data.CRE
 {
 	/// <summary>

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Data;
 using System.IO;
 using System.Xml;
-using Sage.Configuration.Paths;
+using static Sage.Configuration.Paths;
 
 namespace Sage.Data.CRE
 {

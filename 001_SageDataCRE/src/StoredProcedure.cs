@@ -17,7 +17,7 @@ namespace Sage.Data.CRE
 	public sealed class StoredProcedure
 	{
 
-		public enum QueryType{GARBAGE=0, SELECT=1, UPDATE, INSERT, DELETE, CREATE}
+		public enum QueryType{GARBAGE=0, SELECT=1, UPDATE, INSERT, DELETE, CREATE, NONE=GARBAGE}
 		private QueryType _queryType = QueryType.GARBAGE;
 
 		public enum AggregateFunction{NONE, AVG, COUNT, MAX, MIN, SUM}

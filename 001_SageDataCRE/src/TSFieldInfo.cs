@@ -44,15 +44,7 @@ namespace Sage.Data.CRE {
 		#region Private Methods
 
 		private void SetAttachmentOrLink() {
-			switch (_fieldName) {
-				case Sage.Data.DataProviderConstants.NOTES:
-				case Sage.Data.DataProviderConstants.LINKS:
-					_attachmentOrLink = true;
-					break;
-				default:
-					_attachmentOrLink = false;
-					break;
-			}
+			_attachmentOrLink = _fieldName == DataProviderConstants.NOTES || _fieldName == DataProviderConstants.LINKS;
 		}
 		#endregion
 		#region Properties

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.ComponentModel;
-using Sage.AOF;
 using Sage.Data.AOF;
 
 namespace Sage.Data.CRE

@@ -259,7 +259,11 @@ namespace Sage.Data.CRE
 
 		tsIO_INVALID_FILE_LINK_BUFFER = 65,
 
-		tsIO_ABORT = 66
+		tsIO_ABORT = 66,
+
+		OK = tsIO_VALID, FileNotFound = tsFILE_NOT_FOUND, InUse = tsIN_USE, CorruptData = tsCORRUPT_DATA,
+		IncompatibleFile = tsINCOMPATIBLE_FILE, SecurityViolation = tsSECURITY_VIOLATION,
+		NO_ACCESS_TO_FILE = tsSECURITY_VIOLATION, NO_MEMORY = tsIO_OUT_OF_MEMORY
 	}
 	/// <summary>
 	/// Any exception encountered when accessing legacy data should implement this interface.

@@ -21,7 +21,11 @@ namespace Sage.Data.CRE
 	 /// <summary>
 	 /// LockAction unlock
 	 /// </summary>
-		Unlock = 2
+		Unlock = 2,
+		NoAction = None,
+		BeginTransaction = Lock, LockOnRead = Lock, ManualLock = Lock,
+		UnlockRecords = Unlock,
+		NoLock = 3, HqTransRead = NoLock
 	}
 
 	/// <summary>
@@ -33,7 +37,9 @@ namespace Sage.Data.CRE
 
 		UPDATE = 1,
 
-		DELETE = 2
+		DELETE = 2,
+
+		Insert = INSERT, Update = UPDATE, Delete = DELETE
 	}
 
     /// <summary>
@@ -82,7 +88,13 @@ namespace Sage.Data.CRE
         /// Dont update the control file if the version in the control file is not compatible with CE Bridge version.
         /// Decision not to update the control file has to be taken by the user. (Note: Its not set by default by CE Bridge)
         /// </summary>
-        DisableControlFileUpgrade = 16
+        DisableControlFileUpgrade = 16,
+
+        None = NoOptions, Public = NoOptions,
+        RLSOn = RlsOn, RecordLevelSecurity = RlsOn,
+        CheckCompatibility = OpenCompatible,
+        CanWriteOn = CanWrite, AllowWrite = CanWrite,
+        DisableCacheCoherencyServices = DisableCacheCoherencyManager, DisableCursorCaching = DisableCacheCoherencyManager
     }
 
    /// <summary>

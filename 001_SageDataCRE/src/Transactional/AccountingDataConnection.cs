@@ -11,12 +11,6 @@ namespace Sage.Data.CRE.Transactional
     using Sage.Data.AOF;
     using Sage.Data.CRE.Resources;
 
-    using IDataConnection   = Sage.Data.CRE.IDataConnection;
-	using IDataTransaction  = Sage.Data.CRE.IDataTransaction;
-	using IDataCursor       = Sage.Data.CRE.IDataCursor;
-	using IFieldSchemaItem  = Sage.Data.CRE.IFieldSchemaItem;
-	using IDataBufferCursor = Sage.Data.CRE.IDataBufferCursor;
-
 	using IControlFileManagement = Sage.Data.CRE.IControlFileManagement;
 
     /// <summary>

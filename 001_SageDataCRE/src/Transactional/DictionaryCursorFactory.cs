@@ -3,7 +3,6 @@ namespace Sage.Data.CRE.Transactional
 	using System;
 	using System.Collections;
 
-	using IDataConnection = Sage.Data.CRE.IDataConnection;
 
     internal class DictionaryCursorFactory : ICursorFactory
     {

@@ -102,7 +102,7 @@ namespace Sage.Data.CRE.Transactional
             if (_mapper != null)
             {
                 _mapper.BeginLoadData(_data);
-                List<string> fieldList = _mapper.GetFields();
+                List<string> fieldList = new List<string>(_mapper.GetFields());
                 foreach (string fieldName in fieldList)
                 {
                     _mapper.SetField(_data, fieldName, _header.GetField(_dict.GetFieldNum(fieldName)));
@@ -115,7 +115,7 @@ namespace Sage.Data.CRE.Transactional
         {
             if (_mapper != null)
             {
-                List<string> fieldList = _mapper.GetFields();
+                List<string> fieldList = new List<string>(_mapper.GetFields());
                 foreach (string fieldName in fieldList)
                 {
                     _header.PutField(_dict.GetFieldNum(fieldName), _mapper.GetField(_data, fieldName));

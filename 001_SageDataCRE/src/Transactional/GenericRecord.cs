@@ -45,7 +45,7 @@ namespace Sage.Data.CRE.Transactional
             get
             {
                 if(_dataMapperFields==null)
-                    _dataMapperFields = _mapper.GetFields();
+                    _dataMapperFields = new List<string>(_mapper.GetFields());
                 return _dataMapperFields;
             }
         }
@@ -291,7 +291,7 @@ namespace Sage.Data.CRE.Transactional
         {
             if (_mapper != null)
             {
-                List<string> fieldList = _mapper.GetKeyFields(keyNum);
+                List<string> fieldList = new List<string>(_mapper.GetKeyFields(keyNum));
                 foreach (string fieldName in fieldList)
                 {
                     _record.PutField(_dict.GetFieldNum(fieldName), _mapper.GetField(_data, fieldName));

@@ -4,7 +4,6 @@
  */
 using System;
 using System.Text.RegularExpressions;
-using Sage.LS1;
 
 namespace Sage.Data.CRE.Transactional {
 	

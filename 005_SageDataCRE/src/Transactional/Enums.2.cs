@@ -7,7 +7,15 @@ namespace Sage.Data.CRE.Transactional
 	{
 		StandardMode,
 		DictionaryMode,
-		CustomMode
+		CustomMode,
+		Proper = StandardMode,
+		File = DictionaryMode,
+		Custom = CustomMode,
+		Invalid = StandardMode,
+		Normal = StandardMode,
+		Default = StandardMode,
+		External = StandardMode,
+		Dictionary = DictionaryMode
 	}
 
 	public enum StringCompareOperator
@@ -25,14 +33,23 @@ namespace Sage.Data.CRE.Transactional
 		LT,
 		LE,
 		LIKE,
-		NOTLIKE
+		NOTLIKE,
+		Equals = EQ, Equal = EQ, EqualTo = EQ,
+		NotEquals = NE, NotEqual = NE,
+		Greater = GT, GreaterThan = GT,
+		GreaterOrEqual = GE, GreaterThanOrEqual = GE,
+		Less = LT, LessThan = LT,
+		LessOrEqual = LE, LessThanOrEqual = LE,
+		Like = LIKE,
+		NOT_LIKE = NOTLIKE, NotLike = NOTLIKE
 	}
 
 	public enum FilterConnector
 	{
 		NONE,
 		AND,
-		OR
+		OR,
+		None = NONE, SPACE = NONE, And = AND, Or = OR
 	}
 
 	public enum TransactionMode
@@ -41,6 +58,7 @@ namespace Sage.Data.CRE.Transactional
 		Active,
 		Committed,
 		Cancelled,
-		Error
+		Error,
+		Local = Active, Manual = Active, On = Active, ReadWrite = Active, Updating = Active, Read = Active
 	}
 }

@@ -8,6 +8,7 @@ namespace Sage.Data.CRE.Transactional
     public enum ConnectState
     {
         Open = 0,
+        Opened = Open,
         Closed = 1
     }
 
@@ -21,7 +22,13 @@ namespace Sage.Data.CRE.Transactional
         ReadWrite = 1,
         DenyNone = 0x0000,
         DenyWrite = 0x0002,
-        DenyAll = 0x0004
+        DenyAll = 0x0004,
+        Read = ReadOnly,
+        Update = ReadWrite,
+        Normal = DenyNone,
+        Unlocked = DenyNone,
+        Optimistic = DenyNone,
+        ServerSide = DenyNone
     }
 
     /// <summary>
@@ -30,6 +37,9 @@ namespace Sage.Data.CRE.Transactional
     public enum CursorState
     {
         Open = 0,
+        Opened = Open,
+        Normal = Open,
+        Virtual = Open,
         Broken = 1,
         Closed = 2
     }

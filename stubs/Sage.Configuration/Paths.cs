@@ -1,0 +1,26 @@
+// Stand-in for the Sage.Configuration folder accessors: each folder is its tspath:// area resolved by PathRegistrar.
+namespace Sage.Configuration
+{
+    public class Paths
+    {
+        public static string ResolveUrl(string url) { return PathRegistrar.ResolveUrl(url); }
+
+        public static string SharedFolder { get { return PathRegistrar.ResolveUrl("tsPath://Shared"); } }
+
+        public static string SharedFolderItem(string item) { return PathRegistrar.ResolveUrl("tsPath://Shared/" + item); }
+
+        public class AccountingPaths
+        {
+            public static string MiscellaneousFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.Miscellaneous"); } }
+            public static string DefaultDataFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.DefaultData"); } }
+        }
+
+        public class Accounting : AccountingPaths { }
+
+        public class EstimatingPaths
+        {
+            public static string DictionariesFolder { get { return PathRegistrar.ResolveUrl("tsPath://Estimating.Dictionaries"); } }
+            public static string DictionariesFolderItem(string item) { return PathRegistrar.ResolveUrl("tsPath://Estimating.Dictionaries/" + item); }
+        }
+    }
+}
