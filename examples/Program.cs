@@ -12,8 +12,9 @@ namespace Examples
             switch (args.FirstOrDefault())
             {
                 case "launcher": return Launcher.Run(rest);
+                case "remoteprint": return RemotePrint.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml]");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> …");
                     return 2;
             }
         }
