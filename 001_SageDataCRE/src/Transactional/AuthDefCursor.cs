@@ -11,7 +11,7 @@ namespace Sage.Data.CRE.Transactional
 		// Initialize any variables we will need
 		public AuthDefCursor(IDataConnection con, IFileManager mgr) : base(typeof(AuthDef))
 		{
-			this._state = CursorState.Closed;
+			this._state = CursorState.Open;
 			this._con = con;
 			this._mgr = mgr;
 

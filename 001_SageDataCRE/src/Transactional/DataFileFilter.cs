@@ -34,7 +34,7 @@ namespace Sage.Data.CRE.Transactional
 
 			foreach(string s in _directories)
 			{
-				matches = Directory.GetFiles(s, "*.dct");
+				matches = Directory.GetFiles(s, "*.DCT");
 				if(null != matches && 0 != matches.Length)
 				{
 					_dictionaries.AddRange(matches);
@@ -58,7 +58,7 @@ namespace Sage.Data.CRE.Transactional
 				}
 
 				string ext = Path.GetExtension(fileName).Substring(1);
-				string dct = Path.Combine(data, string.Format("{0}.dct", ext));
+				string dct = Path.Combine(data, string.Format("{0}.DCT", ext));
 				if(!_dictionaries.Contains(dct) && !File.Exists(dct))
 				{
 					throw new CorruptDataFileException(CorruptionStatus.NoDataDictionary);

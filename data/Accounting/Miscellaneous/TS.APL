@@ -1,0 +1,3 @@
+GL General Ledger BATCH_TOTALS UPDATES
+AR Accounts Receivable USE_RLS
+JC Job Cost
