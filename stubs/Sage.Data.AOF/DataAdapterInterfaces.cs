@@ -1,5 +1,6 @@
-// Stand-in for the Sage.Data.AOF data-adapter contracts that tsDbDataAdapter implements.
+// Stand-in for the Sage.Data.AOF data-adapter contracts that tsDbDataAdapter implements (the working set is Sage.AOF.WorkingSet).
 using System.Data.Common;
+using Sage.AOF;
 
 namespace Sage.Data.AOF
 {

@@ -1,0 +1,51 @@
+// Stand-in for the Sage.AOF working set: named values handed to agents, data adapters and accessors, and the
+// message boards agents send messages on (shared by scope; no subscriber answers).
+using System;
+using System.Collections;
+
+namespace Sage.AOF
+{
+    public enum WorkingSetScope { Default, Global }
+
+    public class WorkingSet : IDisposable
+    {
+        Hashtable _values = new Hashtable();
+        static Hashtable _boards = new Hashtable();
+
+        public bool Contains(string name) { return _values.ContainsKey(name); }
+
+        public object GetValue(string name) { return _values[name]; }
+
+        public void SetValue(string name, object value) { _values[name] = value; }
+
+        public void AddValue(string name, object value) { _values[name] = value; }
+
+        public void RemoveValue(string name) { _values.Remove(name); }
+
+        public MessageBoard MessageBoard() { return MessageBoard(WorkingSetScope.Default); }
+
+        public MessageBoard MessageBoard(WorkingSetScope scope)
+        {
+            lock (_boards)
+            {
+                if (!_boards.ContainsKey(scope))
+                    _boards[scope] = new MessageBoard();
+                return (MessageBoard)_boards[scope];
+            }
+        }
+
+        public void Dispose() { _values.Clear(); }
+    }
+
+    /// <summary>Records each message sent; answers with an empty response (nothing subscribes here).</summary>
+    public class MessageBoard
+    {
+        public readonly ArrayList Sent = new ArrayList();
+
+        public string SendMessage(string messageTypeXml, object payload)
+        {
+            Sent.Add(new DictionaryEntry(messageTypeXml, payload));
+            return "";
+        }
+    }
+}
