@@ -13,7 +13,7 @@ namespace Sage.Data.CRE
 		public const string UID			= "uid";
 		public const string PWD			= "pwd";
 		public const string RLS         = "rls";    // bool
-		public const string CCM			= "disable_cache_coherency_manager";
+		public const string CCM			= "_disable_cache_coherency_manager";
         public const string DCC			= "do_compatibility_check";
 		public const string DEV			= "devid";
 		#endregion
@@ -175,7 +175,7 @@ namespace Sage.Data.CRE
 				{
 					if (sb.Length > 0)
 						sb.Append(";");
-					sb.AppendFormat("{0}={1}", de.Key, de.Value);
+					sb.AppendFormat("{0}={1}", de.Key, (string)de.Key == DBQ ? ConnectionStringPathEscapeTool.EscapePath((string)de.Value) : de.Value);
 				}
 				return sb.ToString();
 			}

@@ -45,7 +45,8 @@ namespace Sage.Data.CRE.Transactional
             _tranGroup = tranGroup;
         }
 
-        /// <summary>Creates the data file from a dictionary in the dictionaries folder (or at the path given).</summary>
+        /// <summary>Creates the data file from a dictionary in the dictionaries folder (or at the path given); the copy
+        /// keeps the dictionary's name, which names the record and header files too.</summary>
         public void Create(string filename, string dictname, int languageID, int fileCode, int transactionGroup, CursorMode mode)
         {
             string source = File.Exists(dictname) ? dictname : Path.Combine(DictionariesFolder, dictname);
@@ -60,9 +61,13 @@ namespace Sage.Data.CRE.Transactional
             doc.Load(source);
             doc.DocumentElement.SetAttribute("FILE_CODE", fileCode.ToString());
             doc.DocumentElement.SetAttribute("LANGUAGE_ID", languageID.ToString());
-            doc.Save(Path.Combine(folder, Path.GetExtension(filename).TrimStart('.').ToUpper() + ".DCT"));
+            doc.Save(Path.Combine(folder, Path.GetFileName(source).ToUpper()));
             File.WriteAllText(filename, "<Gateway/>");
             Open(filename, transactionGroup, mode, true);
+            for (int i = 1; i <= _dictionary.GetFileDef().NumRecords; i++)
+                File.WriteAllText(XioRecord.StorePath(_dictionary, "_R", i), "<Records/>");
+            for (int i = 1; i <= _dictionary.GetFileDef().NumHeaders; i++)
+                File.WriteAllText(XioRecord.StorePath(_dictionary, "_H", i), "<Header/>");
         }
 
         protected virtual string DictionariesFolder

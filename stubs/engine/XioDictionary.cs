@@ -60,13 +60,13 @@ namespace Sage.Data.CRE.Transactional
         /// <summary>A gateway X.EXT keeps its dictionary in PVData/X_EXT/EXT.DCT (or X.DCT).</summary>
         internal static string DictionaryPath(string path)
         {
-            if (path.EndsWith(".DCT", StringComparison.OrdinalIgnoreCase))
-                return File.Exists(path) ? path : null;
-            string folder = DataFolderOf(path);
+            bool dct = path.EndsWith(".DCT", StringComparison.OrdinalIgnoreCase);
+            string folder = dct ? Path.GetDirectoryName(Path.GetFullPath(path)) : DataFolderOf(path);
             if (!Directory.Exists(folder))
                 return null;
-            string ext = Path.GetExtension(path).TrimStart('.');
-            foreach (string name in new string[] { ext, Path.GetFileNameWithoutExtension(path) })
+            string[] names = dct ? new string[] { Path.GetFileNameWithoutExtension(path) }
+                : new string[] { Path.GetExtension(path).TrimStart('.'), Path.GetFileNameWithoutExtension(path) };
+            foreach (string name in names)
                 foreach (string file in Directory.GetFiles(folder))
                     if (string.Equals(Path.GetFileName(file), name + ".DCT", StringComparison.OrdinalIgnoreCase))
                         return file;

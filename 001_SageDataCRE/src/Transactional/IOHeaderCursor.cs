@@ -3,7 +3,7 @@ namespace Sage.Data.CRE.Transactional {
 	using System;
 	using System.Collections;
 
-	internal class IOHeaderCursor : DataRecordBufferBase, IDataCursor, IDataFilter {
+	internal class IOHeaderCursor : DataRecordBufferBase, IDataCursor, IDataFilter, IDataChange, IBreakableCursor {
 		#region Member Variables
 
 		private IDataConnection _con;
