@@ -5,7 +5,6 @@ using Sage.MINOVIO.CloudIntegration.Common;
 
 using Sage.MINOVIO.CloudIntegration.EntityPosting;
 using System.Security;
-using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts.Fault;
 using Sage.MINOVIO.ReportAccessor;
 
 namespace Sage.MINOVIO.CloudIntegration

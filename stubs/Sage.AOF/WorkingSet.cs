@@ -5,12 +5,19 @@ using System.Collections;
 
 namespace Sage.AOF
 {
-    public enum WorkingSetScope { Default, Global }
+    public enum WorkingSetScope { Default, Global, AnyThread }
+
+    public static class Constants
+    {
+        /// <summary>The working-set name of the session.</summary>
+        public const string Session = "Session";
+    }
 
     public class WorkingSet : IDisposable
     {
         Hashtable _values = new Hashtable();
         static Hashtable _boards = new Hashtable();
+        static Hashtable _anyThread = Hashtable.Synchronized(new Hashtable());
 
         public bool Contains(string name) { return _values.ContainsKey(name); }
 
@@ -21,6 +28,17 @@ namespace Sage.AOF
         public void AddValue(string name, object value) { _values[name] = value; }
 
         public void RemoveValue(string name) { _values.Remove(name); }
+
+        /// <summary>Values of scope AnyThread are seen by every working set of the process.</summary>
+        Hashtable Values(WorkingSetScope scope) { return scope == WorkingSetScope.AnyThread ? _anyThread : _values; }
+
+        public bool Contains(string name, WorkingSetScope scope) { return Values(scope).ContainsKey(name); }
+
+        public object GetValue(string name, WorkingSetScope scope) { return Values(scope)[name]; }
+
+        public void AddValue(string name, object value, WorkingSetScope scope) { Values(scope)[name] = value; }
+
+        public void RemoveValue(string name, WorkingSetScope scope) { Values(scope).Remove(name); }
 
         public MessageBoard MessageBoard() { return MessageBoard(WorkingSetScope.Default); }
 

@@ -15,7 +15,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
         /// <summary>
         /// Retrieve both Person and Company type contacts
         /// </summary>
-        public static void GetContacts(ref PersonContact[] personContacts, ref CompanyContact[] companyContacts)
+        public static void GetContacts(out PersonContact[] personContacts, out CompanyContact[] companyContacts)
         {
             DataAccessor accessor = null;
             ABCommandProvider commander = null;

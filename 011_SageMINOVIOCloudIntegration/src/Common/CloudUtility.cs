@@ -79,7 +79,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 		/// </summary>
 		/// <param name="secureString">Value secure string.</param>
 		/// <returns>A string from a secure string.</returns>
-		public static string ToUnencryptedString(System.Security.SecureString secureString)
+		public static string ToUnencryptedString(this System.Security.SecureString secureString)
 		{
 			string unencryptedString = string.Empty;
 

@@ -288,7 +288,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 }
                 else
                 {
-                    throw new DataConnectionProviderException(string.Format(StringResource.DataFolderAccessError, _dataFolderPath));
+                    throw new DataConnectionProviderException(string.Format(StringResource.DataFolderAccessError, _username, _dataFolderPath));
                 }
             }
             catch (Exception)

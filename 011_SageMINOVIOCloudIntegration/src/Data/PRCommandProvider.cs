@@ -1,4 +1,3 @@
-using Sage.Data.CRE.Interfaces;
 
 namespace Sage.MINOVIO.CloudIntegration.Data
 {

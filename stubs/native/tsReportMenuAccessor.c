@@ -1,0 +1,131 @@
+/*
+ * Stand-in for tsReportMenuAccessor.dll, the native helper of the cloud plug-in (parts 011, 012), called by
+ * DllImport (cdecl, ANSI strings, one-byte booleans). Enterprise.dll.config maps it here for Mono.
+ * - The operator and the data connection: LoginOperator/LogoutOperator keep or clear the signed-in operator;
+ *   EstablishDataConnection opens the data folder given (it must exist) and TerminateDataConnection closes it.
+ * - File-extension look-ups answer from the open data folder and the system data: the data files of an
+ *   extension are the files "<name>.<EXT>" in the folder ('|'-separated), their location the folder, their
+ *   description the extension's line in TS.NAM (Accounting/Miscellaneous under TSPATH_ROOT, default data/).
+ *   Returned strings are allocated here and freed by FreeTChar.
+ */
+#include <dirent.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <sys/stat.h>
+
+static char operator_name[256];
+static char data_folder[4096];
+
+unsigned char LoginOperator(const char *user, const char *pwd)
+{
+    snprintf(operator_name, sizeof operator_name, "%s", user ? user : "");
+    return operator_name[0] != 0;
+}
+
+unsigned char LogoutOperator(void)
+{
+    operator_name[0] = 0;
+    return 1;
+}
+
+unsigned char EstablishDataConnection(const char *path, const char *user, const char *pwd)
+{
+    struct stat st;
+    if (path == NULL || stat(path, &st) != 0 || !S_ISDIR(st.st_mode))
+        return 0;
+    snprintf(data_folder, sizeof data_folder, "%s", path);
+    return 1;
+}
+
+unsigned char TerminateDataConnection(void)
+{
+    data_folder[0] = 0;
+    return 1;
+}
+
+static char *copy(const char *s)
+{
+    char *p = malloc(strlen(s) + 1);
+    strcpy(p, s);
+    return p;
+}
+
+/* The files of the open data folder whose extension is ext, '|'-separated. */
+static char *files_with_extension(const char *ext)
+{
+    size_t size = 1, len = 0;
+    char *list = calloc(1, 1);
+    DIR *dir = data_folder[0] ? opendir(data_folder) : NULL;
+    struct dirent *e;
+    while (dir && (e = readdir(dir)) != NULL) {
+        const char *dot = strrchr(e->d_name, '.');
+        if (dot == NULL || dot == e->d_name || strcasecmp(dot + 1, ext) != 0)
+            continue;
+        size_t n = strlen(e->d_name);
+        list = realloc(list, size += n + 1);
+        if (len)
+            list[len++] = '|';
+        strcpy(list + len, e->d_name);
+        len += n;
+    }
+    if (dir)
+        closedir(dir);
+    return list;
+}
+
+void GetDefaultFileNamesForFileExtension(const char *ext, char **names, char **errors)
+{
+    *names = files_with_extension(ext);
+    *errors = copy(data_folder[0] ? "" : "No data folder is open.");
+}
+
+void GetFileNamesForFileExtensionAndCode(const char *ext, const char *code, char **names, char **errors)
+{
+    GetDefaultFileNamesForFileExtension(ext, names, errors);
+}
+
+/* The user is asked for the file when the folder holds more than one file of the extension. */
+unsigned char GetAskFileForFileExtension(const char *ext)
+{
+    char *names = files_with_extension(ext);
+    unsigned char ask = strchr(names, '|') != NULL;
+    free(names);
+    return ask;
+}
+
+void GetFileLocationForFileExtension(const char *ext, char **location)
+{
+    *location = copy(data_folder);
+}
+
+void GetFileDescriptorForFileExtension(const char *ext, char **descriptor)
+{
+    char path[4096], line[512];
+    const char *root = getenv("TSPATH_ROOT");
+    snprintf(path, sizeof path, "%s/Accounting/Miscellaneous/TS.NAM", root && *root ? root : "data");
+    *descriptor = NULL;
+    FILE *f = fopen(path, "r");
+    while (f && *descriptor == NULL && fgets(line, sizeof line, f)) {
+        size_t n = strlen(ext);
+        if (strncasecmp(line, ext, n) != 0 || (line[n] != ' ' && line[n] != '\t'))
+            continue;
+        char *d = line + n + strspn(line + n, " \t");
+        d[strcspn(d, " \t\r\n")] = 0;
+        for (char *c = d; *c; c++)
+            if (*c == '_')
+                *c = ' ';
+        *descriptor = copy(d);
+    }
+    if (f)
+        fclose(f);
+    if (*descriptor == NULL)
+        *descriptor = copy("");
+}
+
+void FreeTChar(char **p)
+{
+    free(*p);
+    *p = NULL;
+}
