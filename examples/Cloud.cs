@@ -1,0 +1,57 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Reflection;
+using System.Security;
+using Sage.MINOVIO.CloudIntegration;
+
+namespace Examples
+{
+    /// <summary>The cloud-connector host of the plug-in (parts 002, 011): creates the façade classes as the host
+    /// does, calls one operation and prints the response's fields; the plug-in's trace lines go to stderr.</summary>
+    static class Cloud
+    {
+        public static int Run(string[] args)
+        {
+            Trace.Listeners.Add(new TextWriterTraceListener(Console.Error));
+            Trace.AutoFlush = true;
+            string user = args.Length > 1 ? args[1] : "";
+            SecureString password = new SecureString();
+            foreach (char c in args.Length > 2 ? args[2] : "")
+                password.AppendChar(c);
+            string folder = args.Length > 3 ? args[3] : "";
+            object response;
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "admin-required": response = new VerifyCredentials().ApplicationAdministratorCredentialsRequired(); break;
+                case "admin": response = new VerifyCredentials().ValidApplicationAdministrator(user, password); break;
+                case "credentials": response = new VerifyCredentials().ValidCredentials(user, password); break;
+                case "connections": response = new VerifyCredentials().ValidConnectionsForCredentials(user, password); break;
+                case "validate": response = new VerifyCredentials().ValidateConnection(user, password, folder); break;
+                case "interface-version": response = new VersionInfo().GetInterfaceVersion(); break;
+                case "product-version": response = new VersionInfo().GetProductVersion(); break;
+                default:
+                    Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]");
+                    return 2;
+            }
+            Print(response, "");
+            return 0;
+        }
+
+        static void Print(object value, string indent)
+        {
+            foreach (PropertyInfo p in value.GetType().GetProperties())
+            {
+                object v = p.GetValue(value, null);
+                if (v is IEnumerable && !(v is string))
+                {
+                    Console.WriteLine(indent + p.Name + ":");
+                    foreach (object item in (IEnumerable)v)
+                        if (item is string) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
+                }
+                else
+                    Console.WriteLine(indent + p.Name + ": " + v);
+            }
+        }
+    }
+}
