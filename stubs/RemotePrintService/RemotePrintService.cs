@@ -80,7 +80,10 @@ namespace RemotePrintService
             Process p;
             byte[] s;
             if (jobs.TryRemove(appID, out p) && !p.HasExited)
+            {
                 p.Kill();
+                p.WaitForExit();
+            }
             status.TryRemove(appID, out s);
         }
 
