@@ -71,5 +71,95 @@ namespace Tests
             con.Close();
             Assert.Equal(ConnectionState.Closed, con.State);
         }
+
+        [Fact]
+        public void CursorsFetchRecordsInKeyOrderByKeyWithFilterAndCount()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            using (IDataCursor jobs = con.Transactional.CreateCursor("JCM_JOBS_MASTER_JOB", CursorMode.ReadOnly, true))
+            {
+                IDataRecordBuffer job = jobs.RecordBuffer;
+                Assert.True(jobs.FetchFirst());
+                Assert.Equal("100", job["JOB"]);
+                Assert.True(jobs.FetchNext());
+                Assert.Equal("200", job["JOB"]);
+                Assert.True(jobs.FetchLast());
+                Assert.Equal("300", job["JOB"]);
+                Assert.True(jobs.FetchPrevious());
+                Assert.Equal("Bridge", job["JOBDESC"]);
+                Assert.Equal(2500.5, job["CONTRACT"]);
+                Assert.True(jobs.FetchNext());
+                Assert.False(jobs.FetchNext());
+                Assert.True(jobs.FetchPrevious());
+                Assert.Equal("300", job["JOB"]);
+
+                IDataCursorEx ex = (IDataCursorEx)jobs;
+                job["JOB"] = "300";
+                Assert.True(jobs.FetchEQ());
+                Assert.Equal("Airport", job["JOBDESC"]);
+                job["JOB"] = "150";
+                Assert.False(jobs.FetchEQ());
+                Assert.True(ex.FetchGE());
+                Assert.Equal("200", job["JOB"]);
+                Assert.True(ex.FetchGT());
+                Assert.Equal("300", job["JOB"]);
+                Assert.Equal(3, ex.FetchCount());
+
+                jobs.Index = 1;
+                Assert.True(jobs.FetchFirst());
+                Assert.Equal("Airport", job["JOBDESC"]);
+                Assert.True(jobs.FetchNext());
+                Assert.Equal("Bridge", job["JOBDESC"]);
+
+                jobs.Index = 0;
+                ((IDataFilter)jobs).SetFilter(Filter(jobs, "STATUS", FilterCompareOperator.NE, 1), true);
+                Assert.True(jobs.FetchFirst());
+                Assert.Equal("200", job["JOB"]);
+                Assert.True(jobs.FetchNext());
+                Assert.Equal("300", job["JOB"]);
+                Assert.False(jobs.FetchNext());
+            }
+        }
+
+        [Fact]
+        public void BridgeScansApplyFiltersAndReadHeaders()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                Assert.Equal(2, Scan(con, "JCM_JOBS_MASTER_JOB", "CONTRACT > 2000").Rows.Count);
+                Assert.Equal("Bridge", Scan(con, "JCM_JOBS_MASTER_JOB", "JOB = '200'").Rows[0]["JOBDESC"]);
+                Assert.Equal(2, Scan(con, "JCM_JOBS_MASTER_JOB", "JOBDESC like '%o%'").Rows.Count);
+                Assert.Equal(1, Scan(con, "JCM_JOBS_MASTER_JOB", "JOBDESC not like '%o%'").Rows.Count);
+                Assert.Equal(2, Scan(con, "JCM_JOBS_MASTER_JOB", "STATUS = 1 OR STATUS = 3").Rows.Count);
+                Assert.Equal(1, Scan(con, "JCM_JOBS_MASTER_JOB", "STATUS >= 2 AND CONTRACT < 5000").Rows.Count);
+                Assert.Single(Scan(con, "JCM_JOBS_CONTROL").Rows);
+            }
+        }
+
+        [Fact]
+        public void DictionaryDirectoryAndSystemTextTablesAreRead()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                Assert.Equal("Job master", Scan(con, "DATA_DCT_FILE_DEFS", "FILE_ID = 2").Rows[0]["FILE_DESCRIPTION"]);
+                Assert.Equal("Master Job", Scan(con, "DATA_DCT_RECORD_DEFS", "FILE_ID = 2").Rows[0]["RECORD_DESCRIPTION"]);
+                Assert.Equal("Control", Scan(con, "DATA_DCT_HEAD_DEFS", "FILE_ID = 2").Rows[0]["HEADER_DESCRIPTION"]);
+                Assert.Equal(8, Scan(con, "DATA_DCT_FIELD_DEFS", "FILE_ID = 2").Rows.Count);
+                Assert.Equal("Description", Scan(con, "DATA_DCT_ALT_KEY_DEFS").Rows[0]["KEY_DESCRIPTION"]);
+                Assert.Equal(3, Scan(con, "DATA_DCT_ITEM_ALPHAS").Rows.Count);
+                Assert.Equal("Job security", Scan(con, "DATA_DCT_SECURE_DEFS").Rows[0]["SECURE_DESCRIPTION"]);
+                Assert.Equal("Job access", Scan(con, "DATA_DCT_AUTH_DEFS").Rows[0]["AUTH_DESCRIPTION"]);
+                Assert.Equal(2, Scan(con, "ZZ_FILE_SCAN_DATA").Rows.Count);
+                Assert.Single(Scan(con, "ZZ_TABLE_FILE_SCAN_DATA").Select("FILENAME = 'JCM_R001'"));
+            }
+            tsDbConnection system = new tsDbConnection();
+            system.ConnectionString = "provider=System;dbq=local";
+            system.Open();
+            Assert.True((bool)Scan(system, "NAM_TS_FILE_TYPES", "FILE_TYPE = 'CTL'").Rows[0]["NO_DICTIONARY"]);
+            Assert.Equal("General Ledger", Scan(system, "DST_TS_INTERFACES", "SOURCE_APPL = 'AR'").Rows[0]["DESTINATION_NAME"]);
+            Assert.Equal("Accounts Receivable", Scan(system, "APL_TS_APPLICATIONS", "APPL_ABBR = 'AR'").Rows[0]["APPL_NAME"]);
+            Assert.Single(Scan(system, "SYSTEM_DCT_FILE_DEFS", "FILE_DESCRIPTION = 'Job master'").Rows);
+            system.Close();
+        }
     }
 }

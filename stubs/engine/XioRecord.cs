@@ -22,6 +22,7 @@ namespace Sage.Data.CRE.Transactional
         RecordDef _def;
         Row _buf;
         Row _current;
+        bool _atEnd;
         ArrayList _filters;
 
         internal class Row
@@ -220,6 +221,7 @@ namespace Sage.Data.CRE.Transactional
 
         bool Take(Row row)
         {
+            _current = null;
             if (row == null)
                 return false;
             _current = row;
@@ -247,19 +249,23 @@ namespace Sage.Data.CRE.Transactional
 
         public bool FetchLast(int keyNum, bool doLock) { return Take(Find(keyNum, true, delegate(Row r) { return true; })) && Locked(doLock); }
 
+        /// <summary>Past the last record a fetch leaves the position after the end, before the first one before the
+        /// start: FetchPrevious then gives the last record, FetchNext the first.</summary>
         public bool FetchNext(int keyNum, bool doLock)
         {
             if (_current == null)
-                return FetchFirst(keyNum, doLock);
+                return !_atEnd && FetchFirst(keyNum, doLock);
             Row cur = _current;
-            return Take(Find(keyNum, false, delegate(Row r) { return Compare(keyNum, r, cur) > 0; })) && Locked(doLock);
+            _atEnd = !Take(Find(keyNum, false, delegate(Row r) { return Compare(keyNum, r, cur) > 0; }));
+            return !_atEnd && Locked(doLock);
         }
 
         public bool FetchPrevious(int keyNum, bool doLock)
         {
             if (_current == null)
-                return FetchLast(keyNum, doLock);
+                return _atEnd && FetchLast(keyNum, doLock);
             Row cur = _current;
+            _atEnd = false;
             return Take(Find(keyNum, true, delegate(Row r) { return Compare(keyNum, r, cur) < 0; })) && Locked(doLock);
         }
 
