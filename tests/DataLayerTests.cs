@@ -161,5 +161,132 @@ namespace Tests
             Assert.Single(Scan(system, "SYSTEM_DCT_FILE_DEFS", "FILE_DESCRIPTION = 'Job master'").Rows);
             system.Close();
         }
+
+        static IDataCursor Job(tsDbConnection con, string job)
+        {
+            IDataCursor cursor = con.Transactional.CreateCursor("JCM_JOBS_MASTER_JOB", CursorMode.ReadWrite, true);
+            cursor.RecordBuffer["JOB"] = job;
+            Assert.True(cursor.FetchEQ());
+            return cursor;
+        }
+
+        [Fact]
+        public void CursorsInsertUpdateDeleteRecordsUpdateHeadersKeepAttachmentsAndLockRecords()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                CompanyFolder.Insert(con, "JCM_JOBS_MASTER_JOB", "JOB", "400", "JOBDESC", "Dam");
+                using (IDataCursor job = Job(con, "200"))
+                {
+                    job.RecordBuffer["JOBDESC"] = "Bridge west";
+                    ((IDataAttachments)job).PutAttachment(AttachmentType.Notes, "Call the owner");
+                    ((IDataAttachments)job).PutAttachment(AttachmentType.Links, "plan.pdf\0site.jpg");
+                    ((IDataChange)job).Update();
+                }
+                using (IDataCursor job = Job(con, "100"))
+                    ((IDataChange)job).Delete();
+                Assert.Equal(new object[] { "200", "300", "400" }, Array.ConvertAll(Scan(con, "JCM_JOBS_MASTER_JOB").Select(), r => r["JOB"]));
+                using (IDataCursor job = Job(con, "200"))
+                {
+                    Assert.Equal("Bridge west", job.RecordBuffer["JOBDESC"]);
+                    Assert.Equal("Call the owner", ((IDataAttachments)job).GetAttachment(AttachmentType.Notes, false)[0]);
+                    Assert.Equal(new object[] { "plan.pdf", "site.jpg" }, ((IDataAttachments)job).GetAttachment(AttachmentType.Links, false).ToArray());
+                }
+
+                using (IDataCursor control = con.Transactional.CreateCursor("JCM_JOBS_CONTROL", CursorMode.ReadWrite, true))
+                {
+                    control.FetchFirst();
+                    control.RecordBuffer["NEXTJOB"] = "500";
+                    ((IDataChange)control).Update();
+                }
+                Assert.Equal("500", Scan(con, "JCM_JOBS_CONTROL").Rows[0]["NEXTJOB"]);
+
+                using (IDataCursor mine = Job(con, "300"))
+                using (IDataCursor theirs = Job(con, "300"))
+                {
+                    ((IDataRecordLock)mine).LockRecord();
+                    Assert.Throws<TSMarshalDataException>(() => ((IDataRecordLock)theirs).LockRecord());
+                    ((IDataRecordLock)mine).UnlockAllRecords();
+                    ((IDataRecordLock)theirs).LockRecord();
+                    ((IDataRecordLock)theirs).UnlockAllRecords();
+                }
+            }
+        }
+
+        [Fact]
+        public void WriteWithoutDeveloperKeyIsRefused()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create(), ";devid=0000-0000-0000"))
+            {
+                int affected;
+                Hashtable values = new Hashtable { { "JOBDESC", "Renamed" } };
+                InvalidOperationException e = Assert.Throws<InvalidOperationException>(() =>
+                    con.DataBridge.ExecuteNonQuery("JCM_JOBS_MASTER_JOB", "JOB = '100'", null, values, QueryType.UPDATE, out affected));
+                Assert.Equal("You do not have write permission.", e.Message);
+                Assert.Equal("Tower", Scan(con, "JCM_JOBS_MASTER_JOB", "JOB = '100'").Rows[0]["JOBDESC"]);
+            }
+        }
+
+        [Fact]
+        public void CreateFileMakesANewEmptyDataFileFromItsDictionary()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                con.DataBridge.CreateFile("NEWJOBS", "JCM", 0);
+                Assert.Empty(Scan(con, "JCM_NEWJOBS_MASTER_JOB").Rows);
+                CompanyFolder.Insert(con, "JCM_NEWJOBS_MASTER_JOB", "JOB", "1", "JOBDESC", "First");
+                Assert.Equal("First", Scan(con, "JCM_NEWJOBS_MASTER_JOB").Rows[0]["JOBDESC"]);
+                Assert.Equal(3, Scan(con, "JCM_JOBS_MASTER_JOB").Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void FormatterFormatsUnformatsAndSplitsSectionedFields()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                IDataBridgeFormatting format = (IDataBridgeFormatting)con.DataBridge;
+                Assert.Equal("4000-100", format.FormatField(1, 0, "4000100", true));
+                Assert.Equal("4000100", format.FormatField(1, 0, "4000-100", false));
+                Assert.Equal(2, format.GetSectionCount(1));
+                Assert.Equal("100", format.GetSection(1, 0, 2, "4000-100"));
+                Assert.Equal("4000100", format.FormatField(2, 0, "4000100", true));
+            }
+        }
+
+        [Fact]
+        public void DataFileAddedFromOutsideRefreshesTheOpenConnection()
+        {
+            string dir = CompanyFolder.Create();
+            using (tsDbConnection con = CompanyFolder.Open(dir))
+            {
+                bool refreshed = false;
+                con.ConnectionRefreshed += delegate { refreshed = true; };
+                XioDataFile data = new XioDataFile(null);
+                data.Create(Path.Combine(dir, "MORE.JCM"), "JCM.DCT", 0, 0, 0, CursorMode.ReadWrite);
+                data.Close();
+                for (int i = 0; i < 100 && !refreshed; i++)
+                {
+                    Thread.Sleep(100);
+                    con.Transactional.CreateCursor("CTL_TS_SECTIONS").Close();
+                }
+                Assert.True(refreshed);
+                Assert.Single(Scan(con, "ZZ_SCHEMA_TABLES").Select("TABLE_NAME = 'JCM_MORE_MASTER_JOB'"));
+            }
+        }
+
+        [Fact]
+        public void AlternateKeyIsDeactivatedAndActivated()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                IDataBridgeKeys keys = (IDataBridgeKeys)con.DataBridge;
+                Assert.True(keys.IsKeyActive("JCM", "JOBS.JCM", 1));
+                keys.DeactivateKey("JCM", "JOBS.JCM", 1);
+                Assert.False(keys.IsKeyActive("JCM", "JOBS.JCM", 1));
+                keys.ActivateKey("JCM", "JOBS.JCM", 1);
+                Assert.True(keys.IsKeyActive("JCM", "JOBS.JCM", 1));
+            }
+        }
     }
 }

@@ -97,7 +97,7 @@ namespace Sage.Data.CRE.Transactional
                     continue;
                 string text = e.GetAttribute(a.Name);
                 if (text.Length > 0)
-                    fi.SetValue(def, fi.FieldType == typeof(bool) ? (object)(text == "1" || bool.Parse(text)) :
+                    fi.SetValue(def, fi.FieldType == typeof(bool) ? (object)(text == "1" || string.Equals(text, "true", StringComparison.OrdinalIgnoreCase)) :
                         Convert.ChangeType(text, fi.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 else if (fi.FieldType == typeof(string))
                     fi.SetValue(def, "");
