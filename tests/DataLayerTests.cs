@@ -201,8 +201,9 @@ namespace Tests
                 }
                 Assert.Equal("500", Scan(con, "JCM_JOBS_CONTROL").Rows[0]["NEXTJOB"]);
 
+                using (tsDbConnection other = CompanyFolder.Open(con.Database))
                 using (IDataCursor mine = Job(con, "300"))
-                using (IDataCursor theirs = Job(con, "300"))
+                using (IDataCursor theirs = Job(other, "300"))
                 {
                     ((IDataRecordLock)mine).LockRecord();
                     Assert.Throws<TSMarshalDataException>(() => ((IDataRecordLock)theirs).LockRecord());
@@ -286,6 +287,31 @@ namespace Tests
                 Assert.False(keys.IsKeyActive("JCM", "JOBS.JCM", 1));
                 keys.ActivateKey("JCM", "JOBS.JCM", 1);
                 Assert.True(keys.IsKeyActive("JCM", "JOBS.JCM", 1));
+            }
+        }
+
+        [Fact]
+        public void TransactionLockLevelsMeetTheBridge()
+        {
+            string dir = CompanyFolder.Create();
+            using (tsDbConnection con = CompanyFolder.Open(dir))
+            using (tsDbConnection other = CompanyFolder.Open(dir))
+            {
+                IDbTransaction plain = con.BeginTransaction(IsolationLevel.ReadCommitted);
+                Scan(con, "JCM_JOBS_MASTER_JOB");
+                using (IDataCursor theirs = Job(other, "100"))
+                    ((IDataRecordLock)theirs).LockRecord();
+                plain.Commit();
+
+                IDbTransaction locking = con.BeginTransaction(IsolationLevel.RepeatableRead);
+                Scan(con, "JCM_JOBS_MASTER_JOB", "JOB = '200'");
+                using (IDataCursor theirs = Job(other, "200"))
+                {
+                    Assert.Throws<TSMarshalDataException>(() => ((IDataRecordLock)theirs).LockRecord());
+                    locking.Commit();
+                    ((IDataRecordLock)theirs).LockRecord();
+                }
+                Assert.Throws<ArgumentException>(() => con.BeginTransaction(IsolationLevel.Serializable));
             }
         }
     }

@@ -61,7 +61,7 @@ namespace Sage.Data.CRE.Transactional
             XioDictionary dct = new XioDictionary(ctl);
             for (int i = 1; i <= dct.GetFileDef().NumRecords; i++)
                 if (string.Equals(dct.GetRecordDef(i).RecordDescription, description, StringComparison.OrdinalIgnoreCase))
-                    return new XioRecord(ctl, i, dct);
+                    return new XioRecord(ctl, i, dct, 0);
             return null;
         }
 

@@ -91,7 +91,7 @@ namespace Sage.Data.CRE.Transactional
 
         public IVirtualHeader GetHeader(int num) { return new XioHeader(_fileName, num, _dictionary); }
 
-        public IVirtualRecord GetRecord(int num) { return new XioRecord(_fileName, num, _dictionary); }
+        public IVirtualRecord GetRecord(int num) { return new XioRecord(_fileName, num, _dictionary, _tranGroup); }
 
         public int ActivateKey(int keyNumber, bool activate)
         {

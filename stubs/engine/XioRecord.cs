@@ -14,7 +14,8 @@ namespace Sage.Data.CRE.Transactional
 {
     public class XioRecord : IVirtualRecord
     {
-        static Dictionary<string, Dictionary<string, XioRecord>> _locks = new Dictionary<string, Dictionary<string, XioRecord>>();
+        static Dictionary<string, Dictionary<string, int>> _locks = new Dictionary<string, Dictionary<string, int>>();
+        int _owner;
         string _gateway;
         string _path;
         int _num;
@@ -33,10 +34,12 @@ namespace Sage.Data.CRE.Transactional
         }
 
         public XioRecord(IVirtualDataFolder folder, int fileNum, int recNum, XioDictionary dict)
-            : this(XioDataFile.PathOf(fileNum), recNum, dict) { }
+            : this(XioDataFile.PathOf(fileNum), recNum, dict, 0) { }
 
-        internal XioRecord(string gateway, int recNum, XioDictionary dict)
+        /// <summary>Locks belong to the owner, the transaction group the file was opened in.</summary>
+        internal XioRecord(string gateway, int recNum, XioDictionary dict, int owner)
         {
+            _owner = owner;
             _gateway = gateway;
             _num = recNum;
             _dct = dict;
@@ -345,7 +348,7 @@ namespace Sage.Data.CRE.Transactional
             return copy;
         }
 
-        // ---- locks: one holder per record and file in this process
+        // ---- locks: one holder (transaction group) per record and file in this process
 
         string LockKey()
         {
@@ -359,14 +362,14 @@ namespace Sage.Data.CRE.Transactional
         {
             lock (_locks)
             {
-                Dictionary<string, XioRecord> held;
+                Dictionary<string, int> held;
                 if (!_locks.TryGetValue(_path, out held))
-                    _locks[_path] = held = new Dictionary<string, XioRecord>();
-                XioRecord holder;
+                    _locks[_path] = held = new Dictionary<string, int>();
+                int holder;
                 string key = LockKey();
-                if (held.TryGetValue(key, out holder) && holder != this)
+                if (held.TryGetValue(key, out holder) && holder != _owner)
                     throw new TSMarshalDataException(tsErrorCodes.tsIN_USE, "The record is locked by another user.");
-                held[key] = this;
+                held[key] = _owner;
                 return true;
             }
         }
@@ -375,10 +378,10 @@ namespace Sage.Data.CRE.Transactional
         {
             lock (_locks)
             {
-                Dictionary<string, XioRecord> held;
+                Dictionary<string, int> held;
                 if (_locks.TryGetValue(_path, out held))
                     foreach (string key in new List<string>(held.Keys))
-                        if (held[key] == this)
+                        if (held[key] == _owner)
                             held.Remove(key);
                 return true;
             }
