@@ -13,8 +13,9 @@ namespace Examples
             {
                 case "launcher": return Launcher.Run(rest);
                 case "remoteprint": return RemotePrint.Run(rest);
+                case "tables": return Tables.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> …");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table]");
                     return 2;
             }
         }
