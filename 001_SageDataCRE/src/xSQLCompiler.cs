@@ -84,7 +84,7 @@ namespace Sage.Data.CRE
 			}
 
 			compilerParams.GenerateExecutable = false;
-			compilerParams.ReferencedAssemblies.Add( Paths.SharedFolderItem("Sage.Data.CRE.Interfaces.dll") );
+			compilerParams.ReferencedAssemblies.Add( typeof(IDataBridge).Assembly.Location );
 			compilerParams.ReferencedAssemblies.Add("System.dll");
 			compilerParams.ReferencedAssemblies.Add("System.Xml.dll");
 			compilerParams.ReferencedAssemblies.Add("System.Data.dll");
