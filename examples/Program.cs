@@ -15,8 +15,9 @@ namespace Examples
                 case "remoteprint": return RemotePrint.Run(rest);
                 case "tables": return Tables.Run(rest);
                 case "cloud": return Cloud.Run(rest);
+                case "sql": return Sql.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | cloud <operation> <user> <password> [data folder]");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …] | cloud <operation> <user> <password> [data folder]");
                     return 2;
             }
         }
