@@ -1,0 +1,163 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
+using Microsoft.CSharp;
+using Sage.Data.CRE;
+using Xunit;
+
+namespace Tests
+{
+    public class XsqlTests
+    {
+        const string Jobs = "JCM_JOBS_MASTER_JOB";
+
+        /// <summary>A connection past the devid write check (the check itself is tested in WritesNeedTheDeveloperKey).</summary>
+        static tsDbConnection Writable(string dir)
+        {
+            tsDbConnection con = new tsDbConnection();
+            con.ConnectionString = "provider=Accounting Data;dbq=" + ConnectionStringPathEscapeTool.EscapePath(dir);
+            typeof(tsDbConnection).GetField("_write_capability", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, true);
+            con.Open();
+            return con;
+        }
+
+        static tsDbCommand Command(tsDbConnection con, string text, params object[] namesAndValues)
+        {
+            tsDbCommand cmd = con.CreateCommand();
+            cmd.CommandText = text;
+            for (int i = 0; i < namesAndValues.Length; i += 2)
+                cmd.Parameters.Add(new tsDbDataParameter((string)namesAndValues[i], namesAndValues[i + 1]));
+            return cmd;
+        }
+
+        static DataTable Rows(tsDbCommand cmd)
+        {
+            DataTable table = new DataTable();
+            using (IDataReader reader = cmd.ExecuteReader())
+            {
+                for (int i = 0; i < reader.FieldCount; i++)
+                    table.Columns.Add(reader.GetName(i), typeof(object));
+                while (reader.Read())
+                {
+                    object[] values = new object[reader.FieldCount];
+                    reader.GetValues(values);
+                    table.Rows.Add(values);
+                }
+            }
+            return table;
+        }
+
+        static string Column(DataTable table, string column)
+        {
+            return string.Join(",", Array.ConvertAll(table.Select(), r => Convert.ToString(r[column])));
+        }
+
+        static string KeyFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".snk");
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+                File.WriteAllBytes(path, rsa.ExportCspBlob(true));
+            return path;
+        }
+
+        [Fact]
+        public void AdHocSelectsFilterSortAggregateJoinAndWindow()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                Assert.Equal("300,200", Column(Rows(Command(con, "select JOB from " + Jobs + " where STATUS = @S or STATUS = 3 order by JOB desc", "@S", 2)), "JOB"));
+                Assert.Equal("4000100,4000200,4100100", Column(Rows(Command(con, "select distinct GLACCT from " + Jobs + " order by GLACCT")), "GLACCT"));
+                Assert.Equal(3, Command(con, "select count(*) from " + Jobs).ExecuteScalar());
+                Assert.Equal(1, Command(con, "select count(*) from " + Jobs + " where STATUS = 2").ExecuteScalar());
+                Assert.Equal(12500.5, Command(con, "select sum(CONTRACT) from " + Jobs).ExecuteScalar());
+                Assert.Equal("Tower", Command(con, "select max(JOBDESC) from " + Jobs).ExecuteScalar());
+                Assert.Equal("200,300", Column(Rows(Command(con, "select JOB from " + Jobs + " where _RNF_=1,2")), "JOB"));
+                DataTable joined = Rows(Command(con, "select J.JOB, S.CNDESC from " + Jobs + " as J, CTL_TS_SECTIONS as S where J.STATUS = S.SECTION"));
+                Assert.Equal("Account,Department", Column(joined, "S.CNDESC"));
+
+                tsDbCommand direct = Command(con, Jobs);
+                direct.CommandType = CommandType.TableDirect;
+                using (IDataReader reader = direct.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("100", reader["JOB"]);
+                    Assert.Equal(3, reader.RecordsAffected);
+                }
+            }
+        }
+
+        [Fact]
+        public void WritesNeedTheDeveloperKey()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                InvalidOperationException e = Assert.Throws<InvalidOperationException>(() =>
+                    Command(con, "delete from " + Jobs + " where JOB = '100'").ExecuteNonQuery());
+                Assert.Equal("You do not have write permission.", e.Message);
+            }
+        }
+
+        [Fact]
+        public void InsertUpdateWithSelectBackDeleteAndCreateFile()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                Assert.Equal(1, Command(con, "insert into " + Jobs + " (JOB, JOBDESC, STATUS) values (@Job, 'Depot', 1)", "@Job", "400").ExecuteNonQuery());
+                using (IDataReader reader = Command(con, "update " + Jobs + " set JOBDESC = @Desc where JOB = @Job select_back_columns = JOBDESC as String by JOB as String",
+                    "@Desc", "Dock", "@Job", "400").ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal("Dock", reader["JOBDESC"]);
+                    Assert.Equal(1, reader.RecordsAffected);
+                }
+                Assert.Equal(2, Command(con, "delete from " + Jobs + " where STATUS = 1").ExecuteNonQuery());
+                Assert.Equal("200,300", Column(Rows(Command(con, "select JOB from " + Jobs)), "JOB"));
+
+                Command(con, "create file \"NEWJOBS.JCM\" with \"JCM.DCT\"").ExecuteNonQuery();
+                Assert.Empty(Rows(Command(con, "select * from JCM_NEWJOBS_MASTER_JOB")).Rows);
+            }
+        }
+
+        [Fact]
+        public void ProceduresAreCalledBuiltInFromACompiledLibraryAndFromResourceText()
+        {
+            string dir = CompanyFolder.Create();
+            string library = "CREATE PROCEDURE spJobsByStatus (@Status System.Int32) AS SELECT JOB, JOBDESC FROM " + Jobs + " WHERE STATUS = @Status\n\n" +
+                "-- the count of all jobs\nCREATE PROCEDURE spJobCount () AS SELECT COUNT(*) FROM " + Jobs + "\n";
+            string dll = Path.Combine(dir, "Jobs.StoredProcedures.dll");
+
+            xSQLController controller = new xSQLController();
+            controller.Initialize(xSQLController.GetDataBridge(dir, "Accounting Data"));
+            ArrayList procedures = controller.Parse(library);
+            controller.GenerateCode(procedures, "Jobs.Procedures", "JobQueries", dll);
+            controller.Compile(procedures, "Jobs.Procedures", "JobQueries", dll, "1.0.0.0", "1.0.0.0", KeyFile());
+            Assert.True(File.Exists(dll));
+
+            string resourceDll = Path.Combine(dir, "Jobs.Resources.dll");
+            string source = Path.Combine(dir, "Jobs.xsql");
+            File.WriteAllText(source, library);
+            CompilerParameters parameters = new CompilerParameters { OutputAssembly = resourceDll };
+            parameters.EmbeddedResources.Add(source);
+            Assert.Empty(new CSharpCodeProvider().CompileAssemblyFromSource(parameters, "class Empty {}").Errors);
+
+            using (tsDbConnection con = CompanyFolder.Open(dir))
+            {
+                tsDbCommand builtIn = Command(con, "sp_getTableNames");
+                builtIn.CommandType = CommandType.StoredProcedure;
+                Assert.Contains(Jobs, Column(Rows(builtIn), "TABLE_NAME"));
+
+                tsDbCommand compiled = Command(con, dll + ";Jobs.Procedures.JobQueries;spJobsByStatus", "@Status", 3);
+                compiled.CommandType = CommandType.StoredProcedure;
+                Assert.Equal("Airport", Column(Rows(compiled), "JOBDESC"));
+
+                tsDbCommand stream = Command(con, resourceDll + ";stream;Jobs.xsql;spJobCount");
+                stream.CommandType = CommandType.StoredProcedure;
+                Assert.Equal(3, stream.ExecuteScalar());
+            }
+        }
+    }
+}
