@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("PRODUCT_MANIFEST")]
     public class ManagedServerProductTests
     {
         static IManagedServerProduct WithManifest(string suites)
