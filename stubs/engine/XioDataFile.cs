@@ -46,7 +46,7 @@ namespace Sage.Data.CRE.Transactional
         }
 
         /// <summary>Creates the data file from a dictionary in the dictionaries folder (or at the path given); the copy
-        /// keeps the dictionary's name, which names the record and header files too.</summary>
+        /// keeps the dictionary's name, which names the record and header files too, and names the data file.</summary>
         public void Create(string filename, string dictname, int languageID, int fileCode, int transactionGroup, CursorMode mode)
         {
             string source = File.Exists(dictname) ? dictname : Path.Combine(DictionariesFolder, dictname);
@@ -61,6 +61,7 @@ namespace Sage.Data.CRE.Transactional
             doc.Load(source);
             doc.DocumentElement.SetAttribute("FILE_CODE", fileCode.ToString());
             doc.DocumentElement.SetAttribute("LANGUAGE_ID", languageID.ToString());
+            doc.DocumentElement.SetAttribute("FILENAME", Path.GetFileName(filename).ToUpper());
             doc.Save(Path.Combine(folder, Path.GetFileName(source).ToUpper()));
             File.WriteAllText(filename, "<Gateway/>");
             Open(filename, transactionGroup, mode, true);
