@@ -28,7 +28,7 @@ namespace Sage.Data.AOF
             {
                 string flags = "";
                 foreach (string name in _flags.Keys)
-                    flags += ";" + name + "=" + (_flags[name] ? "1" : "0");
+                    flags += ";" + name + "=" + _flags[name];
                 return _connectionString + flags;
             }
         }
@@ -54,8 +54,11 @@ namespace Sage.Data.AOF
             DataTable table = new DataTable();
             using (tsDbConnection con = Open())
             using (tsDbCommand cmd = Prepare(con, command, ws))
-            using (IDataReader reader = cmd.ExecuteReader())
-                table.Load(reader);
+            {
+                tsDbDataAdapter adapter = new tsDbDataAdapter();
+                adapter.SelectCommand = cmd;
+                adapter.Fill(table);
+            }
             return table;
         }
 
