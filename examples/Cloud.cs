@@ -31,8 +31,24 @@ namespace Examples
                 case "interface-version": response = new VersionInfo().GetInterfaceVersion(); break;
                 case "product-version": response = new VersionInfo().GetProductVersion(); break;
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]");
-                    return 2;
+                    // The master-data lists: "jobs" calls EntityRetrieval.GetJobs(user, password, folder, hash), and so on.
+                    MethodInfo list = args.Length > 0 ? typeof(EntityRetrieval).GetMethod("Get" + args[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) : null;
+                    if (list == null)
+                    {
+                        Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]\n" +
+                            "       Examples.exe cloud jobs|subjobs|costcodes|categories|employees|paytypes|payperiods|certifications|equipments|equipmentcostcodes|vendors|contacts|costcodeproductionunits <user> <password> <data folder> [hash]");
+                        return 2;
+                    }
+                    try
+                    {
+                        response = list.Invoke(new EntityRetrieval(), new object[] { user, password, folder, args.Length > 4 ? args[4] : "" });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Console.WriteLine(e.InnerException.GetType().Name + ": " + e.InnerException.Message);
+                        return 1;
+                    }
+                    break;
             }
             Print(response, "");
             return 0;

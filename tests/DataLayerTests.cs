@@ -144,7 +144,7 @@ namespace Tests
                 Assert.Equal("Job master", Scan(con, "DATA_DCT_FILE_DEFS", "FILE_ID = 2").Rows[0]["FILE_DESCRIPTION"]);
                 Assert.Equal("Master Job", Scan(con, "DATA_DCT_RECORD_DEFS", "FILE_ID = 2").Rows[0]["RECORD_DESCRIPTION"]);
                 Assert.Equal("Control", Scan(con, "DATA_DCT_HEAD_DEFS", "FILE_ID = 2").Rows[0]["HEADER_DESCRIPTION"]);
-                Assert.Equal(8, Scan(con, "DATA_DCT_FIELD_DEFS", "FILE_ID = 2").Rows.Count);
+                Assert.Equal(44, Scan(con, "DATA_DCT_FIELD_DEFS", "FILE_ID = 2").Rows.Count);
                 Assert.Equal("Description", Scan(con, "DATA_DCT_ALT_KEY_DEFS").Rows[0]["KEY_DESCRIPTION"]);
                 Assert.Equal(3, Scan(con, "DATA_DCT_ITEM_ALPHAS").Rows.Count);
                 Assert.Equal("Job security", Scan(con, "DATA_DCT_SECURE_DEFS").Rows[0]["SECURE_DESCRIPTION"]);

@@ -137,7 +137,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             bool terminated = false;
 
             DateTime termDate;
-            if (DateTime.TryParse(termDateAsString, out termDate))
+            if (DateTime.TryParse(termDateAsString, out termDate) && termDate != DateTime.MinValue)
             {
                 // Is terminated, if there is a valid date.
                 terminated = true;
