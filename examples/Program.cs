@@ -15,8 +15,9 @@ namespace Examples
                 case "remoteprint": return RemotePrint.Run(rest);
                 case "tables": return Tables.Run(rest);
                 case "sql": return Sql.Run(rest);
+                case "xsqlc": return Xsqlc.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …]");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …] | xsqlc <source file> <namespace> <class> <output dll> <data folder> [provider]");
                     return 2;
             }
         }
