@@ -162,5 +162,43 @@ namespace Tests
                 Assert.Equal(3, stream.ExecuteScalar());
             }
         }
+    
+
+        static DataTable Call(tsDbConnection con, string name, params object[] namesAndValues)
+        {
+            tsDbCommand cmd = Command(con, name, namesAndValues);
+            cmd.CommandType = CommandType.StoredProcedure;
+            return Rows(cmd);
+        }
+
+        [Fact]
+        public void SystemProceduresDescribeTablesAndControlCaching()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                Assert.Contains(Jobs, Column(Call(con, "sp_getTableNames"), "TABLE_NAME"));
+                Assert.Contains("JCM_JOB MASTER_MASTER_JOB", Column(Call(con, "sp_getDataTableNames"), "TableNames"));
+                DataTable fields = Call(con, "sp_getFieldDefinitions", "@TableName", Jobs);
+                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT", Column(fields, "Name"));
+                Assert.Equal("System.Int16", fields.Rows[2]["DataType"]);
+                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT", Column(Call(con, "sp_getSchemaData", "@TableName", Jobs, "@Type", "DATA"), "ColumnName"));
+                Assert.Equal("X_RADIO", Column(Call(con, "sp_getFieldSchemaData", "@TableName", Jobs, "@Type", "DATA", "@FieldName", "STATUS"), "FieldType"));
+                Assert.Equal("JOB", Column(Call(con, "sp_getPrimaryKeys", "@TableName", Jobs, "@Type", "DATA"), "FieldName"));
+                Assert.Equal("0", Column(Call(con, "sp_getDefaultValues", "@TableName", Jobs), "STATUS"));
+
+                Assert.Equal("True", Column(Call(con, "sp_CursorCaching", "@On", true), "cursorCaching"));
+                Call(con, "sp_DataFileCaching", "@On", true);
+                Assert.Equal("200,300", Column(Rows(Command(con, "select JOB from " + Jobs + " where STATUS > 1")), "JOB"));
+                Call(con, "sp_CursorCaching", "@On", false);
+
+                ArrayList changed = new ArrayList();
+                con.TableChanged += (sender, table) => changed.Add(table);
+                Call(con, "sp_DelayCacheFlush", "@Delay", true);
+                Command(con, "update " + Jobs + " set JOBDESC = 'Spire' where JOB = '100'").ExecuteNonQuery();
+                Assert.Empty(changed);
+                Call(con, "sp_FlushCache");
+                Assert.Equal(new object[] { Jobs }, changed.ToArray());
+            }
+        }
     }
 }
