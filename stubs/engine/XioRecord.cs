@@ -149,6 +149,7 @@ namespace Sage.Data.CRE.Transactional
 
         void Save(List<Row> rows)
         {
+            XioTransaction.Journal(_path);
             XmlDocument doc = new XmlDocument();
             XmlElement root = (XmlElement)doc.AppendChild(doc.CreateElement("Records"));
             foreach (Row row in rows)
@@ -516,6 +517,7 @@ namespace Sage.Data.CRE.Transactional
 
         public void Update()
         {
+            XioTransaction.Journal(_path);
             XmlDocument doc = new XmlDocument();
             XmlElement root = (XmlElement)doc.AppendChild(doc.CreateElement("Header"));
             for (int i = 0; i < _values.Length; i++)
