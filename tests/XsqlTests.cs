@@ -200,5 +200,45 @@ namespace Tests
                 Assert.Equal(new object[] { Jobs }, changed.ToArray());
             }
         }
+    
+        [Fact]
+        public void AdapterFillsADataSetAndWritesChangedRowsBack()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                tsDbDataAdapter adapter = new tsDbDataAdapter();
+                adapter.SelectCommand = Command(con, "select JOB, JOBDESC, STATUS from " + Jobs);
+                tsDbCommandBuilder builder = new tsDbCommandBuilder();
+                builder.DataAdapter = adapter;
+                DataSet data = new DataSet();
+                Assert.Equal(3, adapter.Fill(data));
+                DataTable table = data.Tables[0];
+                table.Select("JOB = '100'")[0]["JOBDESC"] = "Spire";
+                table.Select("JOB = '300'")[0].Delete();
+                table.Rows.Add("500", "Depot", 1);
+                Assert.Equal(3, adapter.Update(data));
+                Assert.Equal("100:Spire,200:Bridge,500:Depot", string.Join(",", Array.ConvertAll(
+                    Rows(Command(con, "select JOB, JOBDESC from " + Jobs)).Select(), r => r[0] + ":" + r[1])));
+            }
+        }
+
+        [Fact]
+        public void TransactionsCommitAndRollBack()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                IDbTransaction transaction = con.BeginTransaction(IsolationLevel.ReadCommitted);
+                Command(con, "update " + Jobs + " set JOBDESC = 'Spire' where JOB = '100'").ExecuteNonQuery();
+                transaction.Rollback();
+                Assert.Equal("Tower", Command(con, "select JOBDESC from " + Jobs + " where JOB = '100'").ExecuteScalar());
+
+                transaction = con.BeginTransaction(IsolationLevel.RepeatableRead);
+                Command(con, "update " + Jobs + " set JOBDESC = 'Spire' where JOB = '100'").ExecuteNonQuery();
+                transaction.Commit();
+                Assert.Equal("Spire", Command(con, "select JOBDESC from " + Jobs + " where JOB = '100'").ExecuteScalar());
+
+                Assert.Throws<ArgumentException>(() => con.BeginTransaction(IsolationLevel.Snapshot));
+            }
+        }
     }
 }
