@@ -240,5 +240,32 @@ namespace Tests
                 Assert.Throws<ArgumentException>(() => con.BeginTransaction(IsolationLevel.Snapshot));
             }
         }
+    
+        [Theory]
+        [InlineData("selec JOB form " + Jobs, "Illformed query")]
+        [InlineData("select JOB from NOPE_TABLE", "Bad Table: NOPE_TABLE")]
+        [InlineData("select NOPE from " + Jobs, "Unable to locate field NOPE")]
+        [InlineData("select J.JOB, CNDESC from " + Jobs + " as J, CTL_TS_SECTIONS as S", "Column 'CNDESC' must be prefixed")]
+        [InlineData("select sum(JOBDESC) from " + Jobs, "JOBDESC cannot be used with SUM")]
+        [InlineData("select count(JOB, STATUS) from " + Jobs, "Aggregate functions may only contain 1 parameter")]
+        [InlineData("select JOB from " + Jobs + " where NOTES = 'x'", "NOTES")]
+        public void StatementsTheParserOrGeneratorRefuse(string statement, string message)
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+                Assert.Contains(message, Assert.Throws<xSQLParserException>(() => Command(con, statement).ExecuteReader()).Message);
+        }
+
+        [Fact]
+        public void ParametersMatchByName()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                Assert.Equal("200", Command(con, "select JOB from " + Jobs + " where JOB = @Job and STATUS = @Status", "@Status", 2, "@Job", "200").ExecuteScalar());
+                Assert.Throws<FilterBuilderException>(() => Command(con, "select JOB from " + Jobs + " where STATUS = @Other", "@Status", 2).ExecuteScalar());
+                tsDbCommand call = Command(con, "sp_getFieldDefinitions", "@Table", Jobs);
+                call.CommandType = CommandType.StoredProcedure;
+                Assert.Contains("@TableName not found", Assert.Throws<tsDbDataParameterException>(() => call.ExecuteReader()).Message);
+            }
+        }
     }
 }
