@@ -16,8 +16,9 @@ namespace Examples
                 case "tables": return Tables.Run(rest);
                 case "cloud": return Cloud.Run(rest);
                 case "sql": return Sql.Run(rest);
+                case "xsqlc": return Xsqlc.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …] | cloud <operation> <user> <password> [data folder]");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …] | xsqlc <source file> <namespace> <class> <output dll> <data folder> [provider] | cloud <operation> <user> <password> [data folder]");
                     return 2;
             }
         }

@@ -162,5 +162,110 @@ namespace Tests
                 Assert.Equal(3, stream.ExecuteScalar());
             }
         }
+    
+
+        static DataTable Call(tsDbConnection con, string name, params object[] namesAndValues)
+        {
+            tsDbCommand cmd = Command(con, name, namesAndValues);
+            cmd.CommandType = CommandType.StoredProcedure;
+            return Rows(cmd);
+        }
+
+        [Fact]
+        public void SystemProceduresDescribeTablesAndControlCaching()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                Assert.Contains(Jobs, Column(Call(con, "sp_getTableNames"), "TABLE_NAME"));
+                Assert.Contains("JCM_JOB MASTER_MASTER_JOB", Column(Call(con, "sp_getDataTableNames"), "TableNames"));
+                DataTable fields = Call(con, "sp_getFieldDefinitions", "@TableName", Jobs);
+                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT", Column(fields, "Name"));
+                Assert.Equal("System.Int16", fields.Rows[2]["DataType"]);
+                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT", Column(Call(con, "sp_getSchemaData", "@TableName", Jobs, "@Type", "DATA"), "ColumnName"));
+                Assert.Equal("X_RADIO", Column(Call(con, "sp_getFieldSchemaData", "@TableName", Jobs, "@Type", "DATA", "@FieldName", "STATUS"), "FieldType"));
+                Assert.Equal("JOB", Column(Call(con, "sp_getPrimaryKeys", "@TableName", Jobs, "@Type", "DATA"), "FieldName"));
+                Assert.Equal("0", Column(Call(con, "sp_getDefaultValues", "@TableName", Jobs), "STATUS"));
+
+                Assert.Equal("True", Column(Call(con, "sp_CursorCaching", "@On", true), "cursorCaching"));
+                Call(con, "sp_DataFileCaching", "@On", true);
+                Assert.Equal("200,300", Column(Rows(Command(con, "select JOB from " + Jobs + " where STATUS > 1")), "JOB"));
+                Call(con, "sp_CursorCaching", "@On", false);
+
+                ArrayList changed = new ArrayList();
+                con.TableChanged += (sender, table) => changed.Add(table);
+                Call(con, "sp_DelayCacheFlush", "@Delay", true);
+                Command(con, "update " + Jobs + " set JOBDESC = 'Spire' where JOB = '100'").ExecuteNonQuery();
+                Assert.Empty(changed);
+                Call(con, "sp_FlushCache");
+                Assert.Equal(new object[] { Jobs }, changed.ToArray());
+            }
+        }
+    
+        [Fact]
+        public void AdapterFillsADataSetAndWritesChangedRowsBack()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                tsDbDataAdapter adapter = new tsDbDataAdapter();
+                adapter.SelectCommand = Command(con, "select JOB, JOBDESC, STATUS from " + Jobs);
+                tsDbCommandBuilder builder = new tsDbCommandBuilder();
+                builder.DataAdapter = adapter;
+                DataSet data = new DataSet();
+                Assert.Equal(3, adapter.Fill(data));
+                DataTable table = data.Tables[0];
+                table.Select("JOB = '100'")[0]["JOBDESC"] = "Spire";
+                table.Select("JOB = '300'")[0].Delete();
+                table.Rows.Add("500", "Depot", 1);
+                Assert.Equal(3, adapter.Update(data));
+                Assert.Equal("100:Spire,200:Bridge,500:Depot", string.Join(",", Array.ConvertAll(
+                    Rows(Command(con, "select JOB, JOBDESC from " + Jobs)).Select(), r => r[0] + ":" + r[1])));
+            }
+        }
+
+        [Fact]
+        public void TransactionsCommitAndRollBack()
+        {
+            using (tsDbConnection con = Writable(CompanyFolder.Create()))
+            {
+                IDbTransaction transaction = con.BeginTransaction(IsolationLevel.ReadCommitted);
+                Command(con, "update " + Jobs + " set JOBDESC = 'Spire' where JOB = '100'").ExecuteNonQuery();
+                transaction.Rollback();
+                Assert.Equal("Tower", Command(con, "select JOBDESC from " + Jobs + " where JOB = '100'").ExecuteScalar());
+
+                transaction = con.BeginTransaction(IsolationLevel.RepeatableRead);
+                Command(con, "update " + Jobs + " set JOBDESC = 'Spire' where JOB = '100'").ExecuteNonQuery();
+                transaction.Commit();
+                Assert.Equal("Spire", Command(con, "select JOBDESC from " + Jobs + " where JOB = '100'").ExecuteScalar());
+
+                Assert.Throws<ArgumentException>(() => con.BeginTransaction(IsolationLevel.Snapshot));
+            }
+        }
+    
+        [Theory]
+        [InlineData("selec JOB form " + Jobs, "Illformed query")]
+        [InlineData("select JOB from NOPE_TABLE", "Bad Table: NOPE_TABLE")]
+        [InlineData("select NOPE from " + Jobs, "Unable to locate field NOPE")]
+        [InlineData("select J.JOB, CNDESC from " + Jobs + " as J, CTL_TS_SECTIONS as S", "Column 'CNDESC' must be prefixed")]
+        [InlineData("select sum(JOBDESC) from " + Jobs, "JOBDESC cannot be used with SUM")]
+        [InlineData("select count(JOB, STATUS) from " + Jobs, "Aggregate functions may only contain 1 parameter")]
+        [InlineData("select JOB from " + Jobs + " where NOTES = 'x'", "NOTES")]
+        public void StatementsTheParserOrGeneratorRefuse(string statement, string message)
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+                Assert.Contains(message, Assert.Throws<xSQLParserException>(() => Command(con, statement).ExecuteReader()).Message);
+        }
+
+        [Fact]
+        public void ParametersMatchByName()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            {
+                Assert.Equal("200", Command(con, "select JOB from " + Jobs + " where JOB = @Job and STATUS = @Status", "@Status", 2, "@Job", "200").ExecuteScalar());
+                Assert.Throws<FilterBuilderException>(() => Command(con, "select JOB from " + Jobs + " where STATUS = @Other", "@Status", 2).ExecuteScalar());
+                tsDbCommand call = Command(con, "sp_getFieldDefinitions", "@Table", Jobs);
+                call.CommandType = CommandType.StoredProcedure;
+                Assert.Contains("@TableName not found", Assert.Throws<tsDbDataParameterException>(() => call.ExecuteReader()).Message);
+            }
+        }
     }
 }
