@@ -179,9 +179,9 @@ namespace Tests
                 Assert.Contains(Jobs, Column(Call(con, "sp_getTableNames"), "TABLE_NAME"));
                 Assert.Contains("JCM_JOB MASTER_MASTER_JOB", Column(Call(con, "sp_getDataTableNames"), "TableNames"));
                 DataTable fields = Call(con, "sp_getFieldDefinitions", "@TableName", Jobs);
-                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT", Column(fields, "Name"));
+                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT,JDESC,JSTATUS,JADDR1,JADDR2,JCITY,JSTATE,JZIP,JSPHN,JFPHN,JPHN", Column(fields, "Name"));
                 Assert.Equal("System.Int16", fields.Rows[2]["DataType"]);
-                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT", Column(Call(con, "sp_getSchemaData", "@TableName", Jobs, "@Type", "DATA"), "ColumnName"));
+                Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT,JDESC,JSTATUS,JADDR1,JADDR2,JCITY,JSTATE,JZIP,JSPHN,JFPHN,JPHN", Column(Call(con, "sp_getSchemaData", "@TableName", Jobs, "@Type", "DATA"), "ColumnName"));
                 Assert.Equal("X_RADIO", Column(Call(con, "sp_getFieldSchemaData", "@TableName", Jobs, "@Type", "DATA", "@FieldName", "STATUS"), "FieldType"));
                 Assert.Equal("JOB", Column(Call(con, "sp_getPrimaryKeys", "@TableName", Jobs, "@Type", "DATA"), "FieldName"));
                 Assert.Equal("0", Column(Call(con, "sp_getDefaultValues", "@TableName", Jobs), "STATUS"));
