@@ -1,8 +1,9 @@
 // Build step (run by Enterprise.csproj under Mono's csharp shell, with Enterprise.dll referenced and TSPATH_ROOT
 // set): compiles each procedure library source 0*/src/**/<library>.xsql with the repo's own xSQLController into
-// tsPath://Shared/<library>.dll. The source's first line is "-- <namespace>.<class>"; the data files its
-// procedures read are made, empty, from the shipped dictionaries (EXT_FILE_… from EXT.DCT, with TS.CTL) in a scratch folder
-// so that the code generator reads their fields.
+// tsPath://Shared/<library>.dll. The source's first line is "-- <namespace>.<class> [<provider> <data folder>]"; without a
+// provider, the data files its procedures read are made, empty, from the shipped dictionaries (EXT_FILE_… from EXT.DCT,
+// with TS.CTL) in a scratch folder, so that the code generator reads their fields from an "Accounting Data" connection;
+// with one (e.g. "Core tsPath://Accounting.ApplicationData/Accounting/Global"), that connection is opened instead.
 using System.IO;
 using System.Security.Cryptography;
 using Sage.Data.CRE;
@@ -17,7 +18,8 @@ try
     foreach (string source in Directory.GetDirectories(".", "0*").SelectMany(d => Directory.GetFiles(d, "*.xsql", SearchOption.AllDirectories)).OrderBy(s => s))
     {
         string text = File.ReadAllText(source);
-        string type = text.Substring(2, text.IndexOf('\n') - 2).Trim();
+        string[] header = text.Substring(2, text.IndexOf('\n') - 2).Trim().Split(' ');
+        string type = header[0];
         string nameSpace = type.Substring(0, type.LastIndexOf('.')), className = type.Substring(type.LastIndexOf('.') + 1);
         xSQLController controller = new xSQLController();
         ArrayList procedures = controller.Parse(text);
@@ -28,7 +30,7 @@ try
         {
             if (!sp.Valid)
                 throw new Exception(source + ": " + sp.Errors);
-            foreach (string table in sp.TableNames)
+            foreach (string table in header.Length > 2 ? new ArrayList() : sp.TableNames)
             {
                 string[] parts = table.Split('_');
                 string file = Path.Combine(scratch, parts[1] + "." + parts[0]);
@@ -40,7 +42,7 @@ try
                 }
             }
         }
-        IDataBridge bridge = xSQLController.GetDataBridge(scratch, "Accounting Data");
+        IDataBridge bridge = xSQLController.GetDataBridge(header.Length > 2 ? Sage.Configuration.PathRegistrar.ResolveUrl(header[2]) : scratch, header.Length > 2 ? header[1] : "Accounting Data");
         controller.Initialize(bridge);
         string target = "tsPath://Shared/" + Path.GetFileNameWithoutExtension(source) + ".dll";
         controller.GenerateCode(procedures, nameSpace, className, target);
