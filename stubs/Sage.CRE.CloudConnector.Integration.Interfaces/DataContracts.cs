@@ -245,7 +245,7 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts
             string address1, string address2, string address3, string address4, string city, string state, string country, string zip,
             string phone, string fax, string email, string webAddress, string status)
         {
-            UniqueIdentifier = uniqueIdentifier; Name = name; Trades = trades; BusinessEnterpriseTypes = businessEnterpriseTypes; Region = region;
+            UniqueIdentifier = uniqueIdentifier; Name = name; Trades = new StringList(trades); BusinessEnterpriseTypes = new StringList(businessEnterpriseTypes); Region = region;
             Location = location; Address1 = address1; Address2 = address2; Address3 = address3; Address4 = address4; City = city; State = state;
             Country = country; Zip = zip; Phone = phone; Fax = fax; Email = email; WebAddress = webAddress; Status = status;
         }
