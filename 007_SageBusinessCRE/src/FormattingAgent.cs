@@ -6,7 +6,6 @@ using Sage.Data.MetaData;
 using System.ComponentModel;
 using Sage.AOF;
 using Sage.Business.AOF;
-using Sage.Business.CRE.FormattingService;
 using Sage.Data.AOF;
 
 namespace Sage.Business.CRE
@@ -21,7 +20,7 @@ namespace Sage.Business.CRE
 	[Category("Business"), Description("Listens for column changing events in the specified data table and formats/validates the change.")]	
 	public class FormattingAgent : Agent
 	{        
-        private Sage.Business.CRE.FormattingService.FormattingService _formattingService;
+        private Sage.Business.CRE.FormattingService _formattingService;
         private bool _dataAreFormatted;
         private DataColumnChangeEventArgs _formattingInformation;
 
@@ -34,7 +33,7 @@ namespace Sage.Business.CRE
         /// </remarks>
         protected override void OnActivate()
         {
-            this._formattingService = new Sage.Business.CRE.FormattingService.FormattingService();
+            this._formattingService = new Sage.Business.CRE.FormattingService();
             
             DataTable table = null;
             if (this._dataSetWorkingSetName == null || this._dataSetWorkingSetName.Length == 0)

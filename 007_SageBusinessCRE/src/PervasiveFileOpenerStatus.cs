@@ -9,6 +9,7 @@ namespace Sage.Business.CRE
         pvfoCORRUPT_DATA = 4,
         pvfoINCOMPATIBLE_FILE = 5,
         pvfoSECURITY_VIOLATION = 6,
-        pvfoERROR_NOT_HANDLED = 7
+        pvfoERROR_NOT_HANDLED = 7,
+        Success = pvfoIO_VALID
     }
 }

@@ -18,5 +18,11 @@ namespace Sage.Diagnostics
             if (value.Length == 0)
                 throw new ArgumentException(source + ": " + name + " must not be empty.", name);
         }
+
+        public static void ValidateMinIntegerValue(int value, string name, string source, int min)
+        {
+            if (value < min)
+                throw new ArgumentOutOfRangeException(name, value, source + ": " + name + " must be at least " + min + ".");
+        }
     }
 }
