@@ -14,7 +14,8 @@ namespace Sage.Data.CRE.Transactional
 {
     public class XioRecord : IVirtualRecord
     {
-        static Dictionary<string, Dictionary<string, XioRecord>> _locks = new Dictionary<string, Dictionary<string, XioRecord>>();
+        static Dictionary<string, Dictionary<string, int>> _locks = new Dictionary<string, Dictionary<string, int>>();
+        int _owner;
         string _gateway;
         string _path;
         int _num;
@@ -22,6 +23,7 @@ namespace Sage.Data.CRE.Transactional
         RecordDef _def;
         Row _buf;
         Row _current;
+        bool _atEnd;
         ArrayList _filters;
 
         internal class Row
@@ -32,10 +34,12 @@ namespace Sage.Data.CRE.Transactional
         }
 
         public XioRecord(IVirtualDataFolder folder, int fileNum, int recNum, XioDictionary dict)
-            : this(XioDataFile.PathOf(fileNum), recNum, dict) { }
+            : this(XioDataFile.PathOf(fileNum), recNum, dict, 0) { }
 
-        internal XioRecord(string gateway, int recNum, XioDictionary dict)
+        /// <summary>Locks belong to the owner, the transaction group the file was opened in.</summary>
+        internal XioRecord(string gateway, int recNum, XioDictionary dict, int owner)
         {
+            _owner = owner;
             _gateway = gateway;
             _num = recNum;
             _dct = dict;
@@ -220,6 +224,7 @@ namespace Sage.Data.CRE.Transactional
 
         bool Take(Row row)
         {
+            _current = null;
             if (row == null)
                 return false;
             _current = row;
@@ -247,19 +252,23 @@ namespace Sage.Data.CRE.Transactional
 
         public bool FetchLast(int keyNum, bool doLock) { return Take(Find(keyNum, true, delegate(Row r) { return true; })) && Locked(doLock); }
 
+        /// <summary>Past the last record a fetch leaves the position after the end, before the first one before the
+        /// start: FetchPrevious then gives the last record, FetchNext the first.</summary>
         public bool FetchNext(int keyNum, bool doLock)
         {
             if (_current == null)
-                return FetchFirst(keyNum, doLock);
+                return !_atEnd && FetchFirst(keyNum, doLock);
             Row cur = _current;
-            return Take(Find(keyNum, false, delegate(Row r) { return Compare(keyNum, r, cur) > 0; })) && Locked(doLock);
+            _atEnd = !Take(Find(keyNum, false, delegate(Row r) { return Compare(keyNum, r, cur) > 0; }));
+            return !_atEnd && Locked(doLock);
         }
 
         public bool FetchPrevious(int keyNum, bool doLock)
         {
             if (_current == null)
-                return FetchLast(keyNum, doLock);
+                return _atEnd && FetchLast(keyNum, doLock);
             Row cur = _current;
+            _atEnd = false;
             return Take(Find(keyNum, true, delegate(Row r) { return Compare(keyNum, r, cur) < 0; })) && Locked(doLock);
         }
 
@@ -339,7 +348,7 @@ namespace Sage.Data.CRE.Transactional
             return copy;
         }
 
-        // ---- locks: one holder per record and file in this process
+        // ---- locks: one holder (transaction group) per record and file in this process
 
         string LockKey()
         {
@@ -353,14 +362,14 @@ namespace Sage.Data.CRE.Transactional
         {
             lock (_locks)
             {
-                Dictionary<string, XioRecord> held;
+                Dictionary<string, int> held;
                 if (!_locks.TryGetValue(_path, out held))
-                    _locks[_path] = held = new Dictionary<string, XioRecord>();
-                XioRecord holder;
+                    _locks[_path] = held = new Dictionary<string, int>();
+                int holder;
                 string key = LockKey();
-                if (held.TryGetValue(key, out holder) && holder != this)
+                if (held.TryGetValue(key, out holder) && holder != _owner)
                     throw new TSMarshalDataException(tsErrorCodes.tsIN_USE, "The record is locked by another user.");
-                held[key] = this;
+                held[key] = _owner;
                 return true;
             }
         }
@@ -369,10 +378,10 @@ namespace Sage.Data.CRE.Transactional
         {
             lock (_locks)
             {
-                Dictionary<string, XioRecord> held;
+                Dictionary<string, int> held;
                 if (_locks.TryGetValue(_path, out held))
                     foreach (string key in new List<string>(held.Keys))
-                        if (held[key] == this)
+                        if (held[key] == _owner)
                             held.Remove(key);
                 return true;
             }
