@@ -28,7 +28,8 @@ namespace Sage.Data.CRE.Transactional
                     columns[i] = table.Columns.Contains(key[i]) ? table.Columns[key[i]] : table.Columns.Add(key[i], typeof(int));
                 table.PrimaryKey = columns;
             }
-            set.Tables.Remove(table);
+            if (table.DataSet != null)
+                set.Tables.Remove(table);
             return table;
         }
     }
