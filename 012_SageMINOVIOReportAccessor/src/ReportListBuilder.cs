@@ -20,7 +20,7 @@ using Sage.Business.Reporting;
 using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 using Sage.Data.CRE.Transactional;
 using Sage.MINOVIO.CloudIntegration.Common;
-using Sage.Configuration.Paths;
+using static Sage.Configuration.Paths;
 using ReportDescriptor = Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts.ReportDescriptor;
 
 namespace Sage.MINOVIO.ReportAccessor

@@ -1,4 +1,5 @@
-// Stand-in for the Sage.Configuration folder accessors: each folder is its tspath:// area resolved by PathRegistrar.
+// Stand-in for the Sage.Configuration folder accessors: each folder is its tspath:// area resolved by PathRegistrar;
+// the application data folder (user menu and inquiry files) is the TS_APPDATA setting (environment), else the tspath:// root.
 namespace Sage.Configuration
 {
     public class Paths
@@ -13,6 +14,8 @@ namespace Sage.Configuration
         {
             public static string MiscellaneousFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.Miscellaneous"); } }
             public static string DefaultDataFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.DefaultData"); } }
+            public static string SystemFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.System"); } }
+            public static string ApplicationDataFolder { get { return System.Environment.GetEnvironmentVariable("TS_APPDATA") ?? PathRegistrar.Root; } }
         }
 
         public class Accounting : AccountingPaths { }
