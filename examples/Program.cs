@@ -14,8 +14,9 @@ namespace Examples
                 case "launcher": return Launcher.Run(rest);
                 case "remoteprint": return RemotePrint.Run(rest);
                 case "tables": return Tables.Run(rest);
+                case "menus": return Menus.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table]");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | menus [sync] <folder>");
                     return 2;
             }
         }
