@@ -16,8 +16,9 @@ namespace Examples
                 case "tables": return Tables.Run(rest);
                 case "sql": return Sql.Run(rest);
                 case "agents": return Agents.Run(rest);
+                case "menus": return Menus.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …] | agents <data folder> <table> [edits]");
+                    Console.Error.WriteLine("usage: Examples.exe <example> … (the examples and their arguments are in README.md)");
                     return 2;
             }
         }
