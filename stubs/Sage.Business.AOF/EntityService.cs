@@ -47,6 +47,11 @@ namespace Sage.Business.AOF
         {
             return new EntityService(session.Folder);
         }
+
+        public static IEntityService Create(CRESession session)
+        {
+            return Create(SessionFactoryLoader.GetSession());
+        }
     }
 
     public class EntityService : IEntityService

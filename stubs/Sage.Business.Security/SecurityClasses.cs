@@ -200,7 +200,7 @@ namespace Sage.Business.Security
         }
     }
 
-    public static class SecurityServices
+    public static partial class SecurityServices
     {
         /// <summary>The stand-in reads its tables afresh each time: there is no cache to refresh.</summary>
         public static void ForceCacheRefresh() { }

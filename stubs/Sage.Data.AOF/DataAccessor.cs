@@ -9,6 +9,11 @@ using Sage.Data.CRE;
 
 namespace Sage.Data.AOF
 {
+    public interface IDbCommands
+    {
+        string Command(string commandName);
+    }
+
     public class DataAccessor
     {
         public const string RawCommandsGroup = "RAW_DB_COMMANDS";
