@@ -428,4 +428,56 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts
     public class PayPeriod : Entity
     {
     }
+
+    /// <summary>A note the field user wrote on an entry.</summary>
+    public class Note
+    {
+        public DateTime NoteDate { get; set; }
+        public string User { get; set; }
+        public string Content { get; set; }
+    }
+
+    /// <summary>Hours (or units) an employee worked, as the host sends them to payroll.</summary>
+    public class TimeEntry : Entity
+    {
+        public string EmployeeUniqueIdentifier { get; set; }
+        public string JobUniqueIdentifier { get; set; }
+        public string SubJobUniqueIdentifier { get; set; }
+        public string CostCodeUniqueIdentifier { get; set; }
+        public string CategoryUniqueIdentifier { get; set; }
+        public string PayTypeUniqueIdentifier { get; set; }
+        public string CertificationUniqueIdentifier { get; set; }
+        public DateTime PeriodEndDate { get; set; }
+        public DateTime WorkDate { get; set; }
+        public DateTime? WorkStart { get; set; }
+        public DateTime? WorkEnd { get; set; }
+        public decimal? Hours { get; set; }
+        public decimal? Units { get; set; }
+        public decimal? UnitCost { get; set; }
+        public decimal? Amount { get; set; }
+        public bool Certified { get; set; }
+        public IEnumerable<Note> Notes { get; set; }
+    }
+
+    /// <summary>Units in place or percent complete of a cost code, as the host sends them to job cost.</summary>
+    public class ProductionUnit2 : Entity
+    {
+        public string JobUniqueIdentifier { get; set; }
+        public string SubJobUniqueIdentifier { get; set; }
+        public string CostCodeUniqueIdentifier { get; set; }
+        public DateTime ReportDate { get; set; }
+        public bool IsPercentageComplete { get; set; }
+        public decimal ReportUnit { get; set; }
+        public IEnumerable<Note> Notes { get; set; }
+    }
+
+    /// <summary>Named by the posting worker's refused methods only.</summary>
+    public class ProductionUnit : Entity
+    {
+    }
+
+    /// <summary>Named by the posting worker's refused methods only.</summary>
+    public class EquipmentCost : Entity
+    {
+    }
 }

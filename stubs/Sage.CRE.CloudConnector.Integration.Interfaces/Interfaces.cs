@@ -1,5 +1,6 @@
 // Stand-in for the cloud-connector host's plug-in interfaces (Sage.CRE.CloudConnector.Integration.Interfaces):
 // the calls the host makes on the plug-in's façade classes, as those classes implement them.
+using System.Collections.Generic;
 using System.Security;
 using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 
@@ -39,5 +40,15 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces
     {
         GetContactsResponse GetContacts(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<CostCodeProductionUnit> GetCostCodeProductionUnits(string userName, SecureString password, string dataFolderPath, string hashValue);
+    }
+
+    public interface IEntityPosting
+    {
+        PostEntryResponse<TimeEntry> PostTimeEntry(string userName, SecureString password, string connectionInformation, IEnumerable<TimeEntry> timeEntries);
+    }
+
+    public interface IEntityPosting2
+    {
+        PostEntryResponse<ProductionUnit2> PostProductionUnit2Entry(string userName, SecureString password, string connectionInformation, IEnumerable<ProductionUnit2> productionUnits);
     }
 }
