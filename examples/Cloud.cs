@@ -1,8 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Diagnostics;
 using System.Reflection;
 using System.Security;
+using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 using Sage.MINOVIO.CloudIntegration;
 
 namespace Examples
@@ -30,12 +34,39 @@ namespace Examples
                 case "validate": response = new VerifyCredentials().ValidateConnection(user, password, folder); break;
                 case "interface-version": response = new VersionInfo().GetInterfaceVersion(); break;
                 case "product-version": response = new VersionInfo().GetProductVersion(); break;
+                case "post-time": response = new EntityPostingService().PostTimeEntry(user, password, folder, ReadEntries<TimeEntry>(args[4], user)); break;
+                case "post-units": response = new EntityPostingService().PostProductionUnit2Entry(user, password, folder, ReadEntries<ProductionUnit2>(args[4], user)); break;
                 default:
                     Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]");
+                    Console.Error.WriteLine("       Examples.exe cloud post-time|post-units <user> <password> <data folder> <entries file>");
                     return 2;
             }
             Print(response, "");
             return 0;
+        }
+
+        /// <summary>One entry a line: <c>Property=value|Property=value…</c> (contract property names; <c>Notes=text</c> is one
+        /// note by the user, now); empty lines and lines starting with # are skipped.</summary>
+        static List<T> ReadEntries<T>(string file, string user) where T : new()
+        {
+            List<T> entries = new List<T>();
+            foreach (string line in File.ReadAllLines(file))
+            {
+                if (line.Trim().Length == 0 || line.StartsWith("#"))
+                    continue;
+                T entry = new T();
+                foreach (string pair in line.Split('|'))
+                {
+                    int eq = pair.IndexOf('=');
+                    PropertyInfo p = typeof(T).GetProperty(pair.Substring(0, eq).Trim());
+                    string text = pair.Substring(eq + 1).Trim();
+                    Type type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+                    p.SetValue(entry, p.Name == "Notes" ? (object)new[] { new Note { NoteDate = DateTime.Now, User = user, Content = text } }
+                        : Convert.ChangeType(text, type, CultureInfo.InvariantCulture), null);
+                }
+                entries.Add(entry);
+            }
+            return entries;
         }
 
         static void Print(object value, string indent)
@@ -48,6 +79,11 @@ namespace Examples
                     Console.WriteLine(indent + p.Name + ":");
                     foreach (object item in (IEnumerable)v)
                         if (item is string) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
+                }
+                else if (v is ErrorInformation)
+                {
+                    Console.WriteLine(indent + p.Name + ":");
+                    Print(v, indent + "  ");
                 }
                 else
                     Console.WriteLine(indent + p.Name + ": " + v);

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Interop.tsDataFileManager;
+using Interop.tsGoldDataConnection;
+using Interop.tsGoldSuiteManager;
+using Interop.TSTRANSMGRINTERFACESLib;
+using Sage.ApplicationServices.UI;
+using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
+using Sage.Data.CRE;
+using Sage.Data.CRE.Transactional;
+using Sage.MINOVIO.CloudIntegration.EntityPosting;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Posting time entries to payroll and production units to job cost (part 009), from behind the licence
+    /// check: the suite manager refuses every developer ID, so each test hands the service what its BeginBatch sets
+    /// after the check (factory, data file manager, transaction manager with an open batch) and drives the rest.</summary>
+    public class PostingTests
+    {
+        const string Batch = "7";
+
+        /// <summary>A company folder (TS.CTL field sections 4+3 for correspondence code 1) with employees 1001 and 1002,
+        /// pay ID 1, job 1000100 with cost code 2200010 (job and cost code formatted by code 1), NEW.PRT and NEW.JCT.</summary>
+        static string Company()
+        {
+            string dir = CompanyFolder.Create();
+            Make(dir, "MASTER.PRM", "PRM.DCT", "<Dictionary APP_ABBR='PR' FILE_TYPE='M' FILENAME='MASTER.PRM'><Field FIELD_NAME='EMPID' FIELD_TYPE='X_ALPHA' BYTES='11'/>" +
+                "<Field FIELD_NAME='ENAME' FIELD_TYPE='X_ALPHA' BYTES='30'/><Record RECORD_DESCRIPTION='Employee' START_FIELD='1' NUM_FIELDS='2' NUM_KEY_FIELDS='1'/></Dictionary>");
+            Make(dir, "SYSTEM.PRS", "PRS.DCT", "<Dictionary APP_ABBR='PR' FILE_TYPE='S' FILENAME='SYSTEM.PRS'><Field FIELD_NAME='PPAYID' FIELD_TYPE='X_ALPHA' BYTES='3'/>" +
+                "<Field FIELD_NAME='PDESC' FIELD_TYPE='X_ALPHA' BYTES='30'/><Record RECORD_DESCRIPTION='Pay ID' START_FIELD='1' NUM_FIELDS='2' NUM_KEY_FIELDS='1'/></Dictionary>");
+            string code = "FIELD_TYPE='X_ALPHA' BYTES='10' FORMATTED='1' CORRESPONDENCE_CODE='1'";
+            Make(dir, "MASTER.JCM", "JCM.DCT", "<Dictionary APP_ABBR='JC' FILE_TYPE='M' FILENAME='MASTER.JCM'><Field FIELD_NAME='JOB' " + code + "/>" +
+                "<Field FIELD_NAME='XJOB' " + code + "/><Field FIELD_NAME='EXTRA' FIELD_TYPE='X_ALPHA' BYTES='10'/>" +
+                "<Field FIELD_NAME='PJOB' " + code + "/><Field FIELD_NAME='PEXTRA' FIELD_TYPE='X_ALPHA' BYTES='10'/><Field FIELD_NAME='PHASE' " + code + "/>" +
+                "<Record RECORD_DESCRIPTION='Job' START_FIELD='1' NUM_FIELDS='1' NUM_KEY_FIELDS='1'/><Record RECORD_DESCRIPTION='Extra' START_FIELD='2' NUM_FIELDS='2' NUM_KEY_FIELDS='2'/>" +
+                "<Record RECORD_DESCRIPTION='Cost Code' START_FIELD='4' NUM_FIELDS='3' NUM_KEY_FIELDS='3'/></Dictionary>");
+            Make(dir, "NEW.PRT", "PRT.DCT", null);
+            Make(dir, "NEW.JCT", "JCT.DCT", null);
+            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.PRM"), 1, new Dictionary<string, object> { { "EMPID", "1001" } }, "");
+            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.PRM"), 1, new Dictionary<string, object> { { "EMPID", "1002" } }, "");
+            DataFileManagerClass.Insert(Path.Combine(dir, "SYSTEM.PRS"), 1, new Dictionary<string, object> { { "PPAYID", "1" } }, "");
+            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.JCM"), 1, new Dictionary<string, object> { { "JOB", "1000100" } }, "");
+            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.JCM"), 3, new Dictionary<string, object> { { "PJOB", "1000100" }, { "PHASE", "2200010" } }, "");
+            new PublishCompanyInformation().PublishCompany("", dir, "", "");
+            return dir;
+        }
+
+        static void Make(string dir, string file, string dictionary, string xml)
+        {
+            if (xml != null)
+            {
+                dictionary = Path.Combine(dir, dictionary);
+                File.WriteAllText(dictionary, xml);
+            }
+            XioDataFile data = new XioDataFile(null);
+            data.Create(Path.Combine(dir, file), dictionary, 0, 1, 0, CursorMode.ReadWrite);
+            data.Close();
+        }
+
+        /// <summary>Sets what BeginBatch sets after the licence check and opens batch 7.</summary>
+        static T BehindLicenceCheck<T>(T service, string folder, string manager)
+        {
+            SuiteManagerClass factory = new SuiteManagerClass();
+            DataConnectionClass connection = new DataConnectionClass();
+            connection.Connect(folder);
+            factory.DataConnection = connection;
+            DataFileManagerClass files = (DataFileManagerClass)factory.CreateObject("Solvinor.tsDataFileManager.DataFileManager");
+            files.SetDataFileResolver(new Interop.tsDataFileResolver.DataFileResolverClass());
+            files.OpenDataFilesWithNoAutoUpgradeOption(3400, true);
+            factory.AddInitializer("Solvinor.tsDataFileManager.DataFileManagerInitializer", new DataFileManagerInitializerClass { DataFileManager = files });
+            ITransactionManager transactions = (ITransactionManager)factory.CreateObject(manager);
+            transactions.ReserveResources();
+            transactions.OpenBatch("SCA", Batch, "task");
+            foreach (var field in new Dictionary<string, object> { { "m_suiteManager", factory }, { "m_objFactory", factory }, { "m_dfmControl", files },
+                { "m_transManager", transactions }, { "m_batchNumber", Batch } })
+                typeof(T).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service, field.Value);
+            typeof(T).GetProperty("Errors").SetValue(service, new List<ErrorInformation>(), null);
+            typeof(T).GetProperty("Traces").SetValue(service, new List<string>(), null);
+            return service;
+        }
+
+        static TimeEntry Time(string employee, string job, string costCode, decimal? hours)
+        {
+            return new TimeEntry { EmployeeUniqueIdentifier = employee, PayTypeUniqueIdentifier = "1", JobUniqueIdentifier = job, CostCodeUniqueIdentifier = costCode,
+                PeriodEndDate = new DateTime(2024, 5, 5), WorkDate = new DateTime(2024, 5, 1), Hours = hours };
+        }
+
+        [Fact]
+        public void TimeEntriesGoToThePayrollBatchAndUnknownEmployeesOrJobsAreRejected()
+        {
+            string dir = Company();
+            PayrollService payroll = BehindLicenceCheck(new PayrollService("", "", dir), dir, "Solvinor.PRBusinessLayer.PRTransactionManager");
+            TimeEntry good = Time("1001", "1000-100", "2200-010", 8);
+            good.Notes = new[] { new Note { NoteDate = new DateTime(2024, 5, 1, 16, 0, 0), User = "JSMITH", Content = "Formwork" } };
+
+            Assert.True(payroll.SendTransactionsToPayroll(new[] { good, Time("9999", "", "", 4), Time("1002", "1000-999", "", 2) }));
+
+            Assert.Equal(new[] { good }, payroll.AcceptedTimeEntries);
+            Assert.Equal(new[] { "Employee '9999' does not exist.", "Job '1000999' does not exist." },
+                payroll.RejectedTimeEntries.Select(r => r.ErrorInfo.RawErrorMessage));
+            var row = DataFileManagerClass.Rows(Path.Combine(dir, "NEW.PRT"), 1).Single();
+            Assert.Equal(new object[] { Batch, "1001", "1000100", "2200010", 8.0, "1" }, new[] { row["BATCH"], row["EMPID"], row["JOB"], row["PHASE"], row["UNITS"], row["PAYID"] });
+            Assert.Contains("Formwork", (string)row[""]);
+            Assert.Contains(payroll.Traces, t => t.Contains("added to batch 7"));
+        }
+
+        [Fact]
+        public void ProductionUnitsGoToTheJobCostBatchWhichPostsIntoTheCurrentTransactions()
+        {
+            string dir = Company();
+            JobCostService jobCost = BehindLicenceCheck(new JobCostService("", "", dir), dir, "Solvinor.JobCost.JCTransactionManager");
+            typeof(JobCostService).GetField("m_fs", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(jobCost, new Sage.Business.CRE.FormattingService());
+            var date = new DateTime(2024, 5, 1);
+            var units = new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "2200-010", ReportDate = date, ReportUnit = 120 };
+            var percent = new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "2200-010", ReportDate = date, ReportUnit = 40, IsPercentageComplete = true };
+            var unknown = new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "9900-000", ReportDate = date, ReportUnit = 1 };
+
+            Assert.True(jobCost.SendTransactionsToJobCost(new[] { units, percent, unknown }));
+
+            Assert.Equal(new[] { units, percent }, jobCost.AcceptedProductionUnits);
+            Assert.Equal("Cost code '9900000' does not exist for job '1000100'.", jobCost.RejectedProductionUnits.Single().ErrorInfo.RawErrorMessage);
+            var rows = DataFileManagerClass.Rows(Path.Combine(dir, "NEW.JCT"), 1);
+            // Units in place carry units and an accounting date; percent complete carries the percentage as the amount.
+            Assert.Equal(new object[] { 17, 120.0, 0.0, date }, new[] { Convert.ToInt32(rows[0]["TTYPE"]), rows[0]["UNITS"], rows[0]["AMOUNT"], rows[0]["ADATE"] });
+            Assert.Equal(new object[] { 16, 0.0, 40.0, DateTime.MinValue }, new[] { Convert.ToInt32(rows[1]["TTYPE"]), rows[1]["UNITS"], rows[1]["AMOUNT"], rows[1]["ADATE"] });
+
+            // The batch poster's own post call, behind its library-key check.
+            JCBatchPoster poster = new JCBatchPoster { CurrentJCTFileName = "CURRENT", NewJCTFileName = "NEW" };
+            typeof(JCBatchPoster).GetMethod("_PostOneBatch", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(poster, new object[] { new Interop.JCCOMBusinessLayer.JCPostFromDesktopClass(dir), Batch });
+            Assert.True(poster.PostSucceeded);
+            Assert.Empty(DataFileManagerClass.Rows(Path.Combine(dir, "NEW.JCT"), 1));
+            Assert.Equal(2, DataFileManagerClass.Rows(Path.Combine(dir, "CURRENT.JCT"), 1).Count);
+        }
+
+        [Fact]
+        public void HoursComeFromHoursElseStartAndEndElseUnits()
+        {
+            var start = new DateTime(2024, 5, 1, 7, 0, 0);
+            Assert.Equal(8.0, new TimeEntry { Hours = 8, WorkStart = start, WorkEnd = start.AddHours(2), Units = 3 }.GetHoursWorked());
+            Assert.Equal(8.5, new TimeEntry { Hours = 0, WorkStart = start, WorkEnd = start.AddHours(8.5), Units = 3 }.GetHoursWorked());
+            Assert.Equal(3.0, new TimeEntry { WorkStart = start, WorkEnd = start, Units = 3 }.GetHoursWorked());
+            Assert.Equal(0.0, new TimeEntry().GetHoursWorked());
+        }
+
+        [Fact]
+        public void NotesAreJoinedWithTheirDateAndUser()
+        {
+            var notes = new[] { new Note { NoteDate = new DateTime(2024, 5, 1, 16, 5, 0), User = "JSMITH", Content = "First" }, null,
+                new Note { NoteDate = new DateTime(2024, 5, 2, 9, 0, 0), Content = "Second" } };
+            string nl = Environment.NewLine;
+            Assert.Equal("May 01, 2024 4:05 PM, JSMITH" + nl + nl + "First" + nl + nl + nl + "May 02, 2024 9:00 AM" + nl + nl + "Second" + nl,
+                new TimeEntry { Notes = notes }.NotesString());
+        }
+    }
+}
