@@ -12,8 +12,9 @@ namespace Examples
             switch (args.FirstOrDefault())
             {
                 case "launcher": return Launcher.Run(rest);
+                case "controls": return Controls.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml]");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | controls");
                     return 2;
             }
         }

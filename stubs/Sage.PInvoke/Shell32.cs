@@ -80,9 +80,14 @@ namespace Sage.PInvoke
 
     public static class Shell32
     {
+        // Each call here succeeds as the shell's would, leaving no last error behind.
+        [DllImport("user32.dll", EntryPoint = "SetLastError", ExactSpelling = true, SetLastError = true)]
+        private static extern void Succeeded(uint code);
+
         public static void SHGetDesktopFolder(ref IShellFolder ppshf)
         {
             ppshf = new FileSystemFolder(Path.GetPathRoot(Environment.CurrentDirectory));
+            Succeeded(0);
         }
 
         private class FileSystemFolder : IShellFolder
@@ -98,16 +103,19 @@ namespace Sage.PInvoke
             {
                 pchEaten = (uint)pszDisplayName.Length;
                 ppidl = Marshal.StringToHGlobalUni(Path.Combine(_path, pszDisplayName));
+                Succeeded(0);
             }
 
             public void BindToObject(IntPtr pidl, IntPtr pbc, ref Guid riid, out IntPtr ppv)
             {
                 ppv = Marshal.GetIUnknownForObject(new FileSystemFolder(Marshal.PtrToStringUni(pidl)));
+                Succeeded(0);
             }
 
             public void GetUIObjectOf(IntPtr hwndOwner, int cidl, IntPtr[] apidl, ref Guid riid, IntPtr rgfReserved, out object ppv)
             {
                 ppv = new FileContextMenu(Marshal.PtrToStringUni(apidl[0]));
+                Succeeded(0);
             }
         }
 

@@ -6,9 +6,11 @@
  *   answered with its first button (IDOK).
  * - Menus: popup menus are kept in memory (items with text, id and flags); TrackPopupMenuEx cannot
  *   show a native menu here and returns 0 (nothing chosen).
+ * - SetLastError: sets the error that Marshal.GetLastWin32Error reads next.
  * - SendMessage: EM_FORMATRANGE lays the whole range out on one page (returns its end); the rich-edit
  *   layout and drawing engine is Windows' own, so nothing is drawn. Other messages return 0.
  */
+#include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -98,3 +100,6 @@ intptr_t SendMessage(void *hwnd, int msg, intptr_t wp, intptr_t lp)
 	if (msg == EM_FORMATRANGE && lp) return ((formatrange *)lp)->chrg.cpMax;
 	return 0;
 }
+
+/* kernel32 SetLastError: Mono reads errno after a call marked SetLastError, so this sets the last error. */
+void SetLastError(unsigned code) { errno = (int)code; }
