@@ -19,6 +19,7 @@ namespace Examples
                 case "menus": return Menus.Run(rest);
                 case "cloud": return Cloud.Run(rest);
                 case "controls": return Controls.Run(rest);
+                case "xsqlc": return Xsqlc.Run(rest);
                 default:
                     Console.Error.WriteLine("usage: Examples.exe <example> … (the examples and their arguments are in README.md)");
                     return 2;
