@@ -18,6 +18,8 @@ namespace Examples
                 case "agents": return Agents.Run(rest);
                 case "menus": return Menus.Run(rest);
                 case "cloud": return Cloud.Run(rest);
+                case "controls": return Controls.Run(rest);
+                case "xsqlc": return Xsqlc.Run(rest);
                 default:
                     Console.Error.WriteLine("usage: Examples.exe <example> … (the examples and their arguments are in README.md)");
                     return 2;

@@ -7,7 +7,6 @@ using Sage.Data.AOF;
 using Sage.Data.CRE;
 using Xunit;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {

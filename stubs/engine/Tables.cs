@@ -28,7 +28,7 @@ namespace Sage.Data.CRE.Transactional
                     columns[i] = table.Columns.Contains(key[i]) ? table.Columns[key[i]] : table.Columns.Add(key[i], typeof(int));
                 table.PrimaryKey = columns;
             }
-            if (table.DataSet != null)
+            if (table.DataSet == set)
                 set.Tables.Remove(table);
             return table;
         }
