@@ -14,11 +14,14 @@ namespace Examples
                 case "launcher": return Launcher.Run(rest);
                 case "remoteprint": return RemotePrint.Run(rest);
                 case "tables": return Tables.Run(rest);
-                case "cloud": return Cloud.Run(rest);
                 case "sql": return Sql.Run(rest);
+                case "agents": return Agents.Run(rest);
+                case "menus": return Menus.Run(rest);
+                case "cloud": return Cloud.Run(rest);
+                case "controls": return Controls.Run(rest);
                 case "xsqlc": return Xsqlc.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | tables \"<connection string>\" [table] | sql \"<connection string>\" \"<xSQL>\" [@name=value …] | xsqlc <source file> <namespace> <class> <output dll> <data folder> [provider] | cloud <operation> <user> <password> [data folder]");
+                    Console.Error.WriteLine("usage: Examples.exe <example> … (the examples and their arguments are in README.md)");
                     return 2;
             }
         }

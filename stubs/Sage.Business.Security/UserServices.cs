@@ -44,7 +44,7 @@ namespace Sage.Business.Security
         public UserError GetLastAuthenticationError() { return _lastError; }
     }
 
-    public static class SecurityServices
+    public static partial class SecurityServices
     {
         /// <summary>True when one of the user's roles has the name (or id) given.</summary>
         public static bool UserIsRoleMember(string user, string role)

@@ -1,7 +1,7 @@
-// Stand-in for the framework's data accessor (Sage.Data.AOF): runs a "CALL <procedure dll>;<class>;<procedure>
-// [!Type:Name:Default:@WorkingSetKey] …" command through the repo's own tsDbConnection/tsDbCommand on the
-// connection given, each parameter's value taken from the working set.
-using System.Collections.Generic;
+// Stand-in for Sage.Data.AOF.DataAccessor: runs a command on the repo's own data provider (tsDbConnection,
+// tsDbCommand). Each parameter token [!Type:…:@Name] of the command becomes the parameter @Name, its value
+// taken from the working set value of that name.
+using System;
 using System.Data;
 using System.Text.RegularExpressions;
 using Sage.AOF;
@@ -9,33 +9,6 @@ using Sage.Data.CRE;
 
 namespace Sage.Data.AOF
 {
-    public interface IConnectionInfo
-    {
-        string ConnectionString { get; }
-    }
-
-    /// <summary>A connection string with its flags (for example "rls"), set by name.</summary>
-    public class ConnectionInfo : IConnectionInfo
-    {
-        readonly Dictionary<string, bool> _flags = new Dictionary<string, bool>();
-        string _connectionString;
-
-        public ConnectionInfo(string connectionString) { _connectionString = connectionString; }
-
-        public string ConnectionString
-        {
-            get
-            {
-                string flags = "";
-                foreach (string name in _flags.Keys)
-                    flags += ";" + name + "=" + _flags[name];
-                return _connectionString + flags;
-            }
-        }
-
-        public void SetFlag(string name, bool value) { _flags[name] = value; }
-    }
-
     public interface IDbCommands
     {
         string Command(string commandName);
@@ -43,49 +16,64 @@ namespace Sage.Data.AOF
 
     public class DataAccessor
     {
-        static readonly Regex Parameter = new Regex(@"\[!(?<type>\w+):(?:(?<name>\w+):\w+:)?@(?<key>\w+)\]");
+        public const string RawCommandsGroup = "RAW_DB_COMMANDS";
 
-        readonly IConnectionInfo _connection;
+        IConnectionInfo _connectionInfo;
 
-        public DataAccessor(IConnectionInfo connection) { _connection = connection; }
+        public DataAccessor(IConnectionInfo connectionInfo)
+        {
+            _connectionInfo = connectionInfo;
+        }
+
+        public DataTable GetDataTable(string group, string command, WorkingSet ws)
+        {
+            return GetDataTable(command, ws);
+        }
 
         public DataTable GetDataTable(string command, WorkingSet ws)
         {
-            DataTable table = new DataTable();
-            using (tsDbConnection con = Open())
-            using (tsDbCommand cmd = Prepare(con, command, ws))
+            using (tsDbConnection connection = Open())
             {
                 tsDbDataAdapter adapter = new tsDbDataAdapter();
-                adapter.SelectCommand = cmd;
+                adapter.SelectCommand = CreateCommand(connection, command, ws);
+                DataTable table = new DataTable();
                 adapter.Fill(table);
+                return table;
             }
-            return table;
         }
 
         public int ExecuteNonQueryCommand(string command, WorkingSet ws)
         {
-            using (tsDbConnection con = Open())
-            using (tsDbCommand cmd = Prepare(con, command, ws))
-                return cmd.ExecuteNonQuery();
+            using (tsDbConnection connection = Open())
+                return CreateCommand(connection, command, ws).ExecuteNonQuery();
         }
 
         tsDbConnection Open()
         {
-            tsDbConnection con = new tsDbConnection();
-            con.ConnectionString = _connection.ConnectionString;
-            con.Open();
-            return con;
+            tsDbConnection connection = new tsDbConnection();
+            connection.ConnectionString = _connectionInfo.ConnectionString;
+            connection.Open();
+            return connection;
         }
 
-        static tsDbCommand Prepare(tsDbConnection con, string command, WorkingSet ws)
+        static tsDbCommand CreateCommand(tsDbConnection connection, string command, WorkingSet ws)
         {
-            string text = Regex.Replace(command.Trim(), "^CALL\\s+", "", RegexOptions.IgnoreCase);
             tsDbCommand cmd = new tsDbCommand();
-            cmd.Connection = con;
-            cmd.CommandType = CommandType.StoredProcedure;
-            foreach (Match m in Parameter.Matches(text))
-                cmd.Parameters.Add(new tsDbDataParameter("@" + (m.Groups["name"].Success ? m.Groups["name"].Value : m.Groups["key"].Value), ws.GetValue("@" + m.Groups["key"].Value)));
-            cmd.CommandText = Parameter.Replace(text, "").Trim();
+            cmd.Connection = connection;
+            // "CALL <dll>;<class>;<procedure> [!…]" calls that procedure with the parameters; other text is a statement.
+            bool call = command.TrimStart().StartsWith("CALL ", StringComparison.OrdinalIgnoreCase);
+            if (call)
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                command = command.TrimStart().Substring(5);
+            }
+            cmd.CommandText = Regex.Replace(command, @"\[!([^\]]*)\]", delegate(Match m)
+            {
+                string[] parts = m.Groups[1].Value.Split(':');
+                string name = parts[parts.Length - 1];
+                cmd.Parameters.Add(new tsDbDataParameter(name, ws != null && ws.Contains(name) ? ws.GetValue(name) : DBNull.Value));
+                return call ? "" : name;
+            }).Trim();
             return cmd;
         }
     }

@@ -38,8 +38,7 @@ namespace Sage.Data.CRE
         /// <summary>Points the session's core connection at the system data (the "Core" provider).</summary>
         public static void EstablishCoreConnection(CRESession session)
         {
-            session.CoreConnection = new ConnectionInfo("provider=Core;dbq=" + ConnectionStringPathEscapeTool.EscapePath(PathRegistrar.ResolveUrl("tsPath://Accounting.ApplicationData/Accounting/Global"))
-                + ";uid=" + session.UserName + ";pwd=" + session.Password);
+            session.CoreConnection = new CREPervasiveConnectionInfo("Core", PathRegistrar.ResolveUrl("tsPath://Accounting.ApplicationData/Accounting/Global"), session.UserName, session.Password);
         }
     }
 
