@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security;
-using Sage.Business.CRE;
 using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 using Sage.MINOVIO.CloudIntegration;
 using Xunit;
@@ -76,7 +75,7 @@ namespace Tests
         [Fact]
         public void CategoriesNameTheirCostTypes()
         {
-            Assert.Equal(new[] { "01-100/E " + new FormattingService().ReplaceDescriptions("[69I]") + " In progress", "01-100/L Labor In progress", "02-100/M Material Unstarted" },
+            Assert.Equal(new[] { "01-100/E Equipment In progress", "01-100/L Labor In progress", "02-100/M Material Unstarted" },
                 Entities(new EntityRetrieval().GetCategories("ADMIN", Admin(), Company, "")).Select(c => c.CostCodeUniqueIdentifier + "/" + c.UniqueIdentifier + " " + c.CostType + " " + c.Status));
         }
 
@@ -111,8 +110,8 @@ namespace Tests
         public void VendorsAreListedOnlyWhenAccountsPayableIsInstalled()
         {
             GetVendorsResponse response = new EntityRetrieval().GetVendors("ADMIN", Admin(), Company, "");
-            Assert.Equal(new[] { "V100 C100 Acme Supply Active", "V200  Steel Subs Inactive" },
-                response.Vendors.Select(v => string.Join(" ", v.UniqueIdentifier, v.CompanyContactIdentifier, v.Description, v.Status)));
+            Assert.Equal(new[] { "V100 C100 Acme Supply Supplier Active", "V200  Steel Subs Subcontractor Inactive" },
+                response.Vendors.Select(v => string.Join(" ", v.UniqueIdentifier, v.CompanyContactIdentifier, v.Description, v.VendorType, v.Status)));
 
             string root = Path.Combine(Dir, "root");
             string apl = Path.Combine(root, "Accounting", "Miscellaneous", "TS.APL");
