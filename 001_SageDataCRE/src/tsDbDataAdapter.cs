@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.ComponentModel;
 using Sage.Data.AOF;
+using Sage.AOF;
 
 namespace Sage.Data.CRE
 {

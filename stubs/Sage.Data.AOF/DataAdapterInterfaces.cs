@@ -9,7 +9,7 @@ namespace Sage.Data.AOF
 
     public interface IDataAdapterExtensions
     {
-        void SetWorkingSet(WorkingSet ws);
+        void SetWorkingSet(Sage.AOF.WorkingSet ws);
     }
 
     public interface ISupportUpdateNotification
