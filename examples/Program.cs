@@ -13,8 +13,9 @@ namespace Examples
             {
                 case "launcher": return Launcher.Run(rest);
                 case "remoteprint": return RemotePrint.Run(rest);
+                case "crecontrols": return CreControls.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> …");
+                    Console.Error.WriteLine("usage: Examples.exe launcher [manifest.xml] | remoteprint <operation> … | crecontrols [step] [shot.png]");
                     return 2;
             }
         }

@@ -143,6 +143,7 @@ namespace Sage.Windows.Forms.CRE.Controls {
 				valueMember = valueMemberFromCombo;
 			
 			SetDataSort(gridList, displayMember, ListSortDirection.Ascending);
+			SetSortColumn(gridList.Grid, dataProvider.GridDataSource.Columns.IndexOf(displayMember) + 1);
 
             gridList.DisplayMember = displayMember;
             gridList.ValueMember = valueMember;

@@ -38,7 +38,7 @@ namespace Sage.Windows.Forms.SyncfusionExtensions
     public class ComboBoxExt1 : Control
     {
         ListControl _list;
-        Button _button = new Button { Text = "\u25BC", Dock = DockStyle.Right, Width = 18, TabStop = false, FlatStyle = FlatStyle.Flat };
+        Control _button = new Control { Dock = DockStyle.Right, Width = 18 };
         ComboBoxStyle _style = ComboBoxStyle.DropDown;
         bool _updating;
 
@@ -56,6 +56,7 @@ namespace Sage.Windows.Forms.SyncfusionExtensions
             TextBox.KeyPress += delegate(object s, KeyPressEventArgs e) { OnKeyPress(e); };
             TextBox.KeyDown += delegate(object s, KeyEventArgs e) { if (e.KeyCode == Keys.F4 || (e.Alt && e.KeyCode == Keys.Down)) DroppedDown = !DroppedDown; };
             _button.Click += delegate { DroppedDown = !DroppedDown; };
+            _button.Paint += delegate(object s, PaintEventArgs e) { ControlPaint.DrawComboButton(e.Graphics, _button.ClientRectangle, ButtonState.Flat); };
         }
 
         public TextBox TextBox { get; private set; }

@@ -325,7 +325,10 @@ namespace Syncfusion.Windows.Forms.Grid
             {
                 GridCellRendererBase r;
                 if (!_renderers.TryGetValue(cellType, out r) && _grid.Model.CellModels[cellType] != null)
+                {
+                    _renderers[cellType] = null; // a renderer's constructor may paint the grid: no second one meanwhile
                     _renderers[cellType] = r = _grid.Model.CellModels[cellType].CreateRenderer(_grid);
+                }
                 return r;
             }
         }

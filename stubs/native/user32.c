@@ -6,6 +6,10 @@
  *   answered with its first button (IDOK).
  * - Menus: popup menus are kept in memory (items with text, id and flags); TrackPopupMenuEx cannot
  *   show a native menu here and returns 0 (nothing chosen).
+ * - Icons (shell32 ExtractIconEx, user32 DestroyIcon): there are no Windows icon handles here, so no icon
+ *   is extracted (0) and the caller keeps its default icon.
+ * - keybd_event: there is no system input queue to synthesize a key into; the call is accepted and
+ *   no key reaches any window.
  * - SendMessage: EM_FORMATRANGE lays the whole range out on one page (returns its end); the rich-edit
  *   layout and drawing engine is Windows' own, so nothing is drawn. Other messages return 0.
  */
@@ -98,3 +102,7 @@ intptr_t SendMessage(void *hwnd, int msg, intptr_t wp, intptr_t lp)
 	if (msg == EM_FORMATRANGE && lp) return ((formatrange *)lp)->chrg.cpMax;
 	return 0;
 }
+
+unsigned ExtractIconEx(const char *file, int index, void **large, void **small, unsigned n) { return 0; }
+BOOL DestroyIcon(void *icon) { return icon != NULL; }
+void keybd_event(unsigned char vk, unsigned char scan, unsigned flags, uintptr_t extra) { }
