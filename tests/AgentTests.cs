@@ -36,6 +36,8 @@ namespace Tests
             RowColumnException e = Assert.Throws<RowColumnException>(() => _table.Rows[0]["JOBDESC"] = new string('x', 31));
             Assert.Equal("JOBDESC", e.ColumnName);
             Assert.Throws<RowColumnException>(() => _table.Rows[0]["STATUS"] = 7);
+            _table.Rows[0]["CONTRACT"] = 3000.0;
+            Assert.Throws<RowColumnException>(() => _table.Rows[0]["CONTRACT"] = 1e10);
             Assert.Throws<RowColumnException>(() => _table.Rows[0]["JOB"] = "999");
             controller.EnableColumnChangingValidation = false;
             _table.Rows[0]["JOBDESC"] = new string('x', 31);
@@ -67,6 +69,20 @@ namespace Tests
             DataRow row = _table.NewRow();
             Assert.Throws<RowColumnException>(() => row["JOB"] = "200");
             _table.Rows[0]["JOB"] = "150";
+        }
+
+        [Fact]
+        public void RowManagementAgentSetsDefaultsAndRefusesDeletingASavedRow()
+        {
+            new RowManagementAgent { TableName = "Table", SourceTableName = Jobs, ManageRowDeletion = RowManagementAgent.RowDeletionManagement.AllowNew }.Activate(_ws);
+            DataRow row = _table.NewRow();
+            Assert.Equal("", row["JOBDESC"]);
+            Assert.Equal(0.0, row["CONTRACT"]);
+            Assert.Throws<RowColumnException>(() => _table.Rows[0].Delete());
+            Assert.StartsWith("This record has been previously saved.", _table.Rows[0].RowError);
+            _table.Rows.Add(row);
+            row.Delete();
+            Assert.Equal(3, _table.Rows.Count);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for Sage.Data.AOF.DataAccessor: runs a command on the repo's own data provider (tsDbConnection,
-// tsDbCommand). Each parameter token [!Type:…:@Name] of the command becomes the parameter @Name, its value
-// taken from the working set value of that name.
+// tsDbCommand). Each parameter token [!Type:…:@Name] of the command becomes the parameter @Name (the name the
+// procedure declares), its value taken from the working set value of that name. "CALL <procedure> [!…], [!…]"
+// calls the stored procedure (built-in sp_…, or dll;class;procedure) with those parameters.
 using System;
 using System.Data;
 using System.Text.RegularExpressions;
@@ -60,13 +61,19 @@ namespace Sage.Data.AOF
         {
             tsDbCommand cmd = new tsDbCommand();
             cmd.Connection = connection;
-            cmd.CommandText = Regex.Replace(command, @"\[!([^\]]*)\]", delegate(Match m)
+            Match call = Regex.Match(command, @"^\s*CALL\s+", RegexOptions.IgnoreCase);
+            cmd.CommandText = Regex.Replace(command.Substring(call.Length), @"\[!([^\]]*)\]", delegate(Match m)
             {
                 string[] parts = m.Groups[1].Value.Split(':');
                 string name = parts[parts.Length - 1];
                 cmd.Parameters.Add(new tsDbDataParameter(name, ws != null && ws.Contains(name) ? ws.GetValue(name) : DBNull.Value));
-                return name;
+                return call.Success ? "" : name;
             });
+            if (call.Success)
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.CommandText = cmd.CommandText.TrimEnd(' ', ',');
+            }
             return cmd;
         }
     }
