@@ -72,6 +72,31 @@ namespace Tests
         }
 
         [Fact]
+        public void UniqueIdAgentAsksTheDatabaseForKeysNotInMemory()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(_folder))
+                _ws.SetValue("Job", con.DataBridge.ExecuteScan(Jobs, "JOB = '100'", null, null, null, null, LockAction.None, ""));
+            DataTable job = (DataTable)_ws.GetValue("Job");
+            job.AcceptChanges();
+            new UniqueIDValidationAgent { DataTableName = "Job", SourceTableName = Jobs }.Activate(_ws);
+            Assert.Throws<RowColumnException>(() => job.Rows[0]["JOB"] = "300");
+            job.Rows[0]["JOB"] = "700";
+        }
+
+        [Fact]
+        public void ValidatorsActivatedAsEntityRulesTakeTheirConfiguration()
+        {
+            _ws.SetValue("Configuration", "<MetaDataTableValidatorAgent><SourceTableName>" + Jobs + "</SourceTableName></MetaDataTableValidatorAgent>");
+            _table.Rows[2]["JOBDESC"] = new string('y', 40);
+            Assert.Throws<RowColumnException>(() => ((IEntityRulesAgent)new MetaDataTableValidatorAgent()).Activate(_ws, _table));
+            _table.Rows[2]["JOBDESC"] = "Renamed";
+            ((IEntityRulesAgent)new MetaDataTableValidatorAgent()).Activate(_ws, _table);
+            _ws.SetValue("Configuration", "<MetaDataTableEventValidatorAgent><SourceTableName>" + Jobs + "</SourceTableName></MetaDataTableEventValidatorAgent>");
+            ((IEntityRulesAgent)new MetaDataTableEventValidatorAgent()).Activate(_ws, _table);
+            Assert.Throws<RowColumnException>(() => _table.Rows[0]["JOBDESC"] = new string('x', 31));
+        }
+
+        [Fact]
         public void RowManagementAgentSetsDefaultsAndRefusesDeletingASavedRow()
         {
             new RowManagementAgent { TableName = "Table", SourceTableName = Jobs, ManageRowDeletion = RowManagementAgent.RowDeletionManagement.AllowNew }.Activate(_ws);
