@@ -20,6 +20,7 @@ namespace Examples
                 case "cloud": return Cloud.Run(rest);
                 case "controls": return Controls.Run(rest);
                 case "xsqlc": return Xsqlc.Run(rest);
+                case "crecontrols": return CreControls.Run(rest);
                 default:
                     Console.Error.WriteLine("usage: Examples.exe <example> … (the examples and their arguments are in README.md)");
                     return 2;

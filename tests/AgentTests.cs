@@ -36,6 +36,8 @@ namespace Tests
             RowColumnException e = Assert.Throws<RowColumnException>(() => _table.Rows[0]["JOBDESC"] = new string('x', 31));
             Assert.Equal("JOBDESC", e.ColumnName);
             Assert.Throws<RowColumnException>(() => _table.Rows[0]["STATUS"] = 7);
+            _table.Rows[0]["CONTRACT"] = 3000.0;
+            Assert.Throws<RowColumnException>(() => _table.Rows[0]["CONTRACT"] = 1e10);
             Assert.Throws<RowColumnException>(() => _table.Rows[0]["JOB"] = "999");
             controller.EnableColumnChangingValidation = false;
             _table.Rows[0]["JOBDESC"] = new string('x', 31);
@@ -67,6 +69,45 @@ namespace Tests
             DataRow row = _table.NewRow();
             Assert.Throws<RowColumnException>(() => row["JOB"] = "200");
             _table.Rows[0]["JOB"] = "150";
+        }
+
+        [Fact]
+        public void UniqueIdAgentAsksTheDatabaseForKeysNotInMemory()
+        {
+            using (tsDbConnection con = CompanyFolder.Open(_folder))
+                _ws.SetValue("Job", con.DataBridge.ExecuteScan(Jobs, "JOB = '100'", null, null, null, null, LockAction.None, ""));
+            DataTable job = (DataTable)_ws.GetValue("Job");
+            job.AcceptChanges();
+            new UniqueIDValidationAgent { DataTableName = "Job", SourceTableName = Jobs }.Activate(_ws);
+            Assert.Throws<RowColumnException>(() => job.Rows[0]["JOB"] = "300");
+            job.Rows[0]["JOB"] = "700";
+        }
+
+        [Fact]
+        public void ValidatorsActivatedAsEntityRulesTakeTheirConfiguration()
+        {
+            _ws.SetValue("Configuration", "<MetaDataTableValidatorAgent><SourceTableName>" + Jobs + "</SourceTableName></MetaDataTableValidatorAgent>");
+            _table.Rows[2]["JOBDESC"] = new string('y', 40);
+            Assert.Throws<RowColumnException>(() => ((IEntityRulesAgent)new MetaDataTableValidatorAgent()).Activate(_ws, _table));
+            _table.Rows[2]["JOBDESC"] = "Renamed";
+            ((IEntityRulesAgent)new MetaDataTableValidatorAgent()).Activate(_ws, _table);
+            _ws.SetValue("Configuration", "<MetaDataTableEventValidatorAgent><SourceTableName>" + Jobs + "</SourceTableName></MetaDataTableEventValidatorAgent>");
+            ((IEntityRulesAgent)new MetaDataTableEventValidatorAgent()).Activate(_ws, _table);
+            Assert.Throws<RowColumnException>(() => _table.Rows[0]["JOBDESC"] = new string('x', 31));
+        }
+
+        [Fact]
+        public void RowManagementAgentSetsDefaultsAndRefusesDeletingASavedRow()
+        {
+            new RowManagementAgent { TableName = "Table", SourceTableName = Jobs, ManageRowDeletion = RowManagementAgent.RowDeletionManagement.AllowNew }.Activate(_ws);
+            DataRow row = _table.NewRow();
+            Assert.Equal("", row["JOBDESC"]);
+            Assert.Equal(0.0, row["CONTRACT"]);
+            Assert.Throws<RowColumnException>(() => _table.Rows[0].Delete());
+            Assert.StartsWith("This record has been previously saved.", _table.Rows[0].RowError);
+            _table.Rows.Add(row);
+            row.Delete();
+            Assert.Equal(3, _table.Rows.Count);
         }
 
         [Fact]

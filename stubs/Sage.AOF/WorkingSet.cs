@@ -55,14 +55,19 @@ namespace Sage.AOF
         public void Dispose() { _values.Clear(); }
     }
 
-    /// <summary>Records each message sent; answers with an empty response (nothing subscribes here).</summary>
+    /// <summary>Records each message sent and hands it to the handlers of MessageSent; answers with an empty
+    /// response (no subscriber answers here).</summary>
     public class MessageBoard
     {
         public readonly ArrayList Sent = new ArrayList();
 
+        public event Action<string, object> MessageSent;
+
         public string SendMessage(string messageTypeXml, object payload)
         {
             Sent.Add(new DictionaryEntry(messageTypeXml, payload));
+            if (MessageSent != null)
+                MessageSent(messageTypeXml, payload);
             return "";
         }
     }

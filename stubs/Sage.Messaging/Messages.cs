@@ -5,15 +5,6 @@ using System.Xml;
 
 namespace Sage.Messaging
 {
-    public class MessageTypeDescriptor
-    {
-        string _name;
-
-        public MessageTypeDescriptor(string name) { _name = name; }
-
-        public string Xml { get { return "<MessageType Name=\"" + System.Security.SecurityElement.Escape(_name) + "\"/>"; } }
-    }
-
     public interface IReturnParam
     {
         string Value { get; }
