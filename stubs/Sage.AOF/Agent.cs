@@ -1,11 +1,11 @@
-// Stand-in for the Sage.AOF agent base: a component (extender agents sit on forms) that the host creates, sets
-// its properties and activates on a working set; the agent does its work in OnActivate.
-using System.ComponentModel;
+// Stand-in for the Sage.AOF agent base: the host creates an agent, sets its properties and activates it on a
+// working set; the agent does its work in OnActivate.
+using System;
 using System.Xml.Serialization;
 
 namespace Sage.AOF
 {
-    public abstract class Agent : Component
+    public abstract class Agent : IDisposable
     {
         protected WorkingSet workingSet;
         string _instanceName = "";
@@ -24,5 +24,14 @@ namespace Sage.AOF
         }
 
         protected abstract void OnActivate();
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
     }
 }
