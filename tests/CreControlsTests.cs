@@ -191,5 +191,28 @@ namespace Tests
             new CheckListTaskLauncher(shell) { ObjectReference = new WorkingSet() }.LaunchPage("b.htm", "B");
             Assert.Contains("Url=\"b.htm\"", sent);
         }
+
+        [Fact]
+        public void WaitProgressRunsTheWorkerWithArgsAndCultureAndRethrowsItsFailure()
+        {
+            object[] seen = null;
+            string culture = null;
+            System.Globalization.CultureInfo caller = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                WaitProgress.ShowDialog((s, e) => { seen = e.Args; culture = System.Threading.Thread.CurrentThread.CurrentCulture.Name; },
+                    new object[] { "Red", 3 }, new[] { "Counting colours", "Please wait" });
+                Assert.Equal(new object[] { "Red", 3 }, seen);
+                Assert.Equal("fr-FR", culture);
+                var failure = Assert.Throws<WaitProgressException>(() =>
+                    WaitProgress.ShowDialog((s, e) => { throw new InvalidOperationException("no colours"); }, "Counting colours"));
+                Assert.Equal("no colours", failure.InnerException.Message);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = caller;
+            }
+        }
     }
 }
