@@ -15,17 +15,13 @@ namespace Tests
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "cloud2-" + Guid.NewGuid().ToString("N"));
         static readonly string Company = CloudCompany.Create(Path.Combine(Dir, "Company"));
 
-        static CloudRetrievalTests()
-        {
-            File.WriteAllText(Path.Combine(Dir, "Security.xml"),
-                "<Security Enabled='true'><Role Id='ADMIN' Name='Application Administrator'/><Role Id='FIELD' Name='Field staff'/>" +
-                "<User Name='ADMIN' Password='admin' Roles='ADMIN'/><User Name='JSMITH' Password='field' Roles='FIELD'/>" +
-                "<Company Name='Cloud Company'><DataFolder Path='Company'/></Company></Security>");
-        }
+        static readonly string AppData = CloudSecurity.Create(Path.Combine(Dir, "AppData"), true,
+            "1|ADMIN|admin", "1|JSMITH|field", "2|ADMIN|Application Administrator", "2|FIELD|Field staff", "3|ADMIN|ADMIN", "3|JSMITH|FIELD",
+            "5|Cloud Company|" + Company + Path.DirectorySeparatorChar);
 
         public CloudRetrievalTests()
         {
-            Environment.SetEnvironmentVariable("SECURITY_DATA", Path.Combine(Dir, "Security.xml"));
+            Environment.SetEnvironmentVariable("TS_APPDATA", AppData);
         }
 
         static SecureString Admin()

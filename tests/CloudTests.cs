@@ -10,22 +10,26 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The cloud plug-in's credential, folder, version and tracing calls, through the façade classes as the
-    /// host makes them, on system security data and company folders made here.</summary>
+    /// host makes them, on system security data (the Core tables) and company folders made here.</summary>
     [Collection("PRODUCT_MANIFEST")]
     public class CloudTests
     {
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
 
-        static CloudTests()
+        static readonly string AppData = CloudSecurity.Create(Path.Combine(Dir, "AppData"), true,
+            "1|ADMIN|admin", "1|JSMITH|field", "1|GONE|x|True", "1|LOCKED|x|False|True", "1|OLD|x|False|False|2001-01-01",
+            "2|ADMIN|Application Administrator", "2|FIELD|Field staff", "3|ADMIN|ADMIN", "3|JSMITH|FIELD",
+            "4|FIELD|Company1|" + Folder("Company1"), "4|OFFICE|Company2|" + Folder("Company2"), "5|Company One|" + Folder("Company1"), "5|Company Two|" + Folder("Company2"));
+
+        public CloudTests()
         {
-            Directory.CreateDirectory(Path.Combine(Dir, "Company1"));
-            File.WriteAllText(Path.Combine(Dir, "Security.xml"),
-                "<Security Enabled='true'><Role Id='ADMIN' Name='Application Administrator'/><Role Id='FIELD' Name='Field staff'/>" +
-                "<User Name='ADMIN' Password='admin' Roles='ADMIN'/><User Name='JSMITH' Password='field' Roles='FIELD'/>" +
-                "<User Name='GONE' Password='x' Disabled='true'/><User Name='LOCKED' Password='x' Locked='true'/>" +
-                "<User Name='OLD' Password='x' PasswordExpires='2001-01-01'/>" +
-                "<Company Name='Company One'><DataFolder Path='Company1'/></Company></Security>");
-            Environment.SetEnvironmentVariable("SECURITY_DATA", Path.Combine(Dir, "Security.xml"));
+            Environment.SetEnvironmentVariable("TS_APPDATA", AppData);
+        }
+
+        /// <summary>A company folder made here, as the security data names it (with a trailing separator).</summary>
+        static string Folder(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Dir, name)).FullName + Path.DirectorySeparatorChar;
         }
 
         static SecureString Secure(string text)
@@ -80,6 +84,27 @@ namespace Tests
             ValidateConnectionResponse response = host.ValidateConnection("ADMIN", Secure("admin"), missing);
             Assert.False(response.IsValidConnection);
             Assert.Equal("The data folder '" + missing + "' does not exist.", response.Errors.Single().UserFacingErrorMessage);
+        }
+
+        [Fact]
+        public void AUserIsListedTheFoldersOfTheirRolesAndAnAdministratorTheFoldersOfAllRoles()
+        {
+            VerifyCredentials host = new VerifyCredentials();
+            string one = "Company One " + Folder("Company1").ToUpper(), two = "Company Two " + Folder("Company2").ToUpper();
+            Assert.Equal(new[] { one, two }, host.ValidConnectionsForCredentials("ADMIN", Secure("admin")).Connections.Select(c => c.Name + " " + c.ConnectionInformation));
+            Assert.Equal(new[] { one }, host.ValidConnectionsForCredentials("JSMITH", Secure("field")).Connections.Select(c => c.Name + " " + c.ConnectionInformation));
+        }
+
+        [Fact]
+        public void AUserOpensOnlyAFolderOfTheirRoles()
+        {
+            VerifyCredentials host = new VerifyCredentials();
+            Assert.True(host.ValidateConnection("JSMITH", Secure("field"), Path.Combine(Dir, "Company1")).IsValidConnection);
+            string other = Path.Combine(Dir, "Company2");
+            ValidateConnectionResponse response = host.ValidateConnection("JSMITH", Secure("field"), other);
+            Assert.False(response.IsValidConnection);
+            Assert.Contains("User 'JSMITH' may not have access to the following Enterprise Management company:", response.Errors.Single().UserFacingErrorMessage);
+            Assert.EndsWith(other, response.Errors.Single().UserFacingErrorMessage);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the Sage.Configuration path registry: resolves tspath:// folders ("tsPath://Area.Item/rest")
-// to folders under one root, the TSPATH_ROOT setting (environment), by default the shipped data/ folder.
+// to folders under one root, the TSPATH_ROOT setting (environment), by default the shipped data/ folder; the area
+// Accounting.ApplicationData is the TS_APPDATA setting when set (as Paths.Accounting.ApplicationDataFolder).
 using System;
 using System.IO;
 
@@ -30,9 +31,14 @@ namespace Sage.Configuration
             if (url == null || !url.StartsWith(Scheme, StringComparison.OrdinalIgnoreCase))
                 return url;
             string[] parts = url.Substring(Scheme.Length).Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
-            string path = Root;
+            string path = Root, appData = Environment.GetEnvironmentVariable("TS_APPDATA");
+            if (parts.Length > 0 && !string.IsNullOrEmpty(appData) && string.Equals(parts[0], "Accounting.ApplicationData", StringComparison.OrdinalIgnoreCase))
+            {
+                path = appData;
+                parts[0] = "";
+            }
             for (int i = 0; i < parts.Length; i++)
-                foreach (string name in i == 0 ? parts[0].Split('.') : new string[] { parts[i] })
+                foreach (string name in i == 0 ? parts[0].Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries) : new string[] { parts[i] })
                     path = Match(path, name);
             return path;
         }

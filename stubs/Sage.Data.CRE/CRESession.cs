@@ -64,7 +64,7 @@ namespace Sage.Data.CRE
                 Companies = SystemSecurityData.Load().Elements("Company").Select(c => new Company
                 {
                     CompanyName = (string)c.Attribute("Name"),
-                    DataFolders = c.Elements("DataFolder").Select(f => new DataFolderHintPath { DataFolderPath = SystemSecurityData.FullPath((string)f.Attribute("Path")) }).ToList()
+                    DataFolders = c.Elements("DataFolder").Select(f => new DataFolderHintPath { DataFolderPath = (string)f.Attribute("Path") }).ToList()
                 }).ToList()
             };
         }
