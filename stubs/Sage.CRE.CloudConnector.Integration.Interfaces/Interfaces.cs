@@ -40,4 +40,11 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces
         GetContactsResponse GetContacts(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<CostCodeProductionUnit> GetCostCodeProductionUnits(string userName, SecureString password, string dataFolderPath, string hashValue);
     }
+
+    public interface IReportRequest
+    {
+        ReportListResponse ReportList(string userName, SecureString password, string connectionInformation, string hashValue);
+        RequestReportResponse RequestReport(string userName, SecureString password, string connectionInformation, string reportUniqueIdentifier,
+            string reportResponseFilepath, ReportParamValue[] parameterValues, SystemFilterParamValue[] filterValues);
+    }
 }

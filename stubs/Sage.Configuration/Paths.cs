@@ -15,6 +15,7 @@ namespace Sage.Configuration
             public static string MiscellaneousFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.Miscellaneous"); } }
             public static string DefaultDataFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.DefaultData"); } }
             public static string SystemFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.System"); } }
+            public static string ReportsFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.Reports"); } }
             public static string ApplicationDataFolder { get { return System.Environment.GetEnvironmentVariable("TS_APPDATA") ?? PathRegistrar.ResolveUrl("tsPath://Accounting.ApplicationData"); } }
         }
 

@@ -30,6 +30,11 @@ namespace Sage.Data.AOF
             return GetDataTable(command, ws);
         }
 
+        public DataTable GetDataTable(string command)
+        {
+            return GetDataTable(command, null);
+        }
+
         public DataTable GetDataTable(string command, WorkingSet ws)
         {
             using (tsDbConnection connection = Open())

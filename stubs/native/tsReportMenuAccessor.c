@@ -7,6 +7,10 @@
  *   extension are the files "<name>.<EXT>" in the folder ('|'-separated), their location the folder, their
  *   description the extension's line in TS.NAM (Accounting/Miscellaneous under TSPATH_ROOT, default data/).
  *   Returned strings are allocated here and freed by FreeTChar.
+ * - The design information of a report design (GetSolvinorReportDesignInfo): the three XML strings (report
+ *   parameters, data files used, filters) are read from the file "<design>.xml" beside the design, one after the
+ *   other, separated by lines holding "%%". A missing design or information file gives false and an
+ *   <Error Text="…"/> in the parameters string; the strings are freed by FreeSolvinorReportDesignInfo.
  */
 #include <dirent.h>
 #include <stdio.h>
@@ -128,4 +132,58 @@ void FreeTChar(char **p)
 {
     free(*p);
     *p = NULL;
+}
+
+static char *error_xml(const char *text, const char *path)
+{
+    char *p = malloc(strlen(text) + strlen(path) + 64);
+    sprintf(p, "<ReportParameters><Error Text=\"%s%s\"/></ReportParameters>", path, text);
+    return p;
+}
+
+unsigned char GetSolvinorReportDesignInfo(const char *design, char **params, char **files, char **filters)
+{
+    char info[4096];
+    struct stat st;
+    *params = *files = *filters = NULL;
+    if (stat(design, &st) != 0) {
+        *params = error_xml(" not found.", design);
+        return 0;
+    }
+    snprintf(info, sizeof info, "%s.xml", design);
+    FILE *f = fopen(info, "rb");
+    if (f == NULL) {
+        *params = error_xml(": the design information cannot be read.", design);
+        return 0;
+    }
+    fseek(f, 0, SEEK_END);
+    long n = ftell(f);
+    fseek(f, 0, SEEK_SET);
+    char *text = calloc(1, n + 1);
+    fread(text, 1, n, f);
+    fclose(f);
+    char **out[3] = { params, files, filters };
+    char *start = text;
+    for (int i = 0; i < 3; i++) {
+        char *sep = strstr(start, "\n%%");
+        if (sep != NULL)
+            *sep = 0;
+        *out[i] = copy(start);
+        if (sep == NULL)
+            break;
+        start = sep + 3 + strspn(sep + 3, "\r\n");
+    }
+    free(text);
+    if (*files == NULL)
+        *files = copy("");
+    if (*filters == NULL)
+        *filters = copy("");
+    return 1;
+}
+
+void FreeSolvinorReportDesignInfo(char **params, char **files, char **filters)
+{
+    FreeTChar(params);
+    FreeTChar(files);
+    FreeTChar(filters);
 }
