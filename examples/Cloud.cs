@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Security;
+using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 using Sage.MINOVIO.CloudIntegration;
 
 namespace Examples
@@ -30,8 +32,16 @@ namespace Examples
                 case "validate": response = new VerifyCredentials().ValidateConnection(user, password, folder); break;
                 case "interface-version": response = new VersionInfo().GetInterfaceVersion(); break;
                 case "product-version": response = new VersionInfo().GetProductVersion(); break;
+                case "reports": response = new ReportRequest().ReportList(user, password, folder, args.Length > 4 ? args[4] : null); break;
+                case "run-report":
+                    response = new ReportRequest().RequestReport(user, password, folder, args[4], args[5],
+                        args.Skip(6).Where(a => !a.StartsWith("JC_Job=") && !a.StartsWith("AP_Vendor=")).Select(a => new ReportParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray(),
+                        args.Skip(6).Where(a => a.StartsWith("JC_Job=") || a.StartsWith("AP_Vendor=")).Select(a => new SystemFilterParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray());
+                    break;
                 default:
                     Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]");
+                    Console.Error.WriteLine("       Examples.exe cloud reports <user> <password> <data folder> [hash]");
+                    Console.Error.WriteLine("       Examples.exe cloud run-report <user> <password> <data folder> <report id> <output file> [name=value …] [JC_Job=…] [AP_Vendor=…]");
                     return 2;
             }
             Print(response, "");
@@ -47,7 +57,7 @@ namespace Examples
                 {
                     Console.WriteLine(indent + p.Name + ":");
                     foreach (object item in (IEnumerable)v)
-                        if (item is string) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
+                        if (item is string || item is ReportParam || item is SystemFilterParam) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
                 }
                 else
                     Console.WriteLine(indent + p.Name + ": " + v);

@@ -7,7 +7,8 @@
 //                Type="DiscreteValue|RangeValue" NeedsCurrentValue="true" AllowCustomValue="true"
 //                Start="…" End="…"><Default Value="…"/>…</Parameter>   (Start/End: a range's default)
 //   </ReportDesign>
-// Export writes a plain text file: the report's name, each parameter's value (given, else default), the record
+// Tables are classified by their file type (EXT) and record (RECORD, or RECORD_n in the code mode, from the
+// dictionary). Export writes a plain text file: the report's name, each parameter's value (given, else default), the record
 // selection formula, and the rows of each table, read from the data folder through the data layer (rows that a
 // formula {Alias.FIELD} = "value" on that table does not match are left out).
 using System;
@@ -18,6 +19,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Sage.Configuration;
 using Sage.Data;
 using Sage.Data.CRE;
 
@@ -66,11 +68,17 @@ namespace Sage.Business.Reporting
 
         public string GetFileType(string table) { return GetFileType(table, DescriptionMode); }
 
-        /// <summary>The record of a data-layer table name EXT_FILE_RECORD: RECORD (the rest after the file name).</summary>
+        /// <summary>The record of a data-layer table name EXT_FILE_RECORD: RECORD (the rest after the file name), or in the
+        /// code mode its code RECORD_n, n its place among the records of the file type's dictionary.</summary>
         public static string GetRecordType(string table, DescriptionModeEnum mode)
         {
             string[] parts = table.Split('_');
-            return string.Join("_", parts.Skip(2));
+            string record = string.Join("_", parts.Skip(2));
+            string dictionary = PathRegistrar.ResolveUrl("tsPath://Accounting.Dictionaries/" + parts[0] + ".DCT");
+            if (mode != DescriptionModeEnum.Code || !File.Exists(dictionary))
+                return record;
+            List<string> records = XElement.Load(dictionary).Elements("Record").Select(r => ((string)r.Attribute("RECORD_DESCRIPTION")).ToUpperInvariant().Replace(' ', '_')).ToList();
+            return records.Contains(record) ? "RECORD_" + (records.IndexOf(record) + 1) : record;
         }
 
         public string GetTableAliasForTableName(string table)
