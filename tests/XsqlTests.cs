@@ -9,8 +9,6 @@ using Microsoft.CSharp;
 using Sage.Data.CRE;
 using Xunit;
 
-// The provider keeps process-wide state (static caches, the system connection, bridge events): tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
