@@ -9,7 +9,6 @@ using Microsoft.CSharp;
 using Sage.Data.CRE;
 using Xunit;
 
-
 namespace Tests
 {
     public class XsqlTests
