@@ -39,10 +39,26 @@ namespace Examples
                         args.Skip(6).Where(a => a.StartsWith("JC_Job=") || a.StartsWith("AP_Vendor=")).Select(a => new SystemFilterParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray());
                     break;
                 default:
-                    Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]");
-                    Console.Error.WriteLine("       Examples.exe cloud reports <user> <password> <data folder> [hash]");
-                    Console.Error.WriteLine("       Examples.exe cloud run-report <user> <password> <data folder> <report id> <output file> [name=value …] [JC_Job=…] [AP_Vendor=…]");
-                    return 2;
+                    // The master-data lists: "jobs" calls EntityRetrieval.GetJobs(user, password, folder, hash), and so on.
+                    MethodInfo list = args.Length > 0 ? typeof(EntityRetrieval).GetMethod("Get" + args[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) : null;
+                    if (list == null)
+                    {
+                        Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]\n" +
+                            "       Examples.exe cloud jobs|subjobs|costcodes|categories|employees|paytypes|payperiods|certifications|equipments|equipmentcostcodes|vendors|contacts|costcodeproductionunits <user> <password> <data folder> [hash]\n" +
+                            "       Examples.exe cloud reports <user> <password> <data folder> [hash]\n" +
+                            "       Examples.exe cloud run-report <user> <password> <data folder> <report id> <output file> [name=value …] [JC_Job=…] [AP_Vendor=…]");
+                        return 2;
+                    }
+                    try
+                    {
+                        response = list.Invoke(new EntityRetrieval(), new object[] { user, password, folder, args.Length > 4 ? args[4] : "" });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Console.WriteLine(e.InnerException.GetType().Name + ": " + e.InnerException.Message);
+                        return 1;
+                    }
+                    break;
             }
             Print(response, "");
             return 0;

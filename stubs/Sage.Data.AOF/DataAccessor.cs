@@ -1,5 +1,5 @@
 // Stand-in for Sage.Data.AOF.DataAccessor: runs a command on the repo's own data provider (tsDbConnection,
-// tsDbCommand). Each parameter token [!Type:…:@Name] of the command becomes the parameter @Name, its value
+// tsDbCommand); a "CALL <procedure dll>;<class>;<procedure> …" command calls that stored procedure. Each parameter token [!Type:…:@Name] of the command becomes the parameter @Name, its value
 // taken from the working set value of that name.
 using System;
 using System.Data;
@@ -65,13 +65,17 @@ namespace Sage.Data.AOF
         {
             tsDbCommand cmd = new tsDbCommand();
             cmd.Connection = connection;
-            cmd.CommandText = Regex.Replace(command, @"\[!([^\]]*)\]", delegate(Match m)
+            // CALL <procedure dll>;<class>;<procedure> [tokens]: the procedure is called with the tokens as its parameters
+            bool call = Regex.IsMatch(command, @"^\s*CALL\s", RegexOptions.IgnoreCase);
+            if (call)
+                cmd.CommandType = CommandType.StoredProcedure;
+            cmd.CommandText = Regex.Replace(call ? Regex.Replace(command.Trim(), @"^CALL\s+", "", RegexOptions.IgnoreCase) : command, @"\[!([^\]]*)\]", delegate(Match m)
             {
                 string[] parts = m.Groups[1].Value.Split(':');
                 string name = parts[parts.Length - 1];
                 cmd.Parameters.Add(new tsDbDataParameter(name, ws != null && ws.Contains(name) ? ws.GetValue(name) : DBNull.Value));
-                return name;
-            });
+                return call ? "" : name;
+            }).Trim();
             return cmd;
         }
     }
