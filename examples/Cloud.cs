@@ -73,7 +73,7 @@ namespace Examples
                 {
                     Console.WriteLine(indent + p.Name + ":");
                     foreach (object item in (IEnumerable)v)
-                        if (item is string || item is ReportParam || item is SystemFilterParam) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
+                        if (item == null || item is string || item is ReportParam || item is SystemFilterParam) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
                 }
                 else
                     Console.WriteLine(indent + p.Name + ": " + v);

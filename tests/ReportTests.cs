@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Xml.Linq;
+using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
+using Sage.MINOVIO.CloudIntegration.Common;
+using Sage.MINOVIO.ReportAccessor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Part 012 on report designs made here: the classifier of the engine's designs, the design information of
+    /// the other kind, the list as XML, where designs are looked for; on a company folder opened as the plug-in opens it.</summary>
+    public class ReportTests
+    {
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
+        static readonly string Company = CompanyFolder.Create();
+
+        static ReportTests()
+        {
+            Directory.CreateDirectory(Dir);
+            File.WriteAllText(Path.Combine(Dir, "Security.xml"),
+                "<Security Enabled='true'><Role Id='ADMIN' Name='Application Administrator'/><User Name='ADMIN' Password='admin' Roles='ADMIN'/></Security>");
+        }
+
+        public ReportTests()
+        {
+            Environment.SetEnvironmentVariable("SECURITY_DATA", Path.Combine(Dir, "Security.xml"));
+        }
+
+        static SecureString Admin()
+        {
+            SecureString s = new SecureString();
+            foreach (char c in "admin")
+                s.AppendChar(c);
+            return s;
+        }
+
+        static string Design(string name, string mode, params string[] tables)
+        {
+            string path = Path.Combine(Dir, name);
+            new XElement("ReportDesign", new XAttribute("Name", name), new XAttribute("DescriptionMode", mode),
+                tables.Select(t => new XElement("Table", new XAttribute("Name", t.Split(' ')[0]), new XAttribute("Alias", t.Split(' ').Last())))).Save(path);
+            return path;
+        }
+
+        [Fact]
+        public void ClassifierFindsTheJobAndVendorFiltersOfADesign()
+        {
+            string jobs = Design("Jobs.rpt", "Code", "JCM_JOBS_MASTER_JOB Jobs");
+            string invoices = Design("Invoices.rpt", "CloudLabel", "API_OPEN_INVOICE Invoices");
+            using (DataConnectionProvider connection = new DataConnectionProvider("ADMIN", Admin(), Company))
+            {
+                connection.EstablishConnection();
+                using (ReportClassifierForCrystal classifier = new ReportClassifierForCrystal())
+                {
+                    Assert.True(classifier.LoadReport(jobs));
+                    Assert.True(classifier.ValidTables(true));
+                    Assert.True(classifier.SupportsJobFilter());
+                    Assert.False(classifier.SupportsVendorFilter());
+                    Assert.Equal("{Jobs.JOB} = \"1\"\"00\"", classifier.GetJobFilterText("1\"00"));
+                    Assert.Equal("", classifier.GetVendorFilterText("V1"));
+
+                    Assert.True(classifier.LoadReport(invoices));
+                    Assert.False(classifier.SupportsJobFilter());
+                    Assert.True(classifier.SupportsVendorFilter());
+                    Assert.Equal("{Invoices.Vendor} = \"V1\"", classifier.GetVendorFilterText("V1"));
+
+                    Assert.False(classifier.LoadReport(Path.Combine(Dir, "none.rpt")));
+                }
+            }
+        }
+
+        [Fact]
+        public void DesignInformationIsReadFromBesideTheDesign()
+        {
+            string design = Path.Combine(Dir, "Status.rpt");
+            File.WriteAllText(design, "design");
+            List<string> errors = new List<string>();
+            string parameters, files, filters;
+            Assert.False(TRParamBuilder.GetTRParams(design, out parameters, out files, out filters, ref errors));
+            Assert.Equal(new[] { design + ": the design information cannot be read." }, errors);
+
+            File.WriteAllText(design + ".xml", "<ReportParameters><ReportParameter Name='A' Type='Alpha'><AlphaType MaximumChars='5'/></ReportParameter></ReportParameters>\n%%\n" +
+                "<DataFilesUsedForReport/>\n%%\n<ReportFilters><JC_Job Filter='true'/><Error Text='Old filter'/></ReportFilters>\n");
+            errors.Clear();
+            Assert.True(TRParamBuilder.GetTRParams(design, out parameters, out files, out filters, ref errors));
+            Assert.Equal("A", XElement.Parse(parameters).Element("ReportParameter").Attribute("Name").Value);
+            Assert.Equal("DataFilesUsedForReport", XElement.Parse(files).Name);
+            Assert.Equal("true", XElement.Parse(filters).Element("JC_Job").Attribute("Filter").Value);
+            Assert.Equal(new[] { "Old filter" }, errors);
+
+            errors.Clear();
+            Assert.False(TRParamBuilder.GetTRParams(Path.Combine(Dir, "Gone.rpt"), out parameters, out files, out filters, ref errors));
+            Assert.Equal(new[] { Path.Combine(Dir, "Gone.rpt") + " not found." }, errors);
+        }
+
+        [Fact]
+        public void ReportListAsXml()
+        {
+            ReportListItemElement item = new ReportListItemElement();
+            item.MenuPathElement = new MenuPathElement { ApplicationElement = new ApplicationElement { ApplicationAbbreviation = "JC", ApplicationName = "Job Cost" }, ReportCategoryName = "Job Reports", ReportMenuItemName = "Job List" };
+            item.ReportType = ReportTypeEnum.Crystal;
+            item.ReportPath = "/designs/JC Job List.rpt";
+            ReportListElement list = new ReportListElement();
+            Assert.Equal("<ReportList Status=\"true\" Message=\"Report list was generated successfully.\" />", list.ToXML().ToString());
+            list.AddReportListItemElement(item);
+            XElement xml = list.ToXML();
+            Assert.Single(xml.Element("ReportListItems").Elements());
+            Assert.Contains("Job List", xml.Element("ReportListItems").ToString());
+            Assert.Contains("/designs/JC Job List.rpt", xml.Element("ReportListItems").ToString());
+        }
+
+        [Fact]
+        public void DesignsAreLookedForInTheReportsFolderThenTheDataFolder()
+        {
+            string[] paths = new ReportListBuilder("ADMIN", Admin(), Company).GetReportPathsToSearch();
+            Assert.Equal(new[] { Sage.Configuration.Paths.AccountingPaths.ReportsFolder, Company }, paths);
+
+            ErrorInformation error = ReportListBuilder.GetErrorMessageReportNotFound("ADMIN", Admin(), Company, "Job List", Path.Combine(Dir, "Job List.rpt"));
+            Assert.Equal("The design of the report Job List was not found. It was looked for in:\n> " + Dir + "\n> " + paths[0] + "\n> " + Company, error.UserFacingErrorMessage);
+        }
+    }
+}
