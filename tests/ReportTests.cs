@@ -122,5 +122,27 @@ namespace Tests
             ErrorInformation error = ReportListBuilder.GetErrorMessageReportNotFound("ADMIN", Admin(), Company, "Job List", Path.Combine(Dir, "Job List.rpt"));
             Assert.Equal("The design of the report Job List was not found. It was looked for in:\n> " + Dir + "\n> " + paths[0] + "\n> " + Company, error.UserFacingErrorMessage);
         }
+
+        [Fact]
+        public void ReportListOfAFolderThatDoesNotExistIsAnError()
+        {
+            ReportListResponse response = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("ADMIN", Admin(), Path.Combine(Dir, "nowhere"), "");
+            Assert.False(response.Succeeded);
+            Assert.Null(response.Reports);
+            Assert.Equal("The data folder '" + Path.Combine(Dir, "nowhere") + "' does not exist.", response.Errors.Single().UserFacingErrorMessage);
+            Assert.Equal(TimeSpan.FromMinutes(5), response.RetryAfter);
+        }
+
+        [Fact]
+        public void ListHashIgnoresOrderAndFollowsThePrompts()
+        {
+            Func<string, ReportDescriptor> report = title => new ReportDescriptor("<UniqueID ApplicationAbbr=\"JC\" ReportName=\"" + title + "\" />", title, title, "", "Job Cost", "Job Cost > " + title, title + ".rpt",
+                new ReportParam[] { new StringReportParam("Title", "Report title", false, "PARAM", title, 255) }, new SystemFilterParam[0]);
+            long hash = ReportListBuilder.GenerateHashCode(new object[] { report("A"), report("B") });
+            Assert.Equal(hash, ReportListBuilder.GenerateHashCode(new object[] { report("B"), report("A") }));
+            ReportDescriptor changed = new ReportDescriptor(report("B").Id, "B", "B", "", "Job Cost", "Job Cost > B", "B.rpt",
+                new ReportParam[] { new StringReportParam("Title", "Report title", false, "PARAM", "other", 255) }, new SystemFilterParam[0]);
+            Assert.NotEqual(hash, ReportListBuilder.GenerateHashCode(new object[] { report("A"), changed }));
+        }
     }
 }
