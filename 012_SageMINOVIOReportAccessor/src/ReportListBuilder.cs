@@ -2056,6 +2056,15 @@ namespace Sage.MINOVIO.ReportAccessor
 
             try
             {
+                // A range half passes its raw default and a discrete parameter a KeyName: the date and time
+                // branches read the raw value, the others a KeyName.
+                bool isDateOrTime = type == Sage.Business.Reporting.Parameters.ValueType.Date || type == Sage.Business.Reporting.Parameters.ValueType.DateTime
+                    || type == Sage.Business.Reporting.Parameters.ValueType.Time;
+                if (isDateOrTime && defaultValue is KeyName)
+                    defaultValue = type == Sage.Business.Reporting.Parameters.ValueType.Time ? (object)TimeSpan.Parse(((KeyName)defaultValue).Name) : DateTime.Parse(((KeyName)defaultValue).Name);
+                else if (!isDateOrTime && defaultValue != null && !(defaultValue is KeyName))
+                    defaultValue = new KeyName(defaultValue.ToString(), defaultValue.ToString());
+
                 // More than one choice gives a required drop-down for every type except Boolean,
                 // defaulting to the Name of a KeyName default.
                 if ((selectionValues != null) && (selectionValues.Count() > 1) && (type != Sage.Business.Reporting.Parameters.ValueType.Boolean))
