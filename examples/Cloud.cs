@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
@@ -38,12 +41,15 @@ namespace Examples
                         args.Skip(6).Where(a => !a.StartsWith("JC_Job=") && !a.StartsWith("AP_Vendor=")).Select(a => new ReportParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray(),
                         args.Skip(6).Where(a => a.StartsWith("JC_Job=") || a.StartsWith("AP_Vendor=")).Select(a => new SystemFilterParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray());
                     break;
+                case "post-time": response = new EntityPostingService().PostTimeEntry(user, password, folder, ReadEntries<TimeEntry>(args[4], user)); break;
+                case "post-units": response = new EntityPostingService().PostProductionUnit2Entry(user, password, folder, ReadEntries<ProductionUnit2>(args[4], user)); break;
                 default:
                     // The master-data lists: "jobs" calls EntityRetrieval.GetJobs(user, password, folder, hash), and so on.
                     MethodInfo list = args.Length > 0 ? typeof(EntityRetrieval).GetMethod("Get" + args[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) : null;
                     if (list == null)
                     {
                         Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]\n" +
+                            "       Examples.exe cloud post-time|post-units <user> <password> <data folder> <entries file>\n" +
                             "       Examples.exe cloud jobs|subjobs|costcodes|categories|employees|paytypes|payperiods|certifications|equipments|equipmentcostcodes|vendors|contacts|costcodeproductionunits <user> <password> <data folder> [hash]\n" +
                             "       Examples.exe cloud reports <user> <password> <data folder> [hash]\n" +
                             "       Examples.exe cloud run-report <user> <password> <data folder> <report id> <output file> [name=value …] [JC_Job=…] [AP_Vendor=…]");
@@ -64,6 +70,30 @@ namespace Examples
             return 0;
         }
 
+        /// <summary>One entry a line: <c>Property=value|Property=value…</c> (contract property names; <c>Notes=text</c> is one
+        /// note by the user, now); empty lines and lines starting with # are skipped.</summary>
+        static List<T> ReadEntries<T>(string file, string user) where T : new()
+        {
+            List<T> entries = new List<T>();
+            foreach (string line in File.ReadAllLines(file))
+            {
+                if (line.Trim().Length == 0 || line.StartsWith("#"))
+                    continue;
+                T entry = new T();
+                foreach (string pair in line.Split('|'))
+                {
+                    int eq = pair.IndexOf('=');
+                    PropertyInfo p = typeof(T).GetProperty(pair.Substring(0, eq).Trim());
+                    string text = pair.Substring(eq + 1).Trim();
+                    Type type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+                    p.SetValue(entry, p.Name == "Notes" ? (object)new[] { new Note { NoteDate = DateTime.Now, User = user, Content = text } }
+                        : Convert.ChangeType(text, type, CultureInfo.InvariantCulture), null);
+                }
+                entries.Add(entry);
+            }
+            return entries;
+        }
+
         static void Print(object value, string indent)
         {
             foreach (PropertyInfo p in value.GetType().GetProperties())
@@ -74,6 +104,11 @@ namespace Examples
                     Console.WriteLine(indent + p.Name + ":");
                     foreach (object item in (IEnumerable)v)
                         if (item == null || item is string || item is ReportParam || item is SystemFilterParam) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
+                }
+                else if (v is ErrorInformation)
+                {
+                    Console.WriteLine(indent + p.Name + ":");
+                    Print(v, indent + "  ");
                 }
                 else
                     Console.WriteLine(indent + p.Name + ": " + v);
