@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Security;
 using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
@@ -34,6 +35,12 @@ namespace Examples
                 case "validate": response = new VerifyCredentials().ValidateConnection(user, password, folder); break;
                 case "interface-version": response = new VersionInfo().GetInterfaceVersion(); break;
                 case "product-version": response = new VersionInfo().GetProductVersion(); break;
+                case "reports": response = new ReportRequest().ReportList(user, password, folder, args.Length > 4 ? args[4] : null); break;
+                case "run-report":
+                    response = new ReportRequest().RequestReport(user, password, folder, args[4], args[5],
+                        args.Skip(6).Where(a => !a.StartsWith("JC_Job=") && !a.StartsWith("AP_Vendor=")).Select(a => new ReportParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray(),
+                        args.Skip(6).Where(a => a.StartsWith("JC_Job=") || a.StartsWith("AP_Vendor=")).Select(a => new SystemFilterParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray());
+                    break;
                 case "post-time": response = new EntityPostingService().PostTimeEntry(user, password, folder, ReadEntries<TimeEntry>(args[4], user)); break;
                 case "post-units": response = new EntityPostingService().PostProductionUnit2Entry(user, password, folder, ReadEntries<ProductionUnit2>(args[4], user)); break;
                 default:
@@ -43,7 +50,9 @@ namespace Examples
                     {
                         Console.Error.WriteLine("usage: Examples.exe cloud admin-required|admin|credentials|connections|validate|interface-version|product-version <user> <password> [data folder]\n" +
                             "       Examples.exe cloud post-time|post-units <user> <password> <data folder> <entries file>\n" +
-                            "       Examples.exe cloud jobs|subjobs|costcodes|categories|employees|paytypes|payperiods|certifications|equipments|equipmentcostcodes|vendors|contacts|costcodeproductionunits <user> <password> <data folder> [hash]");
+                            "       Examples.exe cloud jobs|subjobs|costcodes|categories|employees|paytypes|payperiods|certifications|equipments|equipmentcostcodes|vendors|contacts|costcodeproductionunits <user> <password> <data folder> [hash]\n" +
+                            "       Examples.exe cloud reports <user> <password> <data folder> [hash]\n" +
+                            "       Examples.exe cloud run-report <user> <password> <data folder> <report id> <output file> [name=value …] [JC_Job=…] [AP_Vendor=…]");
                         return 2;
                     }
                     try
@@ -94,7 +103,7 @@ namespace Examples
                 {
                     Console.WriteLine(indent + p.Name + ":");
                     foreach (object item in (IEnumerable)v)
-                        if (item is string) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
+                        if (item == null || item is string || item is ReportParam || item is SystemFilterParam) Console.WriteLine(indent + "  " + item); else Print(item, indent + "  ");
                 }
                 else if (v is ErrorInformation)
                 {

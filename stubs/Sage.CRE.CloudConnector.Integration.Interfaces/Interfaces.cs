@@ -42,6 +42,13 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces
         EntityContainer<CostCodeProductionUnit> GetCostCodeProductionUnits(string userName, SecureString password, string dataFolderPath, string hashValue);
     }
 
+    public interface IReportRequest
+    {
+        ReportListResponse ReportList(string userName, SecureString password, string connectionInformation, string hashValue);
+        RequestReportResponse RequestReport(string userName, SecureString password, string connectionInformation, string reportUniqueIdentifier,
+            string reportResponseFilepath, ReportParamValue[] parameterValues, SystemFilterParamValue[] filterValues);
+    }
+
     public interface IEntityPosting
     {
         PostEntryResponse<TimeEntry> PostTimeEntry(string userName, SecureString password, string connectionInformation, IEnumerable<TimeEntry> timeEntries);
