@@ -18,16 +18,12 @@ namespace Tests
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
         static readonly string Company = CompanyFolder.Create();
 
-        static ReportTests()
-        {
-            Directory.CreateDirectory(Dir);
-            File.WriteAllText(Path.Combine(Dir, "Security.xml"),
-                "<Security Enabled='true'><Role Id='ADMIN' Name='Application Administrator'/><User Name='ADMIN' Password='admin' Roles='ADMIN'/></Security>");
-        }
+        static readonly string AppData = CloudSecurity.Create(Path.Combine(Dir, "AppData"), true,
+            "1|ADMIN|admin", "2|ADMIN|Application Administrator", "3|ADMIN|ADMIN");
 
         public ReportTests()
         {
-            Environment.SetEnvironmentVariable("SECURITY_DATA", Path.Combine(Dir, "Security.xml"));
+            Environment.SetEnvironmentVariable("TS_APPDATA", AppData);
         }
 
         static SecureString Admin()
