@@ -41,6 +41,15 @@ namespace Examples
                         args.Skip(6).Where(a => !a.StartsWith("JC_Job=") && !a.StartsWith("AP_Vendor=")).Select(a => new ReportParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray(),
                         args.Skip(6).Where(a => a.StartsWith("JC_Job=") || a.StartsWith("AP_Vendor=")).Select(a => new SystemFilterParamValue(a.Split('=')[0], a.Substring(a.IndexOf('=') + 1))).ToArray());
                     break;
+                case "light-reports":
+                    // Part 012's own public calls, which the host does not make: the light list and the list as XML.
+                    using (Sage.MINOVIO.CloudIntegration.Common.DataConnectionProvider connection = new Sage.MINOVIO.CloudIntegration.Common.DataConnectionProvider(user, password, folder))
+                    using (Sage.MINOVIO.ReportAccessor.ReportListBuilder builder = new Sage.MINOVIO.ReportAccessor.ReportListBuilder(user, password, folder))
+                    {
+                        connection.EstablishConnection();
+                        response = new { Reports = builder.BuildReportListNoParamsNoFiles(), Xml = builder.BuildReportListElement()?.ToXML() };
+                    }
+                    break;
                 case "post-time": response = new EntityPostingService().PostTimeEntry(user, password, folder, ReadEntries<TimeEntry>(args[4], user)); break;
                 case "post-units": response = new EntityPostingService().PostProductionUnit2Entry(user, password, folder, ReadEntries<ProductionUnit2>(args[4], user)); break;
                 default:
@@ -52,6 +61,7 @@ namespace Examples
                             "       Examples.exe cloud post-time|post-units <user> <password> <data folder> <entries file>\n" +
                             "       Examples.exe cloud jobs|subjobs|costcodes|categories|employees|paytypes|payperiods|certifications|equipments|equipmentcostcodes|vendors|contacts|costcodeproductionunits <user> <password> <data folder> [hash]\n" +
                             "       Examples.exe cloud reports <user> <password> <data folder> [hash]\n" +
+                            "       Examples.exe cloud light-reports <user> <password> <data folder>\n" +
                             "       Examples.exe cloud run-report <user> <password> <data folder> <report id> <output file> [name=value …] [JC_Job=…] [AP_Vendor=…]");
                         return 2;
                     }

@@ -19,7 +19,13 @@ namespace Tests
         static readonly string Company = CompanyFolder.Create();
 
         static readonly string AppData = CloudSecurity.Create(Path.Combine(Dir, "AppData"), true,
-            "1|ADMIN|admin", "2|ADMIN|Application Administrator", "3|ADMIN|ADMIN");
+            "1|ADMIN|admin", "2|ADMIN|Application Administrator", "3|ADMIN|ADMIN",
+            "1|JSMITH|field", "2|FIELD|Field staff", "3|JSMITH|FIELD", "4|FIELD|Company|" + Company + Path.DirectorySeparatorChar, "5|Company|" + Company + Path.DirectorySeparatorChar,
+            "6|JC - Job List.Report|Job List|JC6010|Job List", "6|JC - Job Costs.Report|Job Costs|JC6011|Job Costs", "7|ADMIN|JC - Job List.Report");
+
+        /// <summary>The Job Cost menu: Job List (a design with a prompt and the job filter) and Job Costs, which no role may run.</summary>
+        static readonly string Menu = MenuFiles.Write(Path.Combine(AppData, "Accounting", "Report", "JC.mnu"), true,
+            MenuFiles.D("Job List", "Job Reports", 2, Design("List.rpt", "Code", "JCM_JOBS_MASTER_JOB Jobs")), MenuFiles.D("Job Costs", "Job Reports", 2, Design("Costs.rpt", "Code", "JCM_JOBS_MASTER_JOB Jobs")));
 
         public ReportTests()
         {
@@ -37,8 +43,11 @@ namespace Tests
         static string Design(string name, string mode, params string[] tables)
         {
             string path = Path.Combine(Dir, name);
+            Directory.CreateDirectory(Dir);
             new XElement("ReportDesign", new XAttribute("Name", name), new XAttribute("DescriptionMode", mode),
-                tables.Select(t => new XElement("Table", new XAttribute("Name", t.Split(' ')[0]), new XAttribute("Alias", t.Split(' ').Last())))).Save(path);
+                tables.Select(t => new XElement("Table", new XAttribute("Name", t.Split(' ')[0]), new XAttribute("Alias", t.Split(' ').Last()))),
+                new XElement("Parameter", new XAttribute("Name", "Title"), new XAttribute("Prompt", "Report title"), new XAttribute("ValueType", "String"),
+                    new XAttribute("Type", "DiscreteValue"), new XElement("Default", new XAttribute("Value", "Jobs")))).Save(path);
             return path;
         }
 
@@ -127,6 +136,66 @@ namespace Tests
             Assert.Null(response.Reports);
             Assert.Equal("The data folder '" + Path.Combine(Dir, "nowhere") + "' does not exist.", response.Errors.Single().UserFacingErrorMessage);
             Assert.Equal(TimeSpan.FromMinutes(5), response.RetryAfter);
+        }
+
+        [Fact]
+        public void ReportListHoldsTheReportsTheUserMayRun()
+        {
+            ReportListResponse response = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("ADMIN", Admin(), Company, "");
+            Assert.True(response.Succeeded);
+            ReportDescriptor report = response.Reports.Single();
+            Assert.Equal("<UniqueID ApplicationAbbr=\"JC\" ReportName=\"Job List\" />", report.Id);
+            Assert.Equal("Job Cost > Job Reports > Job List", report.MenuPath);
+            Assert.Equal("Title", report.ReportParams.Single().Name);
+            Assert.Equal("JC_Job", ((SingleValueSystemFilterParam)report.SystemFilterParams.Single()).SingleFilterParam.Name);
+
+            ReportListResponse again = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("ADMIN", Admin(), Company, response.HashedToken);
+            Assert.True(again.NoChangesDetected);
+            Assert.Empty(again.Reports);
+
+            SecureString field = new SecureString();
+            foreach (char c in "field")
+                field.AppendChar(c);
+            ReportListResponse none = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("JSMITH", field, Company, "");
+            Assert.True(none.Succeeded);
+            Assert.Empty(none.Reports);
+        }
+
+        [Fact]
+        public void RequestReportWritesTheReportWithItsValues()
+        {
+            string output = Path.Combine(Dir, "out.txt");
+            RequestReportResponse response = new Sage.MINOVIO.CloudIntegration.ReportRequest().RequestReport("ADMIN", Admin(), Company, "<UniqueID ApplicationAbbr=\"JC\" ReportName=\"Job List\" />", output,
+                new[] { new ReportParamValue("Title", "Bridge only") }, new[] { new SystemFilterParamValue("JC_Job", "200") });
+            Assert.True(response.Succeeded);
+            string text = File.ReadAllText(output);
+            Assert.Contains("Parameter Title = Bridge only", text);
+            Assert.Contains("JOB=200;", text);
+            Assert.DoesNotContain("JOB=100;", text);
+
+            response = new Sage.MINOVIO.CloudIntegration.ReportRequest().RequestReport("ADMIN", Admin(), Company, "<UniqueID ApplicationAbbr=\"JC\" ReportName=\"Job Costs\" />", output, null, null);
+            Assert.False(response.Succeeded);
+            Assert.Equal("Failed to find this report.  User ADMIN may not have access to the report Job Costs.", response.Errors.Single().UserFacingErrorMessage);
+        }
+
+        [Fact]
+        public void LightListAndOneReport()
+        {
+            using (DataConnectionProvider connection = new DataConnectionProvider("ADMIN", Admin(), Company))
+            {
+                connection.EstablishConnection();
+                using (ReportListBuilder builder = new ReportListBuilder("ADMIN", Admin(), Company))
+                {
+                    ReportDescriptor light = builder.BuildReportListNoParamsNoFiles().Single();
+                    Assert.Equal("Job Cost > ", light.MenuPath);
+                    Assert.Null(light.ReportParams);
+
+                    List<ErrorInformation> errors = new List<ErrorInformation>();
+                    Assert.Equal("Title", builder.BuildSingleReport("JC", "job list", ref errors).Single().ReportParams.Single().Name);
+                    Assert.Null(builder.BuildSingleReport("JC", "Job Costs", ref errors));
+                    Assert.Single(errors);
+                }
+            }
         }
 
         [Fact]

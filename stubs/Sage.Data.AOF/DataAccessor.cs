@@ -1,7 +1,8 @@
 // Stand-in for Sage.Data.AOF.DataAccessor: runs a command on the repo's own data provider (tsDbConnection,
 // tsDbCommand). Each parameter token [!Type:…:@Name] of the command becomes the parameter @Name (the name the
 // procedure declares), its value taken from the working set value of that name. "CALL <procedure> [!…], [!…]"
-// calls the stored procedure (built-in sp_…, or dll;class;procedure) with those parameters.
+// calls the stored procedure (built-in sp_…, or dll;class;procedure) with those parameters. A table comes back in a
+// DataSet of its own, as the callers name it (ReportDataHelpers sets its DataSetName).
 using System;
 using System.Data;
 using System.Text.RegularExpressions;
@@ -42,7 +43,7 @@ namespace Sage.Data.AOF
             {
                 tsDbDataAdapter adapter = new tsDbDataAdapter();
                 adapter.SelectCommand = CreateCommand(connection, command, ws);
-                DataTable table = new DataTable();
+                DataTable table = new DataSet().Tables.Add();
                 adapter.Fill(table);
                 return table;
             }
