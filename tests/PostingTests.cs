@@ -90,6 +90,21 @@ namespace Tests
         }
 
         [Fact]
+        public void WithoutARegisteredDeveloperIdEveryTimeEntryIsRefused()
+        {
+            string dir = Company();
+            PayrollService payroll = new PayrollService("", "", dir) { Errors = new List<ErrorInformation>(), Traces = new List<string>() };
+
+            Assert.False(payroll.SendTransactionsToPayroll(new[] { Time("1001", "1000-100", "2200-010", 8), Time("1002", "", "", 4) }));
+
+            Assert.Empty(payroll.AcceptedTimeEntries);
+            Assert.All(payroll.RejectedTimeEntries, r => Assert.Equal("Unable to configure Payroll to accept time.", r.ErrorInfo.RawErrorMessage));
+            Assert.Equal(2, payroll.RejectedTimeEntries.Count);
+            Assert.Contains(payroll.Errors, e => e.RawErrorMessage.Contains("is not registered"));
+            Assert.Empty(DataFileManagerClass.Rows(Path.Combine(dir, "NEW.PRT"), 1));
+        }
+
+        [Fact]
         public void TimeEntriesGoToThePayrollBatchAndUnknownEmployeesOrJobsAreRejected()
         {
             string dir = Company();
