@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.ComponentModel;
-using Sage.Data.AOF;
 using Sage.AOF;
+using Sage.Data.AOF;
 
 namespace Sage.Data.CRE
 {

@@ -49,9 +49,9 @@ namespace Sage.Business.Reporting
 		/// Summary description for OpenCleanClose.
 		/// </summary>
 		/// <remarks>
-		/// This function will open a file and, for APUSER.MNU, PMUSER.MNU and PRUSER.MNU, take out the
-		/// standard form designs (1099s and lien waivers, 1099-INT, government reporting forms), keeping
-		/// the rest, and write the file out to an alternate name.
+		/// This function will open a file and, for APUSER.MNU, PMUSER.MNU and PRUSER.MNU, keep only the
+		/// standard form designs (1099s and lien waivers, 1099-INT, government reporting forms) and write
+		/// the file out to an alternate name.
 		/// Once the entire file is read, closed and the file handle released, it will replace the original
 		/// file with the contents from the alternate name.
 		/// </remarks>

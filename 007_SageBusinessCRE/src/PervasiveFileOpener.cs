@@ -248,7 +248,7 @@ namespace Sage.Business.CRE
             _pvFileOpenerErrorMsg   = string.Empty;
             _pvFileOpenerErrorTitle = string.Empty;
 
-            if( ( int )tsErrorCodes.tsIO_VALID != ioStatus )
+            if( ( int )tsErrorCodes.OK != ioStatus )
             {
                 _pvFileOpenerErrorMsg = string.Format( Constants.PervasiveFileOpener_CANNOT_ACCESS_FILE, _pvFullFileNameAndPath );
                 _pvFileOpenerErrorTitle = Constants.PervasiveFileOpener_CANNOT_ACCESS_FILE_title;
@@ -256,7 +256,7 @@ namespace Sage.Business.CRE
 
             switch( ( tsErrorCodes )ioStatus )
             {
-                case tsErrorCodes.tsFILE_NOT_FOUND:
+                case tsErrorCodes.FileNotFound:
                     _pvFileOpenerErrorMsg   += Constants.PervasiveFileOpener_FILE_NOT_FOUND;
                     _pvFileOpenerErrorTitle = Constants.PervasiveFileOpener_FILE_NOT_FOUND_title;
                     _pvFileOpenerStatus = PervasiveFileOpenerStatus.pvfoFILE_NOT_FOUND;
@@ -269,32 +269,32 @@ namespace Sage.Business.CRE
                     }
                     break;
 
-                case tsErrorCodes.tsIN_USE:
+                case tsErrorCodes.InUse:
                     _pvFileOpenerErrorMsg += Constants.PervasiveFileOpener_IN_USE;
                     _pvFileOpenerErrorTitle = Constants.PervasiveFileOpener_IN_USE_title;
                     _pvFileOpenerStatus = PervasiveFileOpenerStatus.pvfoIN_USE;
                     break;
 
-                case tsErrorCodes.tsCORRUPT_DATA:
+                case tsErrorCodes.CorruptData:
                     _pvFileOpenerErrorMsg += Constants.PervasiveFileOpener_CORRUPT_DATA;
                     _pvFileOpenerErrorTitle = Constants.PervasiveFileOpener_CORRUPT_DATA_title;
                     _pvFileOpenerStatus = PervasiveFileOpenerStatus.pvfoCORRUPT_DATA;
                     break;
 
-                case tsErrorCodes.tsINCOMPATIBLE_FILE:
+                case tsErrorCodes.IncompatibleFile:
                     _pvFileOpenerErrorMsg += Constants.PervasiveFileOpener_INCOMPATIBLE_FILE;
                     _pvFileOpenerErrorTitle = Constants.PervasiveFileOpener_INCOMPATIBLE_FILE_title;
                     _pvFileOpenerStatus = PervasiveFileOpenerStatus.pvfoINCOMPATIBLE_FILE;
                     break;
 
-                case tsErrorCodes.tsSECURITY_VIOLATION:
+                case tsErrorCodes.SecurityViolation:
                     _pvFileOpenerErrorMsg += Constants.PervasiveFileOpener_SECURITY_VIOLATION;
                     _pvFileOpenerErrorTitle = Constants.PervasiveFileOpener_SECURITY_VIOLATION_title;
                     _pvFileOpenerStatus = PervasiveFileOpenerStatus.pvfoSECURITY_VIOLATION;
                     break;
 
                 default:
-                    if( (int)tsErrorCodes.tsIO_VALID != ioStatus )
+                    if( (int)tsErrorCodes.OK != ioStatus )
                     {
                         _pvFileOpenerErrorMsg += Constants.PervasiveFileOpener_UNHANDLED_ERROR;
                         _pvFileOpenerStatus = PervasiveFileOpenerStatus.pvfoERROR_NOT_HANDLED;

@@ -538,8 +538,6 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
 
         public static string NotesString(this DTO.TimeEntry timeEntry)
         {
-            if (timeEntry.Notes == null)
-                return String.Empty;
             return Notes.ToStringForSaving(timeEntry.Notes);
         }
     }

@@ -456,7 +456,8 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts
         public decimal? UnitCost { get; set; }
         public decimal? Amount { get; set; }
         public bool Certified { get; set; }
-        public IEnumerable<Note> Notes { get; set; }
+        /// <summary>Empty, not null, when the entry has no notes: the plug-in joins them for every entry.</summary>
+        public IEnumerable<Note> Notes { get; set; } = new Note[0];
     }
 
     /// <summary>Units in place or percent complete of a cost code, as the host sends them to job cost.</summary>

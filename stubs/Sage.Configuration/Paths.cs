@@ -8,8 +8,6 @@ namespace Sage.Configuration
 
         public static string SharedFolder { get { return PathRegistrar.ResolveUrl("tsPath://Shared"); } }
 
-        public static string SharedFolderItem(string item) { return PathRegistrar.ResolveUrl("tsPath://Shared/" + item); }
-
         public class AccountingPaths
         {
             public static string MiscellaneousFolder { get { return PathRegistrar.ResolveUrl("tsPath://Accounting.Miscellaneous"); } }

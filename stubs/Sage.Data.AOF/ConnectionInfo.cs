@@ -18,8 +18,6 @@ namespace Sage.Data.AOF
 
         public void SetFlag(string name, bool value) { _flags[name] = value; }
 
-        public bool GetFlag(string name) { return _flags.ContainsKey(name) && (bool)_flags[name]; }
-
         public object Clone()
         {
             ConnectionInfo copy = (ConnectionInfo)MemberwiseClone();

@@ -13,12 +13,6 @@ namespace Sage.Data.AOF
         public class RowHandler
         {
             public event DataRowChangeEventHandler RowChangingOrChanged;
-
-            public void Raise(object sender, DataRowChangeEventArgs e)
-            {
-                if (RowChangingOrChanged != null)
-                    RowChangingOrChanged(sender, e);
-            }
         }
     }
 }

@@ -462,8 +462,6 @@ namespace Syncfusion.Windows.Forms.Grid
     {
         public event EventHandler EditModeChanged;
         public bool IsAddNew { get; set; }
-
-        public void OnEditModeChanged() { if (EditModeChanged != null) EditModeChanged(this, EventArgs.Empty); }
     }
 
     public class GridBoundColumn
@@ -481,21 +479,6 @@ namespace Syncfusion.Windows.Forms.Grid
         public event GridCurrentCellMovingEventHandler CurrentCellMoving;
         public event GridCurrentCellMovedEventHandler CurrentCellMoved;
         public event GridCurrentCellMoveFailedEventHandler CurrentCellMoveFailed;
-
-        /// <summary>Moves the current cell, raising the moving event (which may cancel) and then moved or move failed.</summary>
-        public bool MoveCurrentCell(int row, int col)
-        {
-            GridCurrentCellMovingEventArgs moving = new GridCurrentCellMovingEventArgs();
-            if (CurrentCellMoving != null) CurrentCellMoving(this, moving);
-            if (moving.Cancel)
-            {
-                if (CurrentCellMoveFailed != null) CurrentCellMoveFailed(this, new GridCurrentCellMoveFailedEventArgs());
-                return false;
-            }
-            CurrentCell.MoveTo(row, col);
-            if (CurrentCellMoved != null) CurrentCellMoved(this, new GridCurrentCellMovedEventArgs());
-            return true;
-        }
     }
 
     public class GridCurrentCellMovingEventArgs : CancelEventArgs { }
