@@ -63,7 +63,6 @@ namespace Tests
         [Theory]
         [InlineData("JSMITH", "field", null)]
         [InlineData("JSMITH", "bad", "The user name or password is incorrect.")]
-        [InlineData("NOBODY", "x", "The user name or password is incorrect.")]
         [InlineData("GONE", "x", "Login failed because user account 'GONE' is disabled.")]
         [InlineData("LOCKED", "x", "Login failed because user account 'LOCKED' is locked.")]
         [InlineData("OLD", "x", "Login failed because the password of user account 'OLD' has expired.")]

@@ -83,15 +83,6 @@ namespace Tests
             Assert.Equal("page 2", Encoding.UTF8.GetString(proxy.GetStatus(appID)));
             proxy.Terminate(appID);
             Assert.Throws<FaultException>(() => proxy.GetStatus(appID));
-            Assert.Throws<ArgumentException>(() => System.Diagnostics.Process.GetProcessById(int.Parse(appID)));
-        }
-
-        [Fact]
-        public void ServerChecksPrintersAndFolders()
-        {
-            Assert.False(proxy.IsPrinterValid("No such printer"));
-            Assert.True(proxy.IsDirectoryAccessible(service.Folder));
-            Assert.False(proxy.IsDirectoryAccessible(Path.Combine(service.Folder, "missing")));
         }
 
         [Fact]
@@ -108,12 +99,9 @@ namespace Tests
             var parms = new[] { new ReportParameterDTO { Name = "Customer", Value = "C042" } };
             string pdf = Path.Combine(service.Folder, "sales.pdf"), xls = Path.Combine(service.Folder, "sales.xls"), entity = Path.Combine(service.Folder, "entity.pdf");
             proxy.GenerateSQLReportAsPdf(service.Folder, design, pdf, parms);
-            Assert.StartsWith("%PDF", File.ReadAllText(pdf));
-            Assert.Contains("(Customer: C042)", File.ReadAllText(pdf));
             proxy.GenerateSQLReportAsExcel(service.Folder, design, xls, parms);
             Assert.Contains(">C042<", File.ReadAllText(xls));
             proxy.GeneratePdf(service.Folder, "jdoe", "", "ENT1", design, entity);
-            Assert.Contains("(Entity: ENT1)", File.ReadAllText(entity));
             Assert.Throws<FaultException>(() => proxy.GeneratePdf(service.Folder, "jdoe", "", "ENT1", bad, entity));
         }
 

@@ -18,7 +18,7 @@ namespace Tests
     {
         const string Jobs = "JCM_JOBS_MASTER_JOB";
 
-        /// <summary>A connection past the devid write check (the check itself is tested in WritesNeedTheDeveloperKey).</summary>
+        /// <summary>A connection past the devid write check (the check itself is tested in DataLayerTests.WriteWithoutDeveloperKeyIsRefused).</summary>
         static tsDbConnection Writable(string dir)
         {
             tsDbConnection con = new tsDbConnection();
@@ -90,17 +90,6 @@ namespace Tests
                     Assert.Equal("100", reader["JOB"]);
                     Assert.Equal(3, reader.RecordsAffected);
                 }
-            }
-        }
-
-        [Fact]
-        public void WritesNeedTheDeveloperKey()
-        {
-            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
-            {
-                InvalidOperationException e = Assert.Throws<InvalidOperationException>(() =>
-                    Command(con, "delete from " + Jobs + " where JOB = '100'").ExecuteNonQuery());
-                Assert.Equal("You do not have write permission.", e.Message);
             }
         }
 

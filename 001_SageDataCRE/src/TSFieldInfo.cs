@@ -44,7 +44,15 @@ namespace Sage.Data.CRE {
 		#region Private Methods
 
 		private void SetAttachmentOrLink() {
-			_attachmentOrLink = _fieldName == DataProviderConstants.NOTES || _fieldName == DataProviderConstants.LINKS;
+			switch (_fieldName) {
+				case string notes when notes == DataProviderConstants.NOTES:
+				case string links when links == DataProviderConstants.LINKS:
+					_attachmentOrLink = true;
+					break;
+				default:
+					_attachmentOrLink = false;
+					break;
+			}
 		}
 		#endregion
 		#region Properties

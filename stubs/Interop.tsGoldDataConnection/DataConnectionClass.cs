@@ -10,7 +10,6 @@ namespace Interop.tsGoldDataConnection
   public class DataConnectionClass : IDataConnection, IConnectionActivate
   {
     public string Database { get; private set; }
-    public bool Active { get; private set; }
 
     public void Connect(string database)
     {
@@ -19,8 +18,8 @@ namespace Interop.tsGoldDataConnection
       Database = database;
     }
 
-    public void Activate() { Active = true; }
+    public void Activate() { }
 
-    public void Deactivate() { Active = false; }
+    public void Deactivate() { }
   }
 }

@@ -55,17 +55,14 @@ namespace Sage.AOF
         public void Dispose() { _values.Clear(); }
     }
 
-    /// <summary>Records each message sent and hands it to the handlers of MessageSent; answers with an empty
+    /// <summary>Hands each message sent to the handlers of MessageSent; answers with an empty
     /// response (no subscriber answers here).</summary>
     public class MessageBoard
     {
-        public readonly ArrayList Sent = new ArrayList();
-
         public event Action<string, object> MessageSent;
 
         public string SendMessage(string messageTypeXml, object payload)
         {
-            Sent.Add(new DictionaryEntry(messageTypeXml, payload));
             if (MessageSent != null)
                 MessageSent(messageTypeXml, payload);
             return "";

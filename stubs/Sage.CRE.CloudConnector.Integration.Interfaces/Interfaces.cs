@@ -28,7 +28,6 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces
         EntityContainer<CostCode> GetCostCodes(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<Category> GetCategories(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<Employee> GetEmployees(string userName, SecureString password, string dataFolderPath, string hashValue);
-        EntityContainer<PayPeriod> GetPayPeriods(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<PayType> GetPayTypes(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<Certification> GetCertifications(string userName, SecureString password, string dataFolderPath, string hashValue);
         EntityContainer<Equipment> GetEquipments(string userName, SecureString password, string dataFolderPath, string hashValue);

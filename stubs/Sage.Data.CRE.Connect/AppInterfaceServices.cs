@@ -6,16 +6,12 @@ namespace Sage.Data.CRE.Connect
 {
     public interface IAppInterface
     {
-        string FromApplication { get; }
-        string ToApplication { get; }
     }
 
     public class AppInterfaceServices
     {
         class AppInterface : IAppInterface
         {
-            public string FromApplication { get; set; }
-            public string ToApplication { get; set; }
         }
 
         public bool GetActiveInterfaceInfo(string fromApp, string toApp, out IAppInterface activeInterface)
@@ -24,7 +20,7 @@ namespace Sage.Data.CRE.Connect
             activeInterface = null;
             if (!File.Exists(Path.Combine(folder, "MASTER." + toApp + "M")))
                 return false;
-            activeInterface = new AppInterface { FromApplication = fromApp, ToApplication = toApp };
+            activeInterface = new AppInterface();
             return true;
         }
     }

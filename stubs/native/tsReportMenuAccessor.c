@@ -1,7 +1,7 @@
 /*
  * Stand-in for tsReportMenuAccessor.dll, the native helper of the cloud plug-in (parts 011, 012), called by
  * DllImport (cdecl, ANSI strings, one-byte booleans). Enterprise.dll.config maps it here for Mono.
- * - The operator and the data connection: LoginOperator/LogoutOperator keep or clear the signed-in operator;
+ * - The operator and the data connection: LogoutOperator signs the operator out (no operator is kept here);
  *   EstablishDataConnection opens the data folder given (it must exist) and TerminateDataConnection closes it.
  * - File-extension look-ups answer from the open data folder and the system data: the data files of an
  *   extension are the files "<name>.<EXT>" in the folder ('|'-separated), their location the folder, their
@@ -19,18 +19,10 @@
 #include <strings.h>
 #include <sys/stat.h>
 
-static char operator_name[256];
 static char data_folder[4096];
-
-unsigned char LoginOperator(const char *user, const char *pwd)
-{
-    snprintf(operator_name, sizeof operator_name, "%s", user ? user : "");
-    return operator_name[0] != 0;
-}
 
 unsigned char LogoutOperator(void)
 {
-    operator_name[0] = 0;
     return 1;
 }
 

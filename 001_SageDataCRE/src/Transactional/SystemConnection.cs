@@ -12,6 +12,7 @@ using System.Data;
 using System.IO;
 
 using Sage.Configuration;
+using Sage.MINOVIO;
 
 namespace Sage.Data.CRE.Transactional {
 	/// <summary>

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Text.RegularExpressions;
+using Sage.LS1;
 
 namespace Sage.Data.CRE.Transactional {
 	

@@ -355,13 +355,6 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         }
 
         /// <summary>
-        /// Pay periods are not sent: the list is refused as the EntityRetrieval facade refuses it
-        /// </summary>
-        public EntityContainer<PayPeriod> GetPayPeriods(string userName, SecureString password, string dataFolderPath, string hashValue) {
-            throw new NotSupportedException();
-        }
-
-        /// <summary>
         /// Implements the IEntityRetrieval interface to retrieve all PayType information
         /// </summary>
         /// <param name="userName">the username</param>
