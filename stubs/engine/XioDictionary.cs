@@ -1,7 +1,8 @@
 // Stand-in for the record engine's dictionary (.DCT) of a data file. The stand-in's dictionary is plain XML:
 // <Dictionary FILE_DESCRIPTION=… APP_ABBR=… FILE_TYPE=… FILE_CODE=…> with <Field>, <Record>, <Header>, <Key>,
 // <ItemAlpha>, <Secure> and <Auth> elements whose attributes are the column names of the dictionary tables
-// (FIELD_NAME, RECORD_DESCRIPTION, …). Numbers (FIELD_ID, RECORD_ID, …) default to the element's position.
+// (FIELD_NAME, RECORD_DESCRIPTION, …). Numbers (FIELD_ID, RECORD_ID, …) default to the element's position; a field's
+// CLASS_TYPE/CLASS_NUM (1 and the header, 2 and the record) come from the START_FIELD/NUM_FIELDS ranges.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +52,10 @@ namespace Sage.Data.CRE.Transactional
             {
                 FieldDef f = _fields[i];
                 f.DataType = TypeOf(f);
+                foreach (HeadDef h in _headers)
+                    if (i + 1 >= h.StartField && i + 1 < h.StartField + h.NumFields) { f.ClassType = 1; f.ClassNum = h.HeaderID; }
+                foreach (RecordDef r in _records)
+                    if (i + 1 >= r.StartField && i + 1 < r.StartField + r.NumFields) { f.ClassType = 2; f.ClassNum = r.RecordID; }
                 _fields[i] = f;
             }
         }
