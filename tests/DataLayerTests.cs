@@ -252,6 +252,12 @@ namespace Tests
                 Assert.Equal(2, format.GetSectionCount(1));
                 Assert.Equal("100", format.GetSection(1, 0, 2, "4000-100"));
                 Assert.Equal("4000100", format.FormatField(2, 0, "4000100", true));
+
+                int count;
+                Assert.Equal("4000-100", SystemStoredProcedures.sp_getFormattedText("JCM_JOBS_MASTER_JOB", "GLACCT", "4000100", con.DataBridge, out count).Tables[0].Rows[0][0]);
+                Assert.Equal("4000100", SystemStoredProcedures.sp_getUnformattedText("JCM_JOBS_MASTER_JOB", "GLACCT", "4000-100", con.DataBridge, out count).Tables[0].Rows[0][0]);
+                Assert.Equal("100,200", string.Join(",", Array.ConvertAll(SystemStoredProcedures.sp_getRecordsLikeSectioned("JCM_JOBS_MASTER_JOB", "GLACCT", "JOB", "40",
+                    con.DataBridge, out count).Tables[0].Select("", "JOB"), r => r["JOB"])));
             }
         }
 

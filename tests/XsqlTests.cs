@@ -160,6 +160,7 @@ namespace Tests
                 tsDbCommand stream = Command(con, resourceDll + ";stream;Jobs.xsql;spJobCount");
                 stream.CommandType = CommandType.StoredProcedure;
                 Assert.Equal(3, stream.ExecuteScalar());
+
             }
         }
     
@@ -177,7 +178,7 @@ namespace Tests
             using (tsDbConnection con = Writable(CompanyFolder.Create()))
             {
                 Assert.Contains(Jobs, Column(Call(con, "sp_getTableNames"), "TABLE_NAME"));
-                Assert.Contains("JCM_JOB MASTER_MASTER_JOB", Column(Call(con, "sp_getDataTableNames"), "TableNames"));
+                Assert.Contains(Jobs, Column(Call(con, "sp_getDataTableNames"), "TableNames"));
                 DataTable fields = Call(con, "sp_getFieldDefinitions", "@TableName", Jobs);
                 Assert.Equal("JOB,JOBDESC,STATUS,CONTRACT,GLACCT,STARTDT,JDESC,JSTATUS,JADDR1,JADDR2,JCITY,JSTATE,JZIP,JSPHN,JFPHN,JPHN", Column(fields, "Name"));
                 Assert.Equal("System.Int16", fields.Rows[2]["DataType"]);
@@ -185,6 +186,13 @@ namespace Tests
                 Assert.Equal("X_RADIO", Column(Call(con, "sp_getFieldSchemaData", "@TableName", Jobs, "@Type", "DATA", "@FieldName", "STATUS"), "FieldType"));
                 Assert.Equal("JOB", Column(Call(con, "sp_getPrimaryKeys", "@TableName", Jobs, "@Type", "DATA"), "FieldName"));
                 Assert.Equal("0", Column(Call(con, "sp_getDefaultValues", "@TableName", Jobs), "STATUS"));
+                Assert.Equal("XJOB,EXTRA", Column(Call(con, "sp_getPrimaryKeys", "@TableName", "JCM_JOBS_EXTRA", "@Type", "DATA"), "FieldName"));
+                Assert.Equal("FLDCODE,SECTION,CSLEN,CNDESC", Column(Call(con, "sp_getSchemaData", "@TableName", "CTL_TS_SECTIONS", "@Type", "DATA"), "ColumnName"));
+                Assert.Equal("0", Column(Call(con, "sp_getDefaultValues", "@TableName", "CTL_TS_SECTIONS"), "CSLEN"));
+                tsDbCommand company = Command(con, "CTL_TS_COMPANY");
+                company.CommandType = CommandType.TableDirect;
+                using (IDataReader reader = company.ExecuteReader())
+                    Assert.Equal("COMPANY", Column(reader.GetSchemaTable(), "ColumnName"));
 
                 Assert.Equal("True", Column(Call(con, "sp_CursorCaching", "@On", true), "cursorCaching"));
                 Call(con, "sp_DataFileCaching", "@On", true);

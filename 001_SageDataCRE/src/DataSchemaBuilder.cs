@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Globalization;
+using System.IO;
 namespace Sage.Data.CRE
 {
 	/// <summary>
@@ -419,7 +420,9 @@ namespace Sage.Data.CRE
                         fileRow["FILE_DESCRIPTION"], fileRow["APP_ABBR"].ToString().ToUpper(),
                         fileRow["FILE_TYPE"].ToString().ToUpper());
                 }
-                fileRow[RootName] = string.Format("{0}{1}_{2}_", fileRow["APP_ABBR"].ToString().ToUpper(), fileRow["FILE_TYPE"].ToString().ToUpper(), fileRow["FILE_DESCRIPTION"].ToString().ToUpper());
+                string fName = fileRow["FILENAME"].ToString();
+                fName = fName.Substring(fName.LastIndexOf("\\") + 1);
+                fileRow[RootName] = string.Format("{0}_{1}_", Path.GetExtension(fName).TrimStart('.'), Path.GetFileNameWithoutExtension(fName)).ToUpper();
 
             }
         }
