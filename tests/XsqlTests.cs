@@ -161,6 +161,13 @@ namespace Tests
                 stream.CommandType = CommandType.StoredProcedure;
                 Assert.Equal(3, stream.ExecuteScalar());
 
+                tsDbCommand builtInByLibrary = Command(con, dll + ";Jobs.Procedures.JobQueries;sp_getTableNames");
+                builtInByLibrary.CommandType = CommandType.StoredProcedure;
+                Assert.Contains(Jobs, Column(Rows(builtInByLibrary), "TABLE_NAME"));
+                tsDbCommand unknown = Command(con, dll + ";Jobs.Procedures.JobQueries;spNoSuchProcedure");
+                unknown.CommandType = CommandType.StoredProcedure;
+                Assert.Equal("Unable to locate stored procedure method spNoSuchProcedure in Jobs.Procedures.JobQueries",
+                    Assert.Throws<DataException>(() => unknown.ExecuteReader()).Message);
             }
         }
     

@@ -455,7 +455,7 @@ namespace Sage.Data.CRE
                 //----------------------------------------------------------------------------
                 if (_systemStoredProceduresAssembly == null)
                 {
-                    _systemStoredProceduresAssembly = Assembly.LoadFile(Path.Combine(Paths.SharedFolder, tsDbCommand.SYSTEM_STOREDPROCEDURES));
+                    _systemStoredProceduresAssembly = typeof(SystemStoredProcedures).Assembly;
                 }
 
                 object systemProcedures = _systemStoredProceduresAssembly.CreateInstance("Sage.Data.CRE.SystemStoredProcedures");
