@@ -6,6 +6,7 @@ using Sage.Business.AOF;
 using Sage.Business.CRE;
 using Sage.Data.CRE;
 using Sage.Data.CRE.Transactional;
+using Sage.Data.MetaData;
 
 namespace Examples
 {
@@ -69,6 +70,9 @@ namespace Examples
                 catch (Exception e)
                 {
                     Console.WriteLine(args[i] + ": refused: " + e.Message);
+                    int n;
+                    if (int.TryParse(edit[0], out n) && n < table.Rows.Count)
+                        table.Rows[n].CancelEdit();
                 }
             }
             foreach (DataRow row in table.Rows)
@@ -93,23 +97,27 @@ namespace Examples
             log.RowHeadingColumns.Add(columns[0]);
             log.Activate(ws);
             Console.WriteLine("change log: " + ws.GetValue("Log") + "\n" + ws.GetValue("LogDetail"));
+            long logged = Length(Sage.Logging.LogEntry.LogFile);
             new SolvinorLogWriterAgent { LogWorkingSetKey = "Log", LogDetailWorkingSetKey = "LogDetail" }.Activate(ws);
-            Console.WriteLine("log entry written to " + Sage.Logging.LogEntry.LogFile);
+            Console.WriteLine((Length(Sage.Logging.LogEntry.LogFile) > logged ? "log entry written to " : "no log entry written to ") + Sage.Logging.LogEntry.LogFile);
 
             MetaDataTableBuilderAgent builder = new MetaDataTableBuilderAgent { DataTableName = "Built", SourceTableName = source };
             builder.Columns.AddRange(ToArray(columns));
             builder.Activate(ws);
             Console.WriteLine("built: " + string.Join(", ", Array.ConvertAll(ToArray(((DataTable)ws.GetValue("Built")).Columns), c => c.ColumnName + ":" + c.DataType.Name)));
 
+            StringCollection keys = new StringCollection();
+            new MetaDataLoader().GetMetaData(source).GetPrimaryKeys(keys);
             DataSet family = new DataSet();
             DataTable parent = family.Tables.Add("Parent"), child = family.Tables.Add("Child");
-            parent.Columns.Add(columns[0], table.Columns[0].DataType);
+            foreach (DataColumn c in table.Columns)
+                parent.Columns.Add(c.ColumnName, c.DataType);
             child.Columns.Add("Line", typeof(int));
-            child.Columns.Add(columns[0], table.Columns[0].DataType);
-            family.Relations.Add(parent.Columns[0], child.Columns[1]);
+            child.Columns.Add(keys[0], table.Columns[keys[0]].DataType);
+            family.Relations.Add(parent.Columns[keys[0]], child.Columns[1]);
             ((IEntityRulesAgent)new ForeignKeyNewRowAssignmentAgent()).Activate(ws, child);
-            parent.ExtendedProperties["FOCUS_ROW"] = parent.Rows.Add(table.Rows[0][0]);
-            Console.WriteLine("new child row gets " + columns[0] + "=" + child.NewRow()[columns[0]]);
+            parent.ExtendedProperties["FOCUS_ROW"] = parent.Rows.Add(table.Rows[0].ItemArray);
+            Console.WriteLine("new child row gets " + keys[0] + "=" + child.NewRow()[keys[0]]);
 
             new DataFolderConfigurationAgentFactory();
             string file = System.IO.Path.GetFileName(Gateway(folder, source));
@@ -136,6 +144,11 @@ namespace Examples
             foreach (string f in System.IO.Directory.GetFiles(folder, "*." + source.Substring(0, 3)))
                 return f;
             return source;
+        }
+
+        static long Length(string file)
+        {
+            return System.IO.File.Exists(file) ? new System.IO.FileInfo(file).Length : 0;
         }
 
         static DataColumn[] ToArray(DataColumnCollection c)

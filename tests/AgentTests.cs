@@ -60,6 +60,8 @@ namespace Tests
             _table.Rows[0]["GLACCT"] = "4000555";
             Assert.Equal("4000-555", _table.Rows[0]["GLACCT"]);
             Assert.Equal("4000555", new FormattingService().UnformatText(Jobs, "GLACCT", "4000-555"));
+            _table.Rows[1]["GLACCT"] = "400-05556";
+            Assert.Equal("4000-5556", _table.Rows[1]["GLACCT"]);
         }
 
         [Fact]
@@ -152,13 +154,14 @@ namespace Tests
         {
             DataSet set = new DataSet();
             DataTable parent = set.Tables.Add("P"), child = set.Tables.Add("C");
+            parent.Columns.Add("JOBDESC");
             parent.Columns.Add("JOB");
             child.Columns.Add("LINE");
             child.Columns.Add("JOB");
-            set.Relations.Add(parent.Columns[0], child.Columns[1]);
+            set.Relations.Add(parent.Columns["JOB"], child.Columns[1]);
             ((IEntityRulesAgent)new ForeignKeyNewRowAssignmentAgent()).Activate(_ws, child);
             Assert.Throws<DataException>(() => child.NewRow());
-            parent.ExtendedProperties["FOCUS_ROW"] = parent.Rows.Add("200");
+            parent.ExtendedProperties["FOCUS_ROW"] = parent.Rows.Add("Bridge", "200");
             Assert.Equal("200", child.NewRow()["JOB"]);
         }
 

@@ -60,7 +60,7 @@ namespace Sage.Business.CRE
                         {
                             if (fk.Columns.GetLength(0) == 1)
                             {
-                                e.Row[fk.Columns[0]] = ((DataRow)fk.RelatedTable.ExtendedProperties[FOCUS_ROW])[fk.RelatedTable.Columns[0]];
+                                e.Row[fk.Columns[0]] = ((DataRow)fk.RelatedTable.ExtendedProperties[FOCUS_ROW])[fk.RelatedColumns[0]];
                             }
                         }
                         else

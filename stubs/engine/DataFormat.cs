@@ -1,6 +1,7 @@
 // Stand-in for the record engine's field formatter. A field code's sections and their lengths are the
 // "Sections" records (FLDCODE, SECTION, CSLEN) of the data folder's control file TS.CTL; a field that holds all
-// sections (section number 0) is shown with its sections joined by '-'.
+// sections (section number 0) is shown with its sections joined by '-', the separators typed taken out first; what lies
+// past the last section stays in the last section.
 using System;
 using System.Collections.Generic;
 
@@ -39,7 +40,10 @@ namespace Sage.Data.CRE.Transactional
         {
             if (section != 0 || GetNumSections(folder, code) < 2)
                 return data;
-            return string.Join(Separator, Split(folder, code, data).ToArray()).TrimEnd(Separator[0]);
+            string text = UnformatField(folder, code, section, data);
+            List<string> pieces = Split(folder, code, text);
+            pieces[pieces.Count - 1] += text.Substring(string.Concat(pieces.ToArray()).Length);
+            return string.Join(Separator, pieces.ToArray()).TrimEnd(Separator[0]);
         }
 
         public string UnformatField(IVirtualDataFolder folder, int code, int section, string data)
