@@ -11,7 +11,7 @@ using static Tests.MenuFiles;
 namespace Tests
 {
     /// <summary>Part 003 on menu and inquiry files written under a fresh application data folder (TS_APPDATA); the installed
-    /// applications are those of the shipped applications table (AR, GL, JC), security starts from the shipped tables.</summary>
+    /// applications are those of the shipped applications table (AR, GL, JC, PR, AP, EQ), security starts from the shipped tables.</summary>
     public class ReportingTests
     {
         readonly string appData = Path.Combine(Path.GetTempPath(), "appdata-" + Guid.NewGuid().ToString("N"));
@@ -114,19 +114,22 @@ namespace Tests
         {
             Write(Report("JC.mnu"), true, D("Job Cost Summary", "Job Reports"), D("Job Status", ""), D("Cost Variance", "Job Reports"));
             Write(Inquiry("AR.inq"), false, D("Customer Inquiry", ""));
+            Write(Inquiry("EQ.inq"), false, D("Unit Inquiry", ""));
             SecuritySynchronizer.SynchronizeReports("JC");
             SecuritySynchronizer.SynchronizeInquiries();
 
             DataTable activities = Table("Activities");
-            Assert.Equal(new[] { "JC - Job Cost Summary.Report JC6010", "JC - Cost Variance.Report JC6011", "JC - Job Status.Report JC6012", "AR - Customer Inquiry.Inq AR5010" },
+            Assert.Equal(new[] { "JC - Job Cost Summary.Report JC6010", "JC - Cost Variance.Report JC6011", "JC - Job Status.Report JC6012", "AR - Customer Inquiry.Inq AR5010", "EQ - Unit Inquiry.Inq EQ5010" },
                 activities.Rows.Cast<DataRow>().Select(r => r["ActivityName"] + " " + r["AlternateActivityId"]));
             DataTable categories = Table("ActivityCategories");
             Assert.Equal(new[] { "JC - Job Cost Summary.Report 13 14", "JC - Cost Variance.Report 15 16", "JC - Job Status.Report 17 18" },
                 categories.Select("ParentActivityCategoryId = 'cat-jc-r'", "LeftNumber").Select(r => r["ActivityCategoryName"] + " " + r["LeftNumber"] + " " + r["RightNumber"]));
-            Assert.Equal("1 22", string.Join(" ", categories.Select("ActivityCategoryName = 'Reports and Inquiries'")[0].ItemArray.Skip(8)));
-            Assert.Equal(4, Table("CategoryActivities").Rows.Count);
-            Assert.Equal(4, Table("RoleActivities").Select("RoleId = 'role-admin'").Length);
-            Assert.Equal(4, Table("RoleCategories").Select("RoleId = 'role-admin'").Length);
+            Assert.Equal("1 36", string.Join(" ", categories.Select("ActivityCategoryName = 'Reports and Inquiries'")[0].ItemArray.Skip(8)));
+            DataRow unit = categories.Select("ActivityCategoryName = 'EQ - Unit Inquiry.Inq'")[0];
+            Assert.Equal("cat-eq-i 33 34", unit["ParentActivityCategoryId"] + " " + unit["LeftNumber"] + " " + unit["RightNumber"]);
+            Assert.Equal(5, Table("CategoryActivities").Rows.Count);
+            Assert.Equal(5, Table("RoleActivities").Select("RoleId = 'role-admin'").Length);
+            Assert.Equal(5, Table("RoleCategories").Select("RoleId = 'role-admin'").Length);
         }
 
         [Fact]
