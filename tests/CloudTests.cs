@@ -18,8 +18,8 @@ namespace Tests
 
         static readonly string AppData = CloudSecurity.Create(Path.Combine(Dir, "AppData"), true,
             "1|ADMIN|admin", "1|JSMITH|field", "1|GONE|x|True", "1|LOCKED|x|False|True", "1|OLD|x|False|False|2001-01-01",
-            "2|ADMIN|Application Administrator", "2|FIELD|Field staff", "3|ADMIN|ADMIN", "3|JSMITH|FIELD",
-            "4|FIELD|Company1|" + Folder("Company1"), "4|OFFICE|Company2|" + Folder("Company2"), "5|Company One|" + Folder("Company1"), "5|Company Two|" + Folder("Company2"));
+            "2|ADMIN|Application Administrator", "2|FIELD|Field staff", "2|SITE|Site staff", "3|ADMIN|ADMIN", "3|JSMITH|FIELD", "3|JSMITH|SITE",
+            "4|FIELD|Company1|" + Folder("Company1"), "4|SITE|Company1|" + Folder("Company1"), "4|OFFICE|Company2|" + Folder("Company2"), "5|Company One|" + Folder("Company1"), "5|Company Two|" + Folder("Company2"));
 
         public CloudTests()
         {

@@ -171,7 +171,8 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts
         public RequestReportResponse(IEnumerable<ErrorInformation> errors, TimeSpan? retryAfter, IEnumerable<string> traces) : base(errors, retryAfter, traces) { }
     }
 
-    /// <summary>A data folder the user may use: the company name and the folder path.</summary>
+    /// <summary>A data folder the user may use: the company name and the folder path; two are equal where their connection
+    /// information is.</summary>
     public class Connection
     {
         public Connection(string name, string connectionInformation, string displayableConnectionInformation)
@@ -183,6 +184,15 @@ namespace Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts
         public string Name { get; set; }
         public string ConnectionInformation { get; private set; }
         public string DisplayableConnectionInformation { get; private set; }
+        public override bool Equals(object obj)
+        {
+            Connection other = obj as Connection;
+            return other != null && other.ConnectionInformation == ConnectionInformation;
+        }
+        public override int GetHashCode()
+        {
+            return (ConnectionInformation ?? "").GetHashCode();
+        }
     }
 
     public abstract class Entity : IExtensibleDataObject
