@@ -17,7 +17,7 @@ namespace Examples
 {
     /// <summary>
     /// The host of part 008: one form with each control over a small colour table.
-    /// <c>crecontrols [list|textlist|cell|wait|dropdown|sort|checklist] [screenshot.png]</c> runs the step after
+    /// <c>crecontrols [list|textlist|cell|wait|dropdown|checklist] [screenshot.png]</c> runs the step after
     /// the form shows, takes the screenshot and closes; with no step the form stays open.
     /// </summary>
     static class CreControls

@@ -145,6 +145,8 @@ namespace Tests
             rect = list.Grid.ViewLayout.RangeInfoToRectangle(GridRangeInfo.Cell(0, 1));
             ClickAt(list.Grid, rect.X + 2, rect.Y + 2);
             Assert.Equal("1", list.Grid[1, 1].Text);
+            // best fit now searches the sorted column
+            Assert.Equal(2, combo.FindItem("3"));
             form.Close();
         }
 

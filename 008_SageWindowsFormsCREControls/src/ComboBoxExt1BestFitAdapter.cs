@@ -245,7 +245,7 @@ namespace Sage.Windows.Forms.CRE.Controls
                 {
                     displayMemberColumn = col;
                 }
-                if (list.Grid[0, col].Tag is ListSortDirection)
+                if (list.Grid.GetViewStyleInfo(0, col).Tag is ListSortDirection)
                 {
                     column = col;
                     break;
