@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security;
 using Interop.tsDataFileManager;
 using Interop.tsGoldDataConnection;
 using Interop.tsGoldSuiteManager;
@@ -11,14 +12,15 @@ using Sage.ApplicationServices.UI;
 using Sage.CRE.CloudConnector.Integration.Interfaces.DataContracts;
 using Sage.Data.CRE;
 using Sage.Data.CRE.Transactional;
+using Sage.MINOVIO.CloudIntegration;
 using Sage.MINOVIO.CloudIntegration.EntityPosting;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Posting time entries to payroll and production units to job cost (part 009), from behind the licence
-    /// check: the suite manager refuses every developer ID, so each test hands the service what its BeginBatch sets
-    /// after the check (factory, data file manager, transaction manager with an open batch) and drives the rest.</summary>
+    /// <summary>Posting time entries to payroll and production units to job cost (part 009): the suite manager refuses
+    /// every developer ID, which the host is told; behind that licence check each test hands the service what its
+    /// BeginBatch sets after the check (factory, data file manager, transaction manager with an open batch) and drives the rest.</summary>
     public class PostingTests
     {
         const string Batch = "7";
@@ -90,18 +92,25 @@ namespace Tests
         }
 
         [Fact]
-        public void WithoutARegisteredDeveloperIdEveryTimeEntryIsRefused()
+        public void WithoutARegisteredDeveloperIdEveryEntryIsRefusedAndTheHostIsToldWhy()
         {
             string dir = Company();
-            PayrollService payroll = new PayrollService("", "", dir) { Errors = new List<ErrorInformation>(), Traces = new List<string>() };
+            SecureString admin = new SecureString();
+            foreach (char c in "admin")
+                admin.AppendChar(c);
 
-            Assert.False(payroll.SendTransactionsToPayroll(new[] { Time("1001", "1000-100", "2200-010", 8), Time("1002", "", "", 4) }));
+            var time = new EntityPostingService().PostTimeEntry("ADMIN", admin, dir, new[] { Time("1001", "1000-100", "2200-010", 8), Time("9999", "", "", 4) });
+            var units = new EntityPostingService().PostProductionUnit2Entry("ADMIN", admin, dir, new[] { new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "2200-010", ReportUnit = 1 } });
 
-            Assert.Empty(payroll.AcceptedTimeEntries);
-            Assert.All(payroll.RejectedTimeEntries, r => Assert.Equal("Unable to configure Payroll to accept time.", r.ErrorInfo.RawErrorMessage));
-            Assert.Equal(2, payroll.RejectedTimeEntries.Count);
-            Assert.Contains(payroll.Errors, e => e.RawErrorMessage.Contains("is not registered"));
+            Assert.False(time.Succeeded);
+            Assert.Empty(time.AcceptedPostings);
+            Assert.Equal(new[] { "Unable to configure Payroll to accept time.", "Unable to configure Payroll to accept time." }, time.RejectedPostings.Select(r => r.ErrorInfo.RawErrorMessage));
+            Assert.Contains("The developer ID 'YOUR_DEVELOPER_ID' is not registered", time.Errors.Single().RawErrorMessage);
+            Assert.False(units.Succeeded);
+            Assert.Equal("Unable to configure Job Cost to accept transactions.", units.RejectedPostings.Single().ErrorInfo.RawErrorMessage);
+            Assert.Contains("The developer ID 'YOUR_DEVELOPER_ID' is not registered", units.Errors.Single().RawErrorMessage);
             Assert.Empty(DataFileManagerClass.Rows(Path.Combine(dir, "NEW.PRT"), 1));
+            Assert.Empty(DataFileManagerClass.Rows(Path.Combine(dir, "NEW.JCT"), 1));
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 // Stand-in for the suite manager (object factory and factory manager of the accounting business layers). Objects
 // asked for by ProgID (or by class id) are the stand-in classes of the business layers, working on the data folder
 // of the suite manager's data connection. The developer-ID and library-key check stays in force: no ID and no key
-// is accepted, so InitializeSecurity and SetLibraryKey always refuse.
+// is accepted, so InitializeSecurity and SetLibraryKey always refuse. As the real one, it is a COM object (the callers
+// release it with Marshal.FinalReleaseComObject): it derives from a [ComImport] class, and its static constructor gives
+// that class an empty COM object in place of a registered one; the members below run as written.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -18,8 +20,16 @@ namespace Interop.tsGoldSuiteManager
     void InitializeSecurity();
   }
 
-  public class SuiteManagerClass : IGoldSuiteManager, IObjectFactory, IFactoryManager
+  [ComImport, Guid("6E1B3B40-2C57-4C2E-9B1D-0A8E2F6C7D04")]
+  public class SuiteManager { }
+
+  public class SuiteManagerClass : SuiteManager, IGoldSuiteManager, IObjectFactory, IFactoryManager
   {
+    static SuiteManagerClass()
+    {
+      ExtensibleClassFactory.RegisterObjectCreationCallback(outer => Marshal.GetIUnknownForObject(new object()));
+    }
+
     string _developerId;
     Dictionary<string, IObjectInitializer> _initializers = new Dictionary<string, IObjectInitializer>();
 
