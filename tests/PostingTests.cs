@@ -25,42 +25,19 @@ namespace Tests
     {
         const string Batch = "7";
 
-        /// <summary>A company folder (TS.CTL field sections 4+3 for correspondence code 1) with employees 1001 and 1002,
-        /// pay ID 1, job 1000100 with cost code 2200010 (job and cost code formatted by code 1), NEW.PRT and NEW.JCT.</summary>
+        /// <summary>A company folder made from the shipped dictionaries (tests/CloudCompany.cs: employees 1001 to 1003, pay IDs
+        /// REG, OT and VAC, job 200 with cost code 02-100, …) with NEW.PRT and NEW.JCT.</summary>
         static string Company()
         {
-            string dir = CompanyFolder.Create();
-            Make(dir, "MASTER.PRM", "PRM.DCT", "<Dictionary APP_ABBR='PR' FILE_TYPE='M' FILENAME='MASTER.PRM'><Field FIELD_NAME='EMPID' FIELD_TYPE='X_ALPHA' BYTES='11'/>" +
-                "<Field FIELD_NAME='ENAME' FIELD_TYPE='X_ALPHA' BYTES='30'/><Record RECORD_DESCRIPTION='Employee' START_FIELD='1' NUM_FIELDS='2' NUM_KEY_FIELDS='1'/></Dictionary>");
-            Make(dir, "SYSTEM.PRS", "PRS.DCT", "<Dictionary APP_ABBR='PR' FILE_TYPE='S' FILENAME='SYSTEM.PRS'><Field FIELD_NAME='PPAYID' FIELD_TYPE='X_ALPHA' BYTES='3'/>" +
-                "<Field FIELD_NAME='PDESC' FIELD_TYPE='X_ALPHA' BYTES='30'/><Record RECORD_DESCRIPTION='Pay ID' START_FIELD='1' NUM_FIELDS='2' NUM_KEY_FIELDS='1'/></Dictionary>");
-            string code = "FIELD_TYPE='X_ALPHA' BYTES='10' FORMATTED='1' CORRESPONDENCE_CODE='1'";
-            Make(dir, "MASTER.JCM", "JCM.DCT", "<Dictionary APP_ABBR='JC' FILE_TYPE='M' FILENAME='MASTER.JCM'><Field FIELD_NAME='JOB' " + code + "/>" +
-                "<Field FIELD_NAME='XJOB' " + code + "/><Field FIELD_NAME='EXTRA' FIELD_TYPE='X_ALPHA' BYTES='10'/>" +
-                "<Field FIELD_NAME='PJOB' " + code + "/><Field FIELD_NAME='PEXTRA' FIELD_TYPE='X_ALPHA' BYTES='10'/><Field FIELD_NAME='PHASE' " + code + "/>" +
-                "<Record RECORD_DESCRIPTION='Job' START_FIELD='1' NUM_FIELDS='1' NUM_KEY_FIELDS='1'/><Record RECORD_DESCRIPTION='Extra' START_FIELD='2' NUM_FIELDS='2' NUM_KEY_FIELDS='2'/>" +
-                "<Record RECORD_DESCRIPTION='Cost Code' START_FIELD='4' NUM_FIELDS='3' NUM_KEY_FIELDS='3'/></Dictionary>");
-            Make(dir, "NEW.PRT", "PRT.DCT", null);
-            Make(dir, "NEW.JCT", "JCT.DCT", null);
-            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.PRM"), 1, new Dictionary<string, object> { { "EMPID", "1001" } }, "");
-            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.PRM"), 1, new Dictionary<string, object> { { "EMPID", "1002" } }, "");
-            DataFileManagerClass.Insert(Path.Combine(dir, "SYSTEM.PRS"), 1, new Dictionary<string, object> { { "PPAYID", "1" } }, "");
-            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.JCM"), 1, new Dictionary<string, object> { { "JOB", "1000100" } }, "");
-            DataFileManagerClass.Insert(Path.Combine(dir, "MASTER.JCM"), 3, new Dictionary<string, object> { { "PJOB", "1000100" }, { "PHASE", "2200010" } }, "");
+            string dir = CloudCompany.Create(Path.Combine(Path.GetTempPath(), "posting-" + Guid.NewGuid().ToString("N")));
+            foreach (string file in new[] { "NEW.PRT", "NEW.JCT" })
+            {
+                XioDataFile data = new XioDataFile(null);
+                data.Create(Path.Combine(dir, file), Path.GetExtension(file).Substring(1) + ".DCT", 0, 1, 0, CursorMode.ReadWrite);
+                data.Close();
+            }
             new PublishCompanyInformation().PublishCompany("", dir, "", "");
             return dir;
-        }
-
-        static void Make(string dir, string file, string dictionary, string xml)
-        {
-            if (xml != null)
-            {
-                dictionary = Path.Combine(dir, dictionary);
-                File.WriteAllText(dictionary, xml);
-            }
-            XioDataFile data = new XioDataFile(null);
-            data.Create(Path.Combine(dir, file), dictionary, 0, 1, 0, CursorMode.ReadWrite);
-            data.Close();
         }
 
         /// <summary>Sets what BeginBatch sets after the licence check and opens batch 7.</summary>
@@ -87,7 +64,7 @@ namespace Tests
 
         static TimeEntry Time(string employee, string job, string costCode, decimal? hours)
         {
-            return new TimeEntry { EmployeeUniqueIdentifier = employee, PayTypeUniqueIdentifier = "1", JobUniqueIdentifier = job, CostCodeUniqueIdentifier = costCode,
+            return new TimeEntry { EmployeeUniqueIdentifier = employee, PayTypeUniqueIdentifier = "REG", JobUniqueIdentifier = job, CostCodeUniqueIdentifier = costCode,
                 PeriodEndDate = new DateTime(2024, 5, 5), WorkDate = new DateTime(2024, 5, 1), Hours = hours };
         }
 
@@ -99,8 +76,8 @@ namespace Tests
             foreach (char c in "admin")
                 admin.AppendChar(c);
 
-            var time = new EntityPostingService().PostTimeEntry("ADMIN", admin, dir, new[] { Time("1001", "1000-100", "2200-010", 8), Time("9999", "", "", 4) });
-            var units = new EntityPostingService().PostProductionUnit2Entry("ADMIN", admin, dir, new[] { new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "2200-010", ReportUnit = 1 } });
+            var time = new EntityPostingService().PostTimeEntry("ADMIN", admin, dir, new[] { Time("1001", "200", "02-100", 8), Time("9999", "", "", 4) });
+            var units = new EntityPostingService().PostProductionUnit2Entry("ADMIN", admin, dir, new[] { new ProductionUnit2 { JobUniqueIdentifier = "200", CostCodeUniqueIdentifier = "02-100", ReportUnit = 1 } });
 
             Assert.False(time.Succeeded);
             Assert.Empty(time.AcceptedPostings);
@@ -114,20 +91,22 @@ namespace Tests
         }
 
         [Fact]
-        public void TimeEntriesGoToThePayrollBatchAndUnknownEmployeesOrJobsAreRejected()
+        public void TimeEntriesGoToThePayrollBatchAndUnknownEmployeesJobsOrPayIdsAreRejected()
         {
             string dir = Company();
             PayrollService payroll = BehindLicenceCheck(new PayrollService("", "", dir), dir, "Solvinor.PRBusinessLayer.PRTransactionManager");
-            TimeEntry good = Time("1001", "1000-100", "2200-010", 8);
+            TimeEntry good = Time("1001", "200", "02-100", 8);
             good.Notes = new[] { new Note { NoteDate = new DateTime(2024, 5, 1, 16, 0, 0), User = "JSMITH", Content = "Formwork" } };
+            TimeEntry unknownPayId = Time("1002", "", "", 2);
+            unknownPayId.PayTypeUniqueIdentifier = "XX";
 
-            Assert.True(payroll.SendTransactionsToPayroll(new[] { good, Time("9999", "", "", 4), Time("1002", "1000-999", "", 2) }));
+            Assert.True(payroll.SendTransactionsToPayroll(new[] { good, Time("9999", "", "", 4), Time("1002", "777", "", 2), unknownPayId }));
 
             Assert.Equal(new[] { good }, payroll.AcceptedTimeEntries);
-            Assert.Equal(new[] { "Employee '9999' does not exist.", "Job '1000999' does not exist." },
+            Assert.Equal(new[] { "Employee '9999' does not exist.", "Job '777' does not exist.", "Pay ID 'XX' does not exist." },
                 payroll.RejectedTimeEntries.Select(r => r.ErrorInfo.RawErrorMessage));
             var row = DataFileManagerClass.Rows(Path.Combine(dir, "NEW.PRT"), 1).Single();
-            Assert.Equal(new object[] { Batch, "1001", "1000100", "2200010", 8.0, "1" }, new[] { row["BATCH"], row["EMPID"], row["JOB"], row["PHASE"], row["UNITS"], row["PAYID"] });
+            Assert.Equal(new object[] { Batch, "1001", "200", "02-100", 8.0, "REG" }, new[] { row["BATCH"], row["EMPID"], row["JOB"], row["PHASE"], row["UNITS"], row["PAYID"] });
             Assert.Contains("Formwork", (string)row[""]);
             Assert.Contains(payroll.Traces, t => t.Contains("added to batch 7"));
         }
@@ -139,14 +118,14 @@ namespace Tests
             JobCostService jobCost = BehindLicenceCheck(new JobCostService("", "", dir), dir, "Solvinor.JobCost.JCTransactionManager");
             typeof(JobCostService).GetField("m_fs", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(jobCost, new Sage.Business.CRE.FormattingService());
             var date = new DateTime(2024, 5, 1);
-            var units = new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "2200-010", ReportDate = date, ReportUnit = 120 };
-            var percent = new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "2200-010", ReportDate = date, ReportUnit = 40, IsPercentageComplete = true };
-            var unknown = new ProductionUnit2 { JobUniqueIdentifier = "1000-100", CostCodeUniqueIdentifier = "9900-000", ReportDate = date, ReportUnit = 1 };
+            var units = new ProductionUnit2 { JobUniqueIdentifier = "200", CostCodeUniqueIdentifier = "02-100", ReportDate = date, ReportUnit = 120 };
+            var percent = new ProductionUnit2 { JobUniqueIdentifier = "200", CostCodeUniqueIdentifier = "02-100", ReportDate = date, ReportUnit = 40, IsPercentageComplete = true };
+            var unknown = new ProductionUnit2 { JobUniqueIdentifier = "200", CostCodeUniqueIdentifier = "99-999", ReportDate = date, ReportUnit = 1 };
 
             Assert.True(jobCost.SendTransactionsToJobCost(new[] { units, percent, unknown }));
 
             Assert.Equal(new[] { units, percent }, jobCost.AcceptedProductionUnits);
-            Assert.Equal("Cost code '9900000' does not exist for job '1000100'.", jobCost.RejectedProductionUnits.Single().ErrorInfo.RawErrorMessage);
+            Assert.Equal("Cost code '99-999' does not exist for job '200'.", jobCost.RejectedProductionUnits.Single().ErrorInfo.RawErrorMessage);
             var rows = DataFileManagerClass.Rows(Path.Combine(dir, "NEW.JCT"), 1);
             // Units in place carry units and an accounting date; percent complete carries the percentage as the amount.
             Assert.Equal(new object[] { 17, 120.0, 0.0, date }, new[] { Convert.ToInt32(rows[0]["TTYPE"]), rows[0]["UNITS"], rows[0]["AMOUNT"], rows[0]["ADATE"] });

@@ -53,9 +53,9 @@ namespace Interop.PRBusinessLayer
     protected override string Add(object data)
     {
       PRTransactionDataClass t = (PRTransactionDataClass)data;
-      if (!Files.Exists("MASTER.PRM", 1, "EMPID", t.Employee ?? ""))
+      if (!Files.Exists("MASTER.PRM", "EMPID", t.Employee ?? ""))
         throw new COMException(string.Format("Employee '{0}' does not exist.", t.Employee));
-      if (!Files.Exists("SYSTEM.PRS", 1, "PPAYID", t.PayID ?? ""))
+      if (!Files.Exists("SYSTEM.PRS", "PPAYID", t.PayID ?? ""))
         throw new COMException(string.Format("Pay ID '{0}' does not exist.", t.PayID));
       if (!string.IsNullOrEmpty(t.Job))
         CheckCostCode(t.Job, t.Extra, t.CostCode);

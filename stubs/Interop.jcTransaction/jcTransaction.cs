@@ -93,11 +93,11 @@ namespace Interop.jcTransaction
 
     protected void CheckCostCode(string job, string extra, string costCode)
     {
-      if (!Files.Exists("MASTER.JCM", 1, "JOB", job ?? ""))
+      if (!Files.Exists("MASTER.JCM", "JOB", job ?? ""))
         throw new COMException(string.Format("Job '{0}' does not exist.", job));
-      if (!string.IsNullOrEmpty(extra) && !Files.Exists("MASTER.JCM", 2, "XJOB", job, "EXTRA", extra))
+      if (!string.IsNullOrEmpty(extra) && !Files.Exists("MASTER.JCM", "XJOB", job, "EXTRA", extra))
         throw new COMException(string.Format("Extra '{0}' does not exist for job '{1}'.", extra, job));
-      if (!string.IsNullOrEmpty(costCode) && !Files.Exists("MASTER.JCM", 3, "PJOB", job, "PEXTRA", extra ?? "", "PHASE", costCode))
+      if (!string.IsNullOrEmpty(costCode) && !Files.Exists("MASTER.JCM", "PJOB", job, "PEXTRA", extra ?? "", "PHASE", costCode))
         throw new COMException(string.Format("Cost code '{0}' does not exist for job '{1}'.", costCode, job));
     }
   }

@@ -115,13 +115,18 @@ namespace Interop.tsDataFileManager
     /// <summary>The path of a data file of the folder (e.g. NEW.PRT).</summary>
     public string PathOf(string fileName) { return Path.Combine(_factory.DataFolder, fileName); }
 
-    /// <summary>Whether a record type of a data file holds a record with the key values given (name, value, …).</summary>
-    public bool Exists(string fileName, int recordNum, params object[] namesAndValues)
+    /// <summary>Whether a data file holds a record with the key values given (name, value, …), in the record type that
+    /// holds the first field named.</summary>
+    public bool Exists(string fileName, params object[] namesAndValues)
     {
       if (!_open)
         throw new COMException("The data files are not open.");
       if (!File.Exists(PathOf(fileName)))
         return false;
+      XioDictionary dictionary = new XioDictionary(PathOf(fileName));
+      int field = dictionary.GetFieldNum((string)namesAndValues[0]), recordNum = 1;
+      while (field >= dictionary.GetRecordDef(recordNum).StartField + dictionary.GetRecordDef(recordNum).NumFields)
+        recordNum++;
       return Use(PathOf(fileName), recordNum, record =>
       {
         for (int i = 0; i < namesAndValues.Length; i += 2)
