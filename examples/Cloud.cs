@@ -43,11 +43,22 @@ namespace Examples
                     break;
                 case "light-reports":
                     // Part 012's own public calls, which the host does not make: the light list and the list as XML.
-                    using (Sage.MINOVIO.CloudIntegration.Common.DataConnectionProvider connection = new Sage.MINOVIO.CloudIntegration.Common.DataConnectionProvider(user, password, folder))
-                    using (Sage.MINOVIO.ReportAccessor.ReportListBuilder builder = new Sage.MINOVIO.ReportAccessor.ReportListBuilder(user, password, folder))
+                    try
                     {
-                        connection.EstablishConnection();
-                        response = new { Reports = builder.BuildReportListNoParamsNoFiles(), Xml = builder.BuildReportListElement()?.ToXML() };
+                        using (Sage.MINOVIO.CloudIntegration.Common.DataConnectionProvider connection = new Sage.MINOVIO.CloudIntegration.Common.DataConnectionProvider(user, password, folder))
+                        using (Sage.MINOVIO.ReportAccessor.ReportListBuilder builder = new Sage.MINOVIO.ReportAccessor.ReportListBuilder(user, password, folder))
+                        {
+                            connection.EstablishConnection();
+                            response = new { Reports = builder.BuildReportListNoParamsNoFiles(), Xml = builder.BuildReportListElement()?.ToXML() };
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        // A refused sign-in or folder is answered as the report list answers it.
+                        List<ErrorInformation> errors = new List<ErrorInformation>();
+                        List<string> traces = new List<string>();
+                        Sage.MINOVIO.CloudIntegration.Common.CloudUtility.FormatExceptionText(e, "", ref errors, ref traces);
+                        response = new ReportListResponse(errors, new TimeSpan(0, 5, 0), traces);
                     }
                     break;
                 case "post-time": response = new EntityPostingService().PostTimeEntry(user, password, folder, ReadEntries<TimeEntry>(args[4], user)); break;
