@@ -17,25 +17,35 @@ namespace Tests
     {
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
         static readonly string Company = CompanyFolder.Create();
+        static readonly string Vendors = CloudCompany.Create(Path.Combine(Dir, "Vendors"));
 
         static readonly string AppData = CloudSecurity.Create(Path.Combine(Dir, "AppData"), true,
             "1|ADMIN|admin", "2|ADMIN|Application Administrator", "3|ADMIN|ADMIN",
             "1|JSMITH|field", "2|FIELD|Field staff", "3|JSMITH|FIELD", "4|FIELD|Company|" + Company + Path.DirectorySeparatorChar, "5|Company|" + Company + Path.DirectorySeparatorChar,
-            "6|JC - Job List.Report|Job List|JC6010|Job List", "6|JC - Job Costs.Report|Job Costs|JC6011|Job Costs", "7|ADMIN|JC - Job List.Report");
+            "6|JC - Job List.Report|Job List|JC6010|Job List", "6|JC - Job Costs.Report|Job Costs|JC6011|Job Costs", "7|ADMIN|JC - Job List.Report",
+            "1|CLERK|ap", "2|AP|Payables", "3|CLERK|AP", "4|AP|Vendors|" + Vendors + Path.DirectorySeparatorChar, "5|Vendors|" + Vendors + Path.DirectorySeparatorChar,
+            "6|AP - Vendor List.Report|Vendor List|AP6010|Vendor List", "6|AP - Vendor Items.Report|Vendor Items|AP6011|Vendor Items", "7|AP|AP - Vendor List.Report", "7|AP|AP - Vendor Items.Report");
 
         /// <summary>The Job Cost menu: Job List (a design with a prompt and the job filter) and Job Costs, which no role may run.</summary>
         static readonly string Menu = MenuFiles.Write(Path.Combine(AppData, "Accounting", "Report", "JC.mnu"), true,
             MenuFiles.D("Job List", "Job Reports", 2, Design("List.rpt", "Code", "JCM_JOBS_MASTER_JOB Jobs")), MenuFiles.D("Job Costs", "Job Reports", 2, Design("Costs.rpt", "Code", "JCM_JOBS_MASTER_JOB Jobs")));
 
+        /// <summary>The Accounts Payable menu of the user CLERK: Vendor List (the vendor record in the code mode) and Vendor Items,
+        /// which also reads a file type that TS.NAM does not register.</summary>
+        static readonly string ApMenu = MenuFiles.Write(Path.Combine(AppData, "Accounting", "Report", "AP.mnu"), true,
+            MenuFiles.D("Vendor List", "Vendor Reports", 2, Design("Vendors.rpt", "Code", "APM_MASTER_VENDOR Vendors")),
+            MenuFiles.D("Vendor Items", "Vendor Reports", 2, Design("Items.rpt", "Code", "APM_MASTER_VENDOR Vendors", "XYZ_MASTER_ITEM Items")));
+
         public ReportTests()
         {
             Environment.SetEnvironmentVariable("TS_APPDATA", AppData);
+            Environment.SetEnvironmentVariable("TSPATH_ROOT", Sage.Configuration.PathRegistrar.Root);
         }
 
-        static SecureString Admin()
+        static SecureString Admin(string password = "admin")
         {
             SecureString s = new SecureString();
-            foreach (char c in "admin")
+            foreach (char c in password)
                 s.AppendChar(c);
             return s;
         }
@@ -176,6 +186,24 @@ namespace Tests
             response = new Sage.MINOVIO.CloudIntegration.ReportRequest().RequestReport("ADMIN", Admin(), Company, "<UniqueID ApplicationAbbr=\"JC\" ReportName=\"Job Costs\" />", output, null, null);
             Assert.False(response.Succeeded);
             Assert.Equal("Failed to find this report.  User ADMIN may not have access to the report Job Costs.", response.Errors.Single().UserFacingErrorMessage);
+        }
+
+        [Fact]
+        public void DesignOnAnUnregisteredFileTypeIsAnErrorOfTheList()
+        {
+            using (DataConnectionProvider connection = new DataConnectionProvider("CLERK", Admin("ap"), Vendors))
+            using (ReportClassifierForCrystal classifier = new ReportClassifierForCrystal(Path.Combine(Dir, "Items.rpt")))
+            {
+                connection.EstablishConnection();
+                Assert.False(classifier.ValidTables(false));
+            }
+            ReportDescriptor items = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("CLERK", Admin("ap"), Vendors, "").Reports.Single(r => r.DisplayName == "Vendor Items");
+            Assert.EndsWith("The file type XYZ is not registered.", items.ErrorInformation.UserFacingErrorMessage);
+
+            string output = Path.Combine(Dir, "items.txt");
+            RequestReportResponse response = new Sage.MINOVIO.CloudIntegration.ReportRequest().RequestReport("CLERK", Admin("ap"), Vendors, items.Id, output, null, null);
+            Assert.Equal(items.ErrorInformation.UserFacingErrorMessage, response.Errors.Single().UserFacingErrorMessage);
+            Assert.False(File.Exists(output));
         }
 
         [Fact]

@@ -5,7 +5,8 @@
  *   EstablishDataConnection opens the data folder given (it must exist) and TerminateDataConnection closes it.
  * - File-extension look-ups answer from the open data folder and the system data: the data files of an
  *   extension are the files "<name>.<EXT>" in the folder ('|'-separated), their location the folder, their
- *   description the extension's line in TS.NAM (Accounting/Miscellaneous under TSPATH_ROOT, default data/).
+ *   description the extension's line in TS.NAM (Accounting/Miscellaneous under TSPATH_ROOT, default data/);
+ *   the default file names of an extension that TS.NAM does not register come with an error.
  *   Returned strings are allocated here and freed by FreeTChar.
  * - The design information of a report design (GetSolvinorReportDesignInfo): the three XML strings (report
  *   parameters, data files used, filters) are read from the file "<design>.xml" beside the design, one after the
@@ -79,10 +80,16 @@ static char *files_with_extension(const char *ext)
     return list;
 }
 
+static char *registered_description(const char *ext);
+
 void GetDefaultFileNamesForFileExtension(const char *ext, char **names, char **errors)
 {
+    char text[256];
+    char *description = registered_description(ext);
+    snprintf(text, sizeof text, "The file type %s is not registered.", ext);
     *names = files_with_extension(ext);
-    *errors = copy(data_folder[0] ? "" : "No data folder is open.");
+    *errors = copy(!data_folder[0] ? "No data folder is open." : description ? "" : text);
+    free(description);
 }
 
 void GetFileNamesForFileExtensionAndCode(const char *ext, const char *code, char **names, char **errors)
@@ -104,14 +111,15 @@ void GetFileLocationForFileExtension(const char *ext, char **location)
     *location = copy(data_folder);
 }
 
-void GetFileDescriptorForFileExtension(const char *ext, char **descriptor)
+/* The description of ext in TS.NAM, or NULL when TS.NAM does not register ext. */
+static char *registered_description(const char *ext)
 {
     char path[4096], line[512];
+    char *description = NULL;
     const char *root = getenv("TSPATH_ROOT");
     snprintf(path, sizeof path, "%s/Accounting/Miscellaneous/TS.NAM", root && *root ? root : "data");
-    *descriptor = NULL;
     FILE *f = fopen(path, "r");
-    while (f && *descriptor == NULL && fgets(line, sizeof line, f)) {
+    while (f && description == NULL && fgets(line, sizeof line, f)) {
         size_t n = strlen(ext);
         if (strncasecmp(line, ext, n) != 0 || (line[n] != ' ' && line[n] != '\t'))
             continue;
@@ -120,10 +128,16 @@ void GetFileDescriptorForFileExtension(const char *ext, char **descriptor)
         for (char *c = d; *c; c++)
             if (*c == '_')
                 *c = ' ';
-        *descriptor = copy(d);
+        description = copy(d);
     }
     if (f)
         fclose(f);
+    return description;
+}
+
+void GetFileDescriptorForFileExtension(const char *ext, char **descriptor)
+{
+    *descriptor = registered_description(ext);
     if (*descriptor == NULL)
         *descriptor = copy("");
 }
