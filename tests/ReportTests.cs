@@ -207,6 +207,21 @@ namespace Tests
         }
 
         [Fact]
+        public void VendorDesignInTheCodeModeIsFilteredByVendor()
+        {
+            ReportDescriptor vendors = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("CLERK", Admin("ap"), Vendors, "").Reports.Single(r => r.DisplayName == "Vendor List");
+            Assert.Equal("AP_Vendor", ((SingleValueSystemFilterParam)vendors.SystemFilterParams.Single()).SingleFilterParam.Name);
+
+            string output = Path.Combine(Dir, "vendors.txt");
+            RequestReportResponse response = new Sage.MINOVIO.CloudIntegration.ReportRequest().RequestReport("CLERK", Admin("ap"), Vendors, vendors.Id, output, null,
+                new[] { new SystemFilterParamValue("AP_Vendor", "V200") });
+            Assert.True(response.Succeeded);
+            string text = File.ReadAllText(output);
+            Assert.Contains("VENDOR=V200;", text);
+            Assert.DoesNotContain("VENDOR=V100;", text);
+        }
+
+        [Fact]
         public void LightListAndOneReport()
         {
             using (DataConnectionProvider connection = new DataConnectionProvider("ADMIN", Admin(), Company))
