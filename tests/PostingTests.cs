@@ -25,6 +25,15 @@ namespace Tests
     {
         const string Batch = "7";
 
+        /// <summary>The system security data the host signs in on: the administrator ADMIN.</summary>
+        static readonly string AppData = CloudSecurity.Create(Path.Combine(Path.GetTempPath(), "posting-" + Guid.NewGuid().ToString("N")), true,
+            "1|ADMIN|admin", "2|ADMIN|Application Administrator", "3|ADMIN|ADMIN");
+
+        public PostingTests()
+        {
+            Environment.SetEnvironmentVariable("TS_APPDATA", AppData);
+        }
+
         /// <summary>A company folder made from the shipped dictionaries (tests/CloudCompany.cs: employees 1001 to 1003, pay IDs
         /// REG, OT and VAC, job 200 with cost code 02-100, …) with NEW.PRT and NEW.JCT.</summary>
         static string Company()
