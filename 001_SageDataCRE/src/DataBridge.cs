@@ -59,7 +59,9 @@ namespace Sage.Data.CRE {
         private StringCollection _delayFlushTables = new StringCollection();
 
 		private static ConnectionRefreshedEventHandler _delegateConnectionRefreshed = null;
+		private static readonly object _connectionRefreshedLock = new object();
         private static TableChangedHandler _delegateTableChanged = null;
+        private static readonly object _tableChangedLock = new object();
 
         //cache coherency
         private bool _connectionCacheCoherencyManagerEnabled = true;
@@ -137,10 +139,10 @@ namespace Sage.Data.CRE {
 
         public event ConnectionRefreshedEventHandler ConnectionRefreshed {
 			add {
-				if (_delegateConnectionRefreshed == null) {
-					_delegateConnectionRefreshed = value;
-				} else {
-					lock(_delegateConnectionRefreshed) {
+				lock(_connectionRefreshedLock) {
+					if (_delegateConnectionRefreshed == null) {
+						_delegateConnectionRefreshed = value;
+					} else {
                         ArrayList currentList = new ArrayList(_delegateConnectionRefreshed.GetInvocationList());
 						if (!currentList.Contains(value))
                             _delegateConnectionRefreshed += value;
@@ -149,7 +151,7 @@ namespace Sage.Data.CRE {
 			}
 			remove {
 				if (_delegateConnectionRefreshed != null) {
-					lock(_delegateConnectionRefreshed) {
+					lock(_connectionRefreshedLock) {
 						_delegateConnectionRefreshed -= value;
 					}
 				}			
@@ -158,10 +160,10 @@ namespace Sage.Data.CRE {
 
         public event TableChangedHandler TableChanged {
             add {
-                if (_delegateTableChanged == null) {
-                    _delegateTableChanged = value;
-                } else {
-                    lock (_delegateTableChanged) {
+                lock (_tableChangedLock) {
+                    if (_delegateTableChanged == null) {
+                        _delegateTableChanged = value;
+                    } else {
                         ArrayList currentList = new ArrayList(_delegateTableChanged.GetInvocationList());
                         if (!currentList.Contains(value))
                             _delegateTableChanged += value;
@@ -170,7 +172,7 @@ namespace Sage.Data.CRE {
             }
             remove {
                 if (_delegateTableChanged != null) {
-                    lock (_delegateTableChanged) {
+                    lock (_tableChangedLock) {
                         _delegateTableChanged -= value;
                     }
                 }
@@ -187,8 +189,8 @@ namespace Sage.Data.CRE {
 
         public void FlushCache() {
             RaiseConnectionRefreshed();
-            if (_delegateTableChanged != null) {
-                lock (_delegateTableChanged) {
+            lock (_tableChangedLock) {
+                if (_delegateTableChanged != null) {
                     foreach (string table in _delayFlushTables) {
                         _delegateTableChanged(this, table);
                     }
@@ -255,6 +257,7 @@ namespace Sage.Data.CRE {
 		/// all it does is close out the connection that we have lying open.
 		/// </summary>
 		public void CloseConnection() {
+            TableChanged -= new TableChangedHandler(OnTableChanged);
             if (_tableCursor != null) {
                 _tableCursor.Close();
                 _tableCursor = null;
@@ -555,9 +558,11 @@ namespace Sage.Data.CRE {
                     throw new InvalidOperationException("You do not have write permission.");
                 }
                 if (tableList.Length >= 2) {
+                    int tableRecordsAffected;
                     foreach (string table in tableList) {
                         ExecuteModifiedNonQuery(table, filters, new ArrayList(tableList), 
-                            values, out recordsAffected);
+                            values, out tableRecordsAffected);
+                        recordsAffected += tableRecordsAffected;
                     }
                 } else if (tableList.Length == 1) {
                     ExecuteScan(tablename, filters, null, values, out recordsAffected);
@@ -577,8 +582,8 @@ namespace Sage.Data.CRE {
             } finally {
                 ResetCallState();
 
-                if (recordsAffected > 0 && _delegateTableChanged != null) {
-                    lock (_delegateTableChanged) {
+                lock (_tableChangedLock) {
+                    if (recordsAffected > 0 && _delegateTableChanged != null) {
                         foreach (string table in tableList) {
                             if (_delayFlush) {
                                 if (!_delayFlushTables.Contains(table)) {
@@ -784,14 +789,15 @@ namespace Sage.Data.CRE {
         private Sage.Data.CRE.Transactional.IDataCursor GetCursor(string tableName) {
             Sage.Data.CRE.Transactional.IDataCursor cursor = null;
 
+            string cacheKey = (_action == ActionType.SELECT ? "ReadOnly:" : "Update:") + tableName;
             if (_caching) {
-                cursor = _cachedTableCursors[tableName] as Sage.Data.CRE.Transactional.IDataCursor;
+                cursor = _cachedTableCursors[cacheKey] as Sage.Data.CRE.Transactional.IDataCursor;
             }
 
             if (cursor == null) {
                 cursor = CreateCursor(tableName);
                 if (_caching) {
-                    _cachedTableCursors.Add(tableName, cursor);
+                    _cachedTableCursors.Add(cacheKey, cursor);
                 }
             }
             
@@ -1360,7 +1366,7 @@ namespace Sage.Data.CRE {
                             bool isStringOrTime = otherResults.Columns[otherColumn].DataType == typeof(string) || otherResults.Columns[otherColumn].DataType == typeof(DateTime);
                             string replaceValue = isStringOrTime ? "''" : "";
                             if (otherResults.Rows.Count == 1) {
-                                replaceValue = isStringOrTime ? string.Format("'{0}'", otherResults.Rows[0][otherColumn]) : otherResults.Rows[0][otherColumn].ToString();
+                                replaceValue = isStringOrTime ? string.Format("'{0}'", otherResults.Rows[0][otherColumn].ToString().Replace("'", "''")) : otherResults.Rows[0][otherColumn].ToString();
                             }
                             if (replaceValue.Length > 0) {
                                 string newFilter = string.Format("{0}.{1}={2}", table, column, replaceValue);
@@ -1428,7 +1434,7 @@ namespace Sage.Data.CRE {
                     string tempValue = "";
 
                     FilterBuilder.FromForeignTable(field, allTables, false, ref foreignTable, ref field);
-                    if (value.GetType() == typeof(string) && FilterBuilder.FromForeignTable((string)value, allTables, true, ref foreignColumn, ref tempValue)) {
+                    if (value != null && value.GetType() == typeof(string) && FilterBuilder.FromForeignTable((string)value, allTables, true, ref foreignColumn, ref tempValue)) {
                         value = tempValue;
                     }
 
@@ -1777,8 +1783,8 @@ namespace Sage.Data.CRE {
                 _tableCursor.Close();
             }
             _tableCursor = _connection.CreateCursor("ZZ_SCHEMA_TABLES", Sage.Data.CRE.Transactional.CursorMode.ReadOnly, !_open_compatible);
-            if (_delegateConnectionRefreshed != null) {
-                lock (_delegateConnectionRefreshed) {
+            lock (_connectionRefreshedLock) {
+                if (_delegateConnectionRefreshed != null) {
                     _delegateConnectionRefreshed(this, new EventArgs());
                 }
             }
