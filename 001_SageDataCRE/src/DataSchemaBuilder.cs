@@ -50,9 +50,10 @@ namespace Sage.Data.CRE
         public static DataTable GetDataTables(IDataBridge bridge)
         {
             AddToCache(bridge);
-            if (_metaDataTables.Contains(DATA_TABLE_NAMES))
+            string namesKey = string.Format("{0}_{1}", bridge.DataFolder, DATA_TABLE_NAMES);
+            if (_metaDataTables.Contains(namesKey))
             {
-                return (DataTable)_metaDataTables[DATA_TABLE_NAMES];
+                return (DataTable)_metaDataTables[namesKey];
             }
             if (!bridge.ValidTableName(SYSTEM_DCT_FILE_DEFS))
             {
@@ -70,6 +71,7 @@ namespace Sage.Data.CRE
             int recordIndex = 0;
             int newrecordIndex = 0;
             int headerIndex = 0;
+            int newheaderIndex = 0;
             ProcessFileTable(bridge, fileTable);
             DataRow[] fileRows = fileTable.Select(string.Format("{0} <> 0", FILE_ID), FILE_ID);
             int currentFileId = 0;
@@ -78,8 +80,10 @@ namespace Sage.Data.CRE
                 if (currentFileId == (int)fileRow[FILE_ID])
                 {
                     recordIndex = newrecordIndex;
+                    headerIndex = newheaderIndex;
                 }
                 newrecordIndex = recordIndex;
+                newheaderIndex = headerIndex;
                 currentFileId = (int)fileRow[FILE_ID];
                 string root = fileRow[RootName].ToString();
                 while (recordIndex < recordTable.Rows.Count && currentFileId == (int)recordTable.Rows[recordIndex][FILE_ID])
@@ -101,7 +105,7 @@ namespace Sage.Data.CRE
                 }
             }
             returnTable.DefaultView.Sort = "TableNames";
-            _metaDataTables.Add(DATA_TABLE_NAMES, returnTable);
+            _metaDataTables.Add(namesKey, returnTable);
             return returnTable;
         }
 
@@ -489,6 +493,10 @@ namespace Sage.Data.CRE
                 {
                     type = "Byte";
                 }
+                else if (type.CompareTo("Byte[]") == 0)
+                {
+                    type = "Binary";
+                }
                 DbType retType = (DbType)dbType.GetField(type).GetValue(dbType);
                 return retType;
             }
@@ -654,9 +662,9 @@ namespace Sage.Data.CRE
                 _metaDataTables.Add(fileDefKey, fileDefTable);
                 AddToReloadTableList(fileTable);
             }
-            string appPrefix = tablename.Substring(0, 3); ;
+            string appPrefix = (tablename.Length < 3) ? string.Empty : tablename.Substring(0, 3); ;
             int record = tablename.IndexOf("_");
-            if (record == -1)
+            if (record == -1 || tablename.IndexOf("_", record + 1) == -1 || tablename.Length < 3)
             {
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture,
                     ProviderResources.TableFormatIsInvalid, tablename));
