@@ -30,7 +30,7 @@ namespace Sage.Data.CRE
 		{
 			bool desc = false;
 
-			if(sortClause.Length > 0 && sortClause.ToUpper().EndsWith(DESC))
+			if(sortClause.Length > 0 && sortClause.Trim().ToUpper().EndsWith(DESC))
 			{
 				desc = true;
 			}
@@ -826,6 +826,7 @@ namespace Sage.Data.CRE
 		{
 			//Strip ASC - this may no longer be needed since we're handling it 
 			//in the QueryBuilder.  (need special handling of ASC)
+			sortClause = sortClause.Trim();
 			if(sortClause.Trim().ToUpper().EndsWith(ASC))
 			{
 				sortClause = sortClause.Remove(sortClause.Length - ASC.Length);
