@@ -55,7 +55,7 @@ namespace Sage.Data.CRE
         sp.spContainer = container;
         sp._lastAccessed = DateTime.Now;
 
-        _storedProcedures.Add( storedProcedureText, sp );
+        _storedProcedures[ storedProcedureText ] = sp;
       }
     }
 
@@ -66,7 +66,10 @@ namespace Sage.Data.CRE
     /// <returns>True if found in cache</returns>
     public Boolean HasStoredProcedure( String storedProcedureText )
     {
-      return _storedProcedures.ContainsKey( storedProcedureText );
+      lock ( this )
+      {
+        return _storedProcedures.ContainsKey( storedProcedureText );
+      }
     }
 
     /// <summary>
@@ -76,7 +79,10 @@ namespace Sage.Data.CRE
     /// <returns>The name, not including the package path, of the generated sp</returns>
     public String GetStoredProcedureName( String storedProcedureText )
     {
-      return _storedProcedures[ storedProcedureText ].spName;
+      lock ( this )
+      {
+        return _storedProcedures[ storedProcedureText ].spName;
+      }
     }
 
     /// <summary>
@@ -101,7 +107,7 @@ namespace Sage.Data.CRE
     /// </summary>
     private void RemoveLeastUsedSP()
     {
-      DateTime earliestTime = DateTime.Now;
+      DateTime earliestTime = DateTime.MaxValue;
       String keyToRemove = "";
       
       DateTime currentTime = new DateTime();
