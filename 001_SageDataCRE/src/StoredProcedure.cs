@@ -538,7 +538,7 @@ namespace Sage.Data.CRE
 			{
 				try
 				{
-					returntype = Type.GetType("System." + type.ToString()).ToString();
+					returntype = Type.GetType("System." + ((DbType)id).ToString()).ToString();
 				}
 				catch (Exception)
 				{
@@ -555,7 +555,7 @@ namespace Sage.Data.CRE
 							returntype = "System.DateTime";
 							break;
 						case "BINARY":
-							returntype = "System.Byte";
+							returntype = "System.Byte[]";
 							break;
 						case "VARNUMERIC":
 							returntype = "System.Int32";
