@@ -174,6 +174,8 @@ namespace Sage.Data.CRE
 
                 try
                 {
+                    if (__paramFileName.LastIndexOf(".") < 0)
+                        throw new ArgumentException();
                     fileType = __paramFileName.Substring(__paramFileName.LastIndexOf(".") + 1);
                 }
                 catch (Exception)
@@ -495,7 +497,7 @@ namespace Sage.Data.CRE
 
                 foreach (MethodInfo method in methods)
                 {
-                    if (method.IsStatic && method.IsPublic)
+                    if (method.IsStatic && method.IsPublic && method.Name.Substring(0, 2) == "sp")
                     {
                         table.Rows.Add(new object[1] { method.Name });
                         recordsAffected++;
@@ -1046,6 +1048,12 @@ namespace Sage.Data.CRE
             table.Columns.Add("OriginalTable");
 
             bool alsoSingleTable = false;
+            if (aliasInformationAttribute == null || tableNameAttribute == null)
+            {
+                DataSet emptyResults = new DataSet();
+                emptyResults.Tables.Add(table);
+                return emptyResults;
+            }
             string primaryTableName = aliasInformationAttribute.GetActualTableName(tableNameAttribute.StoredProcedureTableName);
 
             table.ExtendedProperties.Add("PrimaryKeyTable", primaryTableName);
@@ -1093,15 +1101,16 @@ namespace Sage.Data.CRE
             {
                 // Extra Dll and class name
                 string assemblyPath = PathRegistrar.ResolveUrl(names[0]);
-                if (_assemblyHash.Contains(assemblyPath))
+                string assemblyKey = string.Format("{0};{1}", assemblyPath, names[1]);
+                if (_assemblyHash.Contains(assemblyKey))
                 {
-                    instance = _assemblyHash[assemblyPath];
+                    instance = _assemblyHash[assemblyKey];
                 }
                 else
                 {
                     Assembly assembly = System.Reflection.Assembly.LoadFrom(assemblyPath);
                     instance = assembly.CreateInstance(names[1]);
-                    _assemblyHash.Add(assemblyPath, instance);
+                    _assemblyHash.Add(assemblyKey, instance);
                 }                
             }
             else if (names.Length == 2 || names.Length == 1)
@@ -1125,8 +1134,11 @@ namespace Sage.Data.CRE
                 else
                 {
                     Assembly source = System.Reflection.Assembly.LoadFrom(pathOfDll);
-                    System.IO.StreamReader reader = new System.IO.StreamReader(source.GetManifestResourceStream(names[2]));
-                    string query = reader.ReadToEnd();
+                    string query;
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(source.GetManifestResourceStream(names[2])))
+                    {
+                        query = reader.ReadToEnd();
+                    }
                     StoredProcedure sp = new StoredProcedure();
                     GenerateStoredProcedure(query, connection, ref sp);
                     instance = sp.spClass;
