@@ -32,15 +32,15 @@ namespace Sage.Data.CRE
         {
             bool result = false;
 
+            if (action == LockAction.NoAction)
+                throw new ArgumentException(ProviderResources.BadTransactionLockState, "action");
+
             // begin a local transaction...
             result = BeginTransaction();
             if (result == true)
             {
                 // user chose the action so set it here...
                 _lockAction = action;
-
-                if (_lockAction == LockAction.NoAction)
-                    throw new ArgumentException(ProviderResources.BadTransactionLockState, "action");
             }
             else
                 throw new ArgumentException(ProviderResources.CantResetLockStateOnExistingTransaction, "action");
