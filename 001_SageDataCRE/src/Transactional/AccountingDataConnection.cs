@@ -281,8 +281,8 @@ namespace Sage.Data.CRE.Transactional
 		public void TestConnection()
 		{
 			string dbq = Sage.Configuration.PathRegistrar.ResolveUrl(_dbq);
-			_df = new DataFolder(dbq, CursorMode.Normal, _uid, _pwd, _upgradeControlFile);
-			_df.Close();
+			DataFolder df = new DataFolder(dbq, CursorMode.Normal, _uid, _pwd, _upgradeControlFile);
+			df.Close();
 		}
 
 		// *******************************************************************
@@ -482,7 +482,7 @@ namespace Sage.Data.CRE.Transactional
 
             // this sites after the refresh so that the CTL_TS_FILE_LOCATIONS file used for the watch list properties, 
 			// is guaranteed to be accurate
-            UpdateWatchList();
+            if (Enabled) UpdateWatchList();
 
 
 			if(null != ConnectionRefreshed)
@@ -500,11 +500,12 @@ namespace Sage.Data.CRE.Transactional
             // (the UpdateWatchList method to follow will paint the watch list with a fresh coat of CCMs)
             ClearCacheManagementSystem();
 
-            _cacheWatchListManager = new CacheCoherencyManagementUpdater(System.IO.Path.Combine(_dbq, "pvdata\\ts_ctl\\CTL_R1.MKD"), this);
+            string dbq = Sage.Configuration.PathRegistrar.ResolveUrl(_dbq);
+            _cacheWatchListManager = new CacheCoherencyManagementUpdater(System.IO.Path.Combine(dbq, "pvdata\\ts_ctl\\CTL_R1.MKD"), this);
 
             // note: the root level data folder gets watched too
-            _cacheCoherencyManagers.Add(new CacheCoherencyManager(_dbq, this)); // all 'mkd' dat files go here
-            _watchList.Add(_dbq.ToLower());
+            _cacheCoherencyManagers.Add(new CacheCoherencyManager(dbq, this)); // all 'mkd' dat files go here
+            _watchList.Add(dbq.ToLower());
             UpdateWatchList();
         }
 
