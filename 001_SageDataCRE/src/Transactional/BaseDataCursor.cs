@@ -275,9 +275,10 @@ namespace Sage.Data.CRE.Transactional
 			// that file with FetchEQ and sets _navSpecial so the walk stops at that file's end.
 			if (!_navSpecial && SetFileIdMode(ref tempId))
 			{
-				// FetchEQ reads both FILE_ID and the index field from this buffer, but only
-				// FILE_ID is set here.
+				// FetchEQ reads both FILE_ID and the index field from this buffer, so both are set
+				// here to start at the first row of that file.
 				this["FILE_ID"] = tempId;
+				this[_indexer] = 1;
 				// If the first row reached fails the filter, the recursive FetchNext goes on
 				// inside the same file, because _navSpecial is now set.
 				_navSpecial = true;
@@ -384,6 +385,7 @@ namespace Sage.Data.CRE.Transactional
 			Validations.OpenCursorState (_state);
 			// jump to first position
 			bool result = _mgr.Files.FetchFirst ();
+			_navSpecial = false;
 			// turn on cursor stuff
 			if (result)
 			{
@@ -485,6 +487,7 @@ namespace Sage.Data.CRE.Transactional
 		public void ClearFilter()
 		{
 			_filterList = null;
+			_navSpecial = false;
 		}
 		/// <summary>
 		/// SetFilter method.
