@@ -79,14 +79,14 @@ namespace Sage.Data.CRE.Transactional
 
 		public void Save()
 		{
-			FileAttributes attrs = File.GetAttributes(path);
+			FileAttributes attrs = File.Exists(path) ? File.GetAttributes(path) : FileAttributes.Normal;
 			if ((attrs & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
 			{
 				// CORE-3030: Remove read-only.
 				attrs &= ~FileAttributes.ReadOnly;
 				File.SetAttributes(path, attrs);
 			}
-			using (FileStream fs = new FileStream(path, FileMode.Truncate, FileAccess.Write, FileShare.None))
+			using (FileStream fs = new FileStream(path, File.Exists(path) ? FileMode.Truncate : FileMode.CreateNew, FileAccess.Write, FileShare.None))
 			using (StreamWriter sw = new StreamWriter(fs))
 			{
 				SaveToStream(sw, table);
