@@ -85,7 +85,8 @@ namespace Sage.Data.CRE.Transactional
 			if(ti == null)
 				return null;
 
-			string name = tableName.Replace(this.TableNamePrefix(ti.TableTypePrefix), null);
+			string prefix = this.TableNamePrefix(ti.TableTypePrefix);
+			string name = tableName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? tableName.Substring(prefix.Length) : tableName;
 			return ti.Connection.CreateCursor(name, mode, open_incompatible);
 		}
 
