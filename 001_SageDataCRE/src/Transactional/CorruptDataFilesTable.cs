@@ -90,7 +90,7 @@ namespace Sage.Data.CRE.Transactional
 		{
 			try
 			{
-				string Filter = "FULLNAME LIKE '" + (fullFilePath == null ? null : fullFilePath.Replace("'", "''")) + "'";
+				string Filter = "FULLNAME = '" + (fullFilePath == null ? null : fullFilePath.Replace("'", "''")) + "'";
 				DataRow[] Rows = _table.Select(Filter);
 
 				if (Rows.Length > 0)
