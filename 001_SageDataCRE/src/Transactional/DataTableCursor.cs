@@ -9,6 +9,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.Text;
 
 namespace Sage.Data.CRE.Transactional {
@@ -367,11 +368,11 @@ namespace Sage.Data.CRE.Transactional {
 							break;
 
 						case "System.DateTime":
-							filter.AppendFormat("#{0}#", value.Value);	// Note: For some reason, DataView doesn't need escape characters
+							filter.AppendFormat(CultureInfo.InvariantCulture, "#{0}#", value.Value);	// Note: For some reason, DataView doesn't need escape characters
 							break;
 
 						default:
-							filter.Append(value.Value);
+							filter.Append(Convert.ToString(value.Value, CultureInfo.InvariantCulture));
 							break;
 					}
 				}
