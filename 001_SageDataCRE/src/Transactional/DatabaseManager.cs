@@ -356,6 +356,10 @@ namespace Sage.Data.CRE.Transactional
 			// Clearing the tables also drops the schema table, so it is recreated before Refresh,
 			// which looks it up by name.
 			_data.Tables.Clear ();
+			foreach (ICursorFactory factory in _factories)
+			{
+				factory.Close();
+			}
 			_factories.Clear ();
             this.CreateSchemaTables();
 			this.Refresh ();
