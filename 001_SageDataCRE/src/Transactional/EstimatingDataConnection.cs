@@ -449,7 +449,8 @@ namespace Sage.Data.CRE.Transactional
 				_txn.Rollback ();
 			}
 			// build transaction
-			return new TsioTransaction(this);
+			_txn = new TsioTransaction(this);
+			return _txn;
 		}
 
 		/// <summary>
