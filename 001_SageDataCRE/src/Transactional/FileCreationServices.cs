@@ -54,23 +54,28 @@ namespace Sage.Data.CRE.Transactional
             } 
 
             XioDataFile xf = new XioDataFile(df);
-
-            //Create .dat file from reference dictionary
-            if (actualPath.Length == 0)
+            try
             {
-                // The new file is built from the dictionary's definition for fileCode under the
-                // given transaction group, and it is opened read-only.
-                xf.Create(destinationPath, bareDictionaryName, 0, fileCode,
-                          transactionGroup, CursorMode.ReadOnly);
+                //Create .dat file from reference dictionary
+                if (actualPath.Length == 0)
+                {
+                    // The new file is built from the dictionary's definition for fileCode under the
+                    // given transaction group, and it is opened read-only.
+                    xf.Create(destinationPath, bareDictionaryName, 0, fileCode,
+                              transactionGroup, CursorMode.ReadOnly);
+                }
+                    //Create .dat file from reference data and dictionary
+                else
+                {  
+                    // No record defs for this data file... copy data only.
+                    xf.CopyDataFile(actualPath, destinationPath, true);
+                }
             }
-                //Create .dat file from reference data and dictionary
-            else
-            {  
-                // No record defs for this data file... copy data only.
-                xf.CopyDataFile(actualPath, destinationPath, true);
+            finally
+            {
+                // Closes the file whichever branch ran.
+                xf.Close();
             }
-            // Closes the file whichever branch ran.
-            xf.Close();
         }
     }
 }
