@@ -295,7 +295,6 @@ namespace Sage.Data.CRE.Transactional
             switch (_curPos)
             {
                 case CursorPosition.AtStart:
-                    result = MoveFile(false);
                     break;
 
                 case CursorPosition.Normal:
@@ -312,6 +311,7 @@ namespace Sage.Data.CRE.Transactional
                     break;
 
                 case CursorPosition.AtEnd:
+                    result = MoveFile(false);
                     break;
             }
 
@@ -384,6 +384,7 @@ namespace Sage.Data.CRE.Transactional
             Validations.OpenCursorState(_state);
 
             _fieldBuffer[_numFileID] = this["FILE_ID"];
+            _fieldBuffer[_numFieldID] = this["FIELD_ID"];
 
             bool result = _fieldCursor.FetchEQ();
 
