@@ -44,8 +44,8 @@ namespace Sage.Data.CRE.Transactional
             DirectoryInfo dataFolderInfo = new DirectoryInfo(dataFolder);
             string dataFolderName = dataFolderInfo.Name;
             string[] nameParts = dataFolderName.Split(new char[] { '_' });
-            string gatewayName = nameParts[0];
-            string gatewayExtension = nameParts[1];
+            string gatewayName = string.Join("_", nameParts, 0, nameParts.Length - 1);
+            string gatewayExtension = nameParts[nameParts.Length - 1];
             string gatewayFolderName = dataFolderInfo.Parent.Parent.FullName;
             string gatewayFileName = string.Format("{0}.{1}", gatewayName, gatewayExtension);
             string result = Path.Combine(gatewayFolderName, gatewayFileName);
