@@ -135,6 +135,7 @@ namespace Sage.Data.CRE.Transactional {
 		#region IDisposable Members
 
 		public void Dispose() {
+			Close();
 		}
 
 		#endregion
