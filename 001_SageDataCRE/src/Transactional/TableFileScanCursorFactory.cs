@@ -211,6 +211,12 @@ namespace Sage.Data.CRE.Transactional
 
 				return new FileScanCursor(_con, scanner);
 			}
+			catch
+			{
+				if (cached)
+					_cachedFileScanners.Remove(tableName);
+				throw;
+			}
 			finally
 			{
 				cur.Close();
