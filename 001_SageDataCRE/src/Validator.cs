@@ -72,6 +72,8 @@ namespace Sage.Data.CRE
                 {
                     _state = VALIDATION_STATES.NEED_AND_OR_OR_OR_CLOSE_PAREN;
                     _parenCount--;
+                    if (_parenCount < 0)
+                        acceptToken = false;
                 }
                 else
                 {
