@@ -87,13 +87,7 @@ namespace Sage.Data.CRE
 		/// <include file='Namespace.doc.xml' path='doc/members[@name="tsDataReader"]/NextResult/*' />
 		public bool NextResult()
 		{
-			if (_results == null) { return false;}
-			bool flag = _currentRow < (_rowSetSize - 1);
-			if (flag)
-			{
-				_currentRow++;
-			}
-			return flag;
+			return false;
 		}
 		
 		/// <include file='Namespace.doc.xml' path='doc/members[@name="tsDataReader"]/Close/*' />
@@ -104,7 +98,13 @@ namespace Sage.Data.CRE
 		/// <include file='Namespace.doc.xml' path='doc/members[@name="tsDataReader"]/Read/*' />
 		public bool Read()
 		{
-			return NextResult();
+			if (_results == null) { return false;}
+			bool flag = _currentRow < (_rowSetSize - 1);
+			if (flag)
+			{
+				_currentRow++;
+			}
+			return flag;
 		}
 		/// <include file='Namespace.doc.xml' path='doc/members[@name="tsDataReader"]/Depth/*' />
 		public int Depth
