@@ -268,10 +268,12 @@ namespace Sage.Data.CRE
             }
 
             int rowCount = 0;
-            System.Data.DataSet results = (System.Data.DataSet)this.Execute(out rowCount);
+            object executeResults = this.Execute(out rowCount);
+            System.Data.DataSet results = executeResults as System.Data.DataSet;
+            System.Data.DataTable table = (results != null && results.Tables.Count > 0) ? results.Tables[0] : executeResults as System.Data.DataTable;
 
-            if (results != null && results.Tables.Count > 0 && results.Tables[0].Rows.Count > 0)
-                return results.Tables[0].Rows[0][0];
+            if (table != null && table.Rows.Count > 0)
+                return table.Rows[0][0];
             else
                 return null;
         }
@@ -492,7 +494,7 @@ namespace Sage.Data.CRE
             else if (tokens.Length == 3)
             {
                 // This function will try to create the object with the Dll / type name passed in.
-                if (_storedProcedureContainer == null || _storedProcedureName == null || _storedProcedureContainer.ToString() != tokens[1].Trim() && _storedProcedureName != tokens[2].Trim())
+                if (_storedProcedureContainer == null || _storedProcedureName == null || _storedProcedureContainer.ToString() != tokens[1].Trim() || _storedProcedureName != tokens[2].Trim())
                 {
                     Assembly asm = Assembly.LoadFrom(PathRegistrar.ResolveUrl(tokens[0].Trim()));
                     _storedProcedureContainer = asm.CreateInstance(tokens[1].Trim());
