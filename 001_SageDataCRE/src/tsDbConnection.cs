@@ -126,12 +126,18 @@ namespace Sage.Data.CRE {
 
             _dbName = null;
             _password = null;
+            _provider = null;
+            _userid = null;
+            _rlsOn = true;
+            _do_compatibility_check = false;
+            _disable_cache_coherency_manager = false;
+            _disable_control_file_upgrade = false;
 
             string parseString = _connectionString;
 
             string[] sets = parseString.Split(';');
             foreach (string set in sets) {
-                string[] items = set.Split('=');
+                string[] items = set.Split(new char[] { '=' }, 2);
                 string name = items[0].Trim().ToLower();
                 string val = String.Empty;
 
@@ -358,8 +364,11 @@ namespace Sage.Data.CRE {
 		{
 			try
 			{	
-				if (_dataBridge != null)
+				if (_dataBridge != null) {
+					((IDataBridgeCacheManagement)_dataBridge).ConnectionRefreshed -= new ConnectionRefreshedEventHandler(DataBridge_ConnectionRefreshed);
+					((IDataBridgeCacheManagement)_dataBridge).TableChanged -= new TableChangedHandler(DataBridge_TableChanged);
 					_dataBridge.CloseConnection();
+				}
 			}
 			finally
 			{
