@@ -65,7 +65,7 @@ namespace Sage.Data.CRE
             {
                 if (keyValPair.Length > 0)
                 {
-                    string[] vals = keyValPair.Split(delEq);
+                    string[] vals = keyValPair.Split(delEq, 2);
 
                     string key = vals[0].Trim();
 
@@ -108,7 +108,8 @@ namespace Sage.Data.CRE
 					{
 						dict[PVD] = value;
 						// for SQL specific connection strings, the dbq is not relevant
-						dict[DBQ] = string.Empty;
+						if (String.Compare(value, "System", true) != 0)
+							dict[DBQ] = string.Empty;
 						return;
 					}
 				
