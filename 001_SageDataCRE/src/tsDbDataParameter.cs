@@ -172,7 +172,7 @@ namespace Sage.Data.CRE
 		/// <remarks></remarks>
 		public object GetConvertedValue()
 		{
-			if (this._value == System.DBNull.Value)
+			if (this._value == null || this._value == System.DBNull.Value)
 			{
 				return null;
 			}
@@ -405,6 +405,8 @@ namespace Sage.Data.CRE
 			param.Size						= this.Size; 
 			param.SourceColumn				= this.SourceColumn; 
 			param.SourceVersion				= this.SourceVersion; 
+			param.Direction					= this.Direction;
+			param.CoreType					= this._coreType;
 			param.Value						= this.Value;
 			return param;
 		}
@@ -496,7 +498,7 @@ namespace Sage.Data.CRE
 			try
 			{
 				return
-					System.Type.GetType("System." + type.ToString());
+					System.Type.GetType("System." + type.ToString(), true);
 			}
 			catch(System.Exception ex)
 			{
