@@ -7,10 +7,12 @@ namespace Sage.Data.CRE
     {
         private ITSTransaction _transaction;
         private IDbConnection _associatedConnection;
+        private IsolationLevel _isolationLevel = IsolationLevel.ReadUncommitted;
 
         public void BeginTransaction(IDbConnection assocConnection, IsolationLevel level)
         {
              LockAction lockAct = this.GetLockActionFromLevel(level);
+             _isolationLevel = level;
              _associatedConnection = assocConnection;
 
              if(_associatedConnection is tsDbConnection)
@@ -40,7 +42,7 @@ namespace Sage.Data.CRE
 
         public System.Data.IsolationLevel IsolationLevel
         {
-            get{return System.Data.IsolationLevel.ReadUncommitted;}	
+            get{return _isolationLevel;}	
         }
 
         public void Dispose()
