@@ -247,7 +247,7 @@ namespace Sage.Data.CRE
 			{
 				ITSFieldInfo fieldInfo = GetVerifiedFieldInfo(_sourceProcedure.FieldNames[i].ToString());
 				
-				string fieldValue = _sourceProcedure.FieldValues[i].ToString();
+				string fieldValue = EscapeQuotedLiteral(_sourceProcedure.FieldValues[i].ToString());
 
 				if (fieldValue.Length > 0)
 				{
@@ -303,7 +303,7 @@ namespace Sage.Data.CRE
 			{
 				ITSFieldInfo fieldInfo = GetVerifiedFieldInfo(_sourceProcedure.FieldNames[i].ToString());
 				
-				string fieldValue = _sourceProcedure.FieldValues[i].ToString();
+				string fieldValue = EscapeQuotedLiteral(_sourceProcedure.FieldValues[i].ToString());
 				bool forceString = false;
 
 				if (fieldValue.Length > 0)
@@ -381,6 +381,13 @@ namespace Sage.Data.CRE
 											GetParameterHash(),
 											ResolveTableNames()
 											});
+		}
+
+		private static string EscapeQuotedLiteral(string value)
+		{
+			if (value.Length > 1 && value[0] == '\'' && value[value.Length - 1] == '\'')
+				return value.Replace(@"\", @"\\").Replace("\"", @"\""");
+			return value;
 		}
 
 		private ITSFieldInfo GetVerifiedFieldInfo(string fieldName)
@@ -566,9 +573,15 @@ namespace Sage.Data.CRE
 			// break this up into chunks, because of the limit on the length of string constants.
 			while (queryText.Length > 2000)
 			{
-				string queryTextChunk = queryText.Substring(0, 2000);
+				int chunkLength = 2000;
+				int trailingSlashes = 0;
+				while (trailingSlashes < chunkLength && queryText[chunkLength - 1 - trailingSlashes] == '\\')
+					trailingSlashes++;
+				if (trailingSlashes % 2 == 1)
+					chunkLength--;
+				string queryTextChunk = queryText.Substring(0, chunkLength);
 				method.CustomAttributes.Add(new CodeAttributeDeclaration("StoredProcedureOriginalQuery", new CodeAttributeArgument(new CodeSnippetExpression("\"" + queryTextChunk + "\""))));
-				queryText = queryText.Substring(2000);
+				queryText = queryText.Substring(chunkLength);
 			}
 
 			method.CustomAttributes.Add(new CodeAttributeDeclaration("StoredProcedureOriginalQuery", new CodeAttributeArgument(new CodeSnippetExpression("\"" + queryText + "\""))));
@@ -615,7 +628,7 @@ namespace Sage.Data.CRE
 					case(StoredProcedure.AggregateFunction.SUM):
 						if(selectFields.Count == 0)
 						{
-							_sourceProcedure.ErrorList.Add(String.Format("{0} requires a field over which it may perform its function.", _sourceProcedure.Aggregate.GetType().Name));
+							_sourceProcedure.ErrorList.Add(String.Format("{0} requires a field over which it may perform its function.", _sourceProcedure.Aggregate.ToString()));
 							break;
 						}
 						string field = selectFields[0];
@@ -721,6 +734,8 @@ namespace Sage.Data.CRE
 					//second, we see if this field exists as a real table field.
 					int rowsPending = 0;
 					DataSet dsResults = SystemStoredProcedures.sp_getFieldSchemaData(table, "SYSTEM", field, _dbConnection, out rowsPending);
+					if (dsResults.Tables[0].Rows.Count == 0)
+						return null;
 					DataRow row = dsResults.Tables[0].Rows[0];
 
 					TSFieldInfo fieldData = new TSFieldInfo();
@@ -746,7 +761,7 @@ namespace Sage.Data.CRE
 			templateTable = _sourceProcedure.GetTemplateFromTableParameter(table);
 
 			bool fieldHasTable = field.IndexOf(".") != -1;	
-			bool thisIsTheCorrectTable = field.IndexOf(string.Format("{0}.", table)) != -1;
+			bool thisIsTheCorrectTable = field.StartsWith(string.Format("{0}.", table), StringComparison.Ordinal);
 			if (thisIsTheCorrectTable )
 				field = field.Remove(0, table.Length + 1);
 		
@@ -764,7 +779,7 @@ namespace Sage.Data.CRE
 			{
 				string templateTable = _sourceProcedure.GetParameterFromTableParameter(table);
 				
-				bool thisIsTheCorrectTable = field.IndexOf(string.Format("{0}.", table)) != -1;
+				bool thisIsTheCorrectTable = field.StartsWith(string.Format("{0}.", table), StringComparison.Ordinal);
 				if (thisIsTheCorrectTable)
 				{
 					parameterizedField = String.Format("{0}.{1}", templateTable, field.Remove(0, table.Length + 1));
