@@ -141,10 +141,12 @@ namespace Sage.Data.CRE
 
 		private string GetHelperCode()
 		{
-			Stream stream = GetType().Assembly.GetManifestResourceStream( "Sage.Data.CRE.Relational.HelperFunctions.cs" );
-			TextReader reader = new StreamReader( stream );
-			string retval = reader.ReadToEnd();
-			return retval;
+			using (Stream stream = GetType().Assembly.GetManifestResourceStream( "Sage.Data.CRE.Relational.HelperFunctions.cs" ))
+			using (TextReader reader = new StreamReader( stream ))
+			{
+				string retval = reader.ReadToEnd();
+				return retval;
+			}
 		}
 		#endregion
 	}
