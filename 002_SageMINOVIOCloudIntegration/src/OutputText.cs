@@ -715,6 +715,10 @@ namespace Sage.MINOVIO.CloudIntegration
                                     {
                                         stringBuilder.Append(prefixPropDepth).AppendLine("Type: null object");
                                     }
+                                    else if (Type.GetTypeCode(obj.GetType()) != TypeCode.Object)
+                                    {
+                                        stringBuilder.Append(prefixPropDepth).Append("  ").AppendLine(obj.ToString());
+                                    }
                                     else
                                     {
                                         stringBuilder.Append(GenerateEntity<object>(obj, spacesToIndent + 2));
