@@ -118,6 +118,7 @@ namespace Sage.Business.Reporting
 													bw.Write(theTemp);
 												}
 											}
+											bw.Write(br.ReadBytes((int)(br.BaseStream.Length - br.BaseStream.Position)));
 											bw.Flush();
 											modified = true;
 										}
@@ -166,13 +167,21 @@ namespace Sage.Business.Reporting
 					//retry 5 times every 500 milliseconds, for a total of 2.5 seconds
 					Thread.Sleep(500);
 				}
+				catch
+				{
+					if (opened)
+					{
+						this.Close();
+					}
+					throw;
+				}
 			}
 			
 			if (opened)
 			{
 				this.Close();
 			}
-			return true;
+			return read;
 		}
 
 		public void Open(FileMode mode, FileAccess access)
