@@ -106,6 +106,7 @@ namespace RemotePrintCommon
 				RPInstalledPrinters printers = rpPersistance.RetrieveInstalledPrinters();
 				this.UpdatePrintersListBoxDataSource(printers);
 			}
+			addForm.Dispose();
 		}
 
 		private void helpButton_Click(object sender, EventArgs e)
