@@ -76,16 +76,18 @@ namespace RemotePrintCommon
             }
 
             var result = "";
+            RemotePrintServiceReference.RemotePrintClient c = null;
             try
             {
-                var c = new RemotePrintServiceReference.RemotePrintClient(GetBinding(), new System.ServiceModel.EndpointAddress(_uri));
+                c = new RemotePrintServiceReference.RemotePrintClient(GetBinding(), new System.ServiceModel.EndpointAddress(_uri));
                 result = c.Echo(inVal);
                 c.Close();
             }
             catch (Exception e)
             {
                 // Any transport or service fault becomes the result string; on a fault Close is
-                // skipped and the channel is not explicitly closed.
+                // skipped and the channel is aborted instead.
+                c?.Abort();
                 result = e.Message;
             }
             return result;
@@ -94,7 +96,7 @@ namespace RemotePrintCommon
         {
             _uri = uri;
 
-            var match = Regex.Match(_uri, @"^net\.tcp\://([^:]*)(.*)$");
+            var match = Regex.Match(_uri, @"^net\.tcp\://([^:/]*)(.*)$");
             if (match.Success)
             {
                 // Only the first IPv4 address is kept; if the host resolves only to IPv6
@@ -114,10 +116,13 @@ namespace RemotePrintCommon
         {
             try
             {
-                // If the key is missing, OpenSubKey returns null and the next line throws; the
+                // If the key is missing, OpenSubKey returns null and GetValue throws; the
                 // catch turns that into false.
-                var rk = Registry.LocalMachine.OpenSubKey($@"Software\Solvinor\General");
-                var sharedDir = rk.GetValue("Shared Directory", string.Empty).ToString();
+                string sharedDir;
+                using (var rk = Registry.LocalMachine.OpenSubKey($@"Software\Solvinor\General"))
+                {
+                    sharedDir = rk.GetValue("Shared Directory", string.Empty).ToString();
+                }
                 if (string.IsNullOrEmpty(sharedDir))
                 {
                     return false;
