@@ -141,14 +141,18 @@ namespace Sage.Data.CRE
          foreach (string key in _currentValues.Keys)
          {
             string newValue = string.Empty;
-            if (_newValues.Count > 0)
+            if (_newValues.Count > 0 && _newValues[key] != null)
                newValue = _newValues[key].ToString();
 
             fieldList.Add(string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}\t\t{1}\t\t{2}", key, _currentValues[key].ToString(), newValue));
          }
          _message = string.Format(System.Globalization.CultureInfo.CurrentCulture, InterfaceResources.BadKeysMessage,
             string.Join("\r\n", primaryKeyList.ToArray()), string.Join("\r\n", fieldList.ToArray()));
-         EventLogger.LogException(this);
+         try
+         {
+            EventLogger.LogException(this);
+         }
+         catch { }
       }
 
       /// <summary>
