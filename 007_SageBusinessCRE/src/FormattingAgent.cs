@@ -122,7 +122,7 @@ namespace Sage.Business.CRE
         private void table_ColumnChanging(object sender, DataColumnChangeEventArgs e) 
         {
         
-            if (e.ProposedValue == null)
+            if (e.ProposedValue == null || e.ProposedValue == DBNull.Value)
             {
                 this._dataAreFormatted = false;
                 this._formattingInformation = null;
