@@ -594,7 +594,7 @@ namespace Sage.Business.CRE
 			if (_minimumValueOverrides.Contains(field.ColumnName))
 			{
 				strMin = _minimumValueOverrides[field.ColumnName].ToString();
-				return Convert.ToInt32(strMin);
+				return Convert.ToInt64(strMin);
 			}
 			else 
             {
@@ -616,7 +616,7 @@ namespace Sage.Business.CRE
 			if (_maximumValueOverrides.Contains(field.ColumnName))
 			{
 				strMax = _maximumValueOverrides[field.ColumnName].ToString();
-				return Convert.ToInt32(strMax);
+				return Convert.ToInt64(strMax);
 			}
             else
             {
@@ -731,7 +731,7 @@ namespace Sage.Business.CRE
 			bool changed = false;
 			if (row.RowState == DataRowState.Added)
 			{
-				changed = (row[c] != c.DefaultValue);
+				changed = !object.Equals(row[c], c.DefaultValue);
 			}
 			else
 			{
