@@ -184,7 +184,15 @@ namespace Sage.Business.CRE
             {
                if( _bReserveFiles == true )
                 {
-                    _fileInformation.Add( strFileName, _lastFileNum );
+                    if( _fileInformation.ContainsKey( strFileName ) )
+                    {
+                        _fileOpener.CloseDataFile( _lastFileNum );
+                        _lastFileNum = (short)_fileInformation[ strFileName ];
+                    }
+                    else
+                    {
+                        _fileInformation.Add( strFileName, _lastFileNum );
+                    }
                 }
                 else
                 {
@@ -220,7 +228,15 @@ namespace Sage.Business.CRE
             {
                 if( _bReserveFiles == true )
                 {
-                    _fileInformation.Add( strFileName, _lastFileNum );
+                    if( _fileInformation.ContainsKey( strFileName ) )
+                    {
+                        _fileOpener.CloseDataFile( _lastFileNum );
+                        _lastFileNum = (short)_fileInformation[ strFileName ];
+                    }
+                    else
+                    {
+                        _fileInformation.Add( strFileName, _lastFileNum );
+                    }
                 }
                 else
                 {
