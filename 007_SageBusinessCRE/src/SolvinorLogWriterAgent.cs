@@ -47,6 +47,8 @@ namespace Sage.Business.CRE
                 base.workingSet.Contains(LogWorkingSetKey))
             {
                 _logMessage = base.workingSet.GetValue(LogWorkingSetKey).ToString();
+                _logDetail = null;
+                _logDetailStyleSheetId = null;
                 if (this.LogDetailWorkingSetKey.Length > 0 &&
                     base.workingSet.Contains(LogDetailWorkingSetKey))
                 {
