@@ -357,7 +357,7 @@ namespace Sage.Business.CRE
 
                                 try
                                 {
-                                    int nValue = System.Int32.Parse(oldValue);
+                                    double nValue = System.Double.Parse(oldValue);
                                     if (nValue == 0)
                                     {
                                         oldValue = string.Empty;
@@ -533,6 +533,10 @@ namespace Sage.Business.CRE
                     // We don't really care if there is an exception.  We only want the text portion
                     // of the string if it contains RTF coding.  Otherwise, just pass on the string
                     // and the rest of the database application will deal with it as it always has.
+                }
+                finally
+                {
+                    rtf.Dispose();
                 }
             }
 
