@@ -53,6 +53,9 @@ namespace Sage.Windows.Forms.CRE.Controls
 		[DllImport("user32.dll", EntryPoint = "keybd_event")]
 		private static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, UIntPtr dwExtraInfo);
 
+		[DllImport("user32.dll", EntryPoint = "VkKeyScan", CharSet = CharSet.Unicode)]
+		private static extern short VkKeyScan(char ch);
+
 		public ComboBoxExt1GridCellRenderer(GridControlBase grid, ComboBoxExt1GridCellModel cellModel,
 			WorkingSet ws)
 			: base(grid, cellModel)
@@ -807,7 +810,7 @@ namespace Sage.Windows.Forms.CRE.Controls
 			base.OnKeyDown(e);
 			if (!e.Handled && Control.ModifierKeys == Keys.None)
 			{
-				if (!char.IsControl(Convert.ToChar(e.KeyValue)))
+				if (!char.IsControl(Convert.ToChar(e.KeyValue)) || e.KeyCode == Keys.Back)
 				{
 					// F1 - F9: F2 resets content, open the time combobox
 					if (e.KeyCode >= Keys.F1 && e.KeyCode <= Keys.F9)
@@ -955,8 +958,23 @@ namespace Sage.Windows.Forms.CRE.Controls
 			}
 
 
-			keybd_event(Convert.ToByte(keyCode), 0x45, 0x1, new UIntPtr(0));
-			keybd_event(Convert.ToByte(keyCode), 0x45, 0x1 | 0x2, new UIntPtr(0));
+			byte virtualKey;
+			if (bIsRawKeyboardKey)
+			{
+				virtualKey = Convert.ToByte(keyCode);
+			}
+			else
+			{
+				short keyScan = VkKeyScan(keyCode);
+				if (keyScan == -1)
+				{
+					return;
+				}
+				virtualKey = (byte)(keyScan & 0xFF);
+			}
+
+			keybd_event(virtualKey, 0x45, 0x1, new UIntPtr(0));
+			keybd_event(virtualKey, 0x45, 0x1 | 0x2, new UIntPtr(0));
 		}
 
 		#endregion
