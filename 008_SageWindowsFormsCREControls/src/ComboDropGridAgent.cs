@@ -487,7 +487,7 @@ namespace Sage.Windows.Forms.CRE.Controls {
         private static int GetMaximumHeight(ComboBoxExt1 comboBox) {
             Point screenLocation = comboBox.Parent.PointToScreen(comboBox.Location);
             Screen screen = Screen.FromPoint(screenLocation);
-            return screen.WorkingArea.Height - screenLocation.Y - comboBox.Height;
+            return screen.WorkingArea.Bottom - screenLocation.Y - comboBox.Height;
         }
 
         private void DisableQuickSelect(GridListControl gridList) {
