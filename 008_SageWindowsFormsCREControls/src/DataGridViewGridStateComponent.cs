@@ -53,7 +53,7 @@ namespace Sage.Windows.Forms.CRE.Controls {
 				// can be loaded after columns are removed.
 				if ( dgvc != null ) {
 
-					dgvc.DisplayIndex = cs.Location;
+					dgvc.DisplayIndex = cs.Location < _dgv.Columns.Count ? cs.Location : _dgv.Columns.Count - 1;
 
 					dgvc.Visible = ! cs.Hidden;
 
