@@ -272,7 +272,10 @@ namespace Sage.Windows.Forms.CRE.Controls
             // is highlighted.
             dataGridView.CurrentCell = dataGridView[0, i];
 
-            this.UpdateSearchText(strSearch);
+            if (strSearch.Length > 0)
+            {
+              this.UpdateSearchText(strSearch);
+            }
           }
 
           // Set even when there was nothing to delete, because a KeyPress for the backspace still
@@ -431,6 +434,11 @@ namespace Sage.Windows.Forms.CRE.Controls
         components.Dispose();
       }
       base.Dispose(disposing);
+      if (_hIcon != IntPtr.Zero)
+      {
+        DestroyIcon(_hIcon);
+        _hIcon = IntPtr.Zero;
+      }
     }
 
     /// <summary>
