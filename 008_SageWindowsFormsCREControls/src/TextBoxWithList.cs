@@ -167,6 +167,8 @@ namespace Sage.Windows.Forms.CRE.Controls {
 						}
 					}
 				}
+
+				ls.Dispose();
 			}
 		}
 
