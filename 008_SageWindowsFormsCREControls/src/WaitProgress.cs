@@ -196,6 +196,7 @@ namespace Sage.Windows.Forms.CRE.Controls
       _form = new WaitProgressForm(_worker, _workerParams, _text, _state);
       // Modal. This returns only after the worker thread's CloseForm has closed the form.
       _form.ShowDialog();
+      _form.Dispose();
 
       // If an exception was thrown, rethrow it.
       if (_form.ThreadException != null)
