@@ -104,23 +104,26 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
             IConnectionActivate activatableConnection =
                 (IConnectionActivate)dataConn;
             activatableConnection.Activate();
+            try
+            {
+                objFactory.SetLibraryKey("JCCOMBusinessLayer", JCCOM_BUS_LAYER_LIB_KEY);
+                Type jccomBusFromDesktopIds =
+                    typeof(Interop.JCCOMBusinessLayer.JCPostFromDesktopClass);
+                Type jccomPostFromDesktopIds =
+                    typeof(Interop.JCCOMBusinessLayer.IJCPostFromDesktop);
+                Object postFromDesktopObject =
+                    objFactory.CreateObjectEx(jccomBusFromDesktopIds.GUID,
+                    jccomPostFromDesktopIds.GUID);
+                Interop.JCCOMBusinessLayer.IJCPostFromDesktop postFromDesktop =
+                    (Interop.JCCOMBusinessLayer.IJCPostFromDesktop)postFromDesktopObject;
 
-
-            objFactory.SetLibraryKey("JCCOMBusinessLayer", JCCOM_BUS_LAYER_LIB_KEY);
-            Type jccomBusFromDesktopIds =
-                typeof(Interop.JCCOMBusinessLayer.JCPostFromDesktopClass);
-            Type jccomPostFromDesktopIds =
-                typeof(Interop.JCCOMBusinessLayer.IJCPostFromDesktop);
-            Object postFromDesktopObject =
-                objFactory.CreateObjectEx(jccomBusFromDesktopIds.GUID,
-                jccomPostFromDesktopIds.GUID);
-            Interop.JCCOMBusinessLayer.IJCPostFromDesktop postFromDesktop =
-                (Interop.JCCOMBusinessLayer.IJCPostFromDesktop)postFromDesktopObject;
-
-            _PostOneBatch(postFromDesktop, batchNumber);
-
-            //Disconnect from DB
-            activatableConnection.Deactivate();
+                _PostOneBatch(postFromDesktop, batchNumber);
+            }
+            finally
+            {
+                //Disconnect from DB
+                activatableConnection.Deactivate();
+            }
         }
 
         /// <summary>
