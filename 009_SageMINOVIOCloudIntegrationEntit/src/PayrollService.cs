@@ -164,7 +164,7 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                 m_dfmResources = (Interop.tsDataFileManager.IDataFileManagerResources2)m_dfManager;
                 PervasiveFileOpener pfo = new PervasiveFileOpener(true);
 
-                if (m_dfmResources.FindDataFileResource("PRM", (short)0, (short)620) == null)
+                if (m_dfmResources.FindDataFileResource("PRM", (short)1, (short)620) == null)
                 {
                     pfo.OpenDataFile("MASTER.PRM", false);
                     if (pfo.GetStatus != PervasiveFileOpenerStatus.Success)
@@ -236,7 +236,9 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                 m_requireResolver.SetDataFileResolver(m_dfResolver);
                 m_dfmControl = (Interop.tsDataFileManager.IDataFileManagerControl2)m_dfmResources;
                 m_dfmControl.OpenDataFilesWithNoAutoUpgradeOption((short)3400, true);
-
+            }
+            if (m_transManager == null)
+            {
                 m_transManager = (Interop.TSTRANSMGRINTERFACESLib.ITransactionManager)m_objFactory.CreateObject("Solvinor.PRBusinessLayer.PRTransactionManager");
                 m_transManager.ReserveResources();
 
