@@ -21,16 +21,18 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
             // The OBO is running in an extension assembly used by CRM. This means that none of the Sage 300 assemblies are where they would normally be found.
             // We therefore need to set an AssemblyResolve handler to locate the referenced component assemblies.
             AppDomain current = AppDomain.CurrentDomain;
+            current.AssemblyResolve -= CloudUtility.AssemblyResolveHandler;
             current.AssemblyResolve += CloudUtility.AssemblyResolveHandler;
 
             List<ErrorInformation> entryErrors = new List<ErrorInformation>();
             List<string> traces = new List<string>();
 
             bool postSucceeded = true;
+            DataConnectionProvider dataConnectionProvider = null;
             try
             {
                 // Establish the connection we need.
-                DataConnectionProvider dataConnectionProvider = new DataConnectionProvider(username, password, dataFolderPath);
+                dataConnectionProvider = new DataConnectionProvider(username, password, dataFolderPath);
                 bool connectionEstablished = false;
 
                 using (PayrollService payrollService = new PayrollService(username, password.ToUnencryptedString(), dataFolderPath))
@@ -61,6 +63,10 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                         {
                             CloudUtility.FormatExceptionText(ex, String.Empty, ref entryErrors, ref traces);
                             postSucceeded = false;
+                            if (!connectionEstablished)
+                            {
+                                dataConnectionProvider.Dispose(); // Dispose of the data connection
+                            }
                         }
                         finally
                         {
@@ -94,6 +100,11 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                 {
                     errors.Add(new ErrorInformation("***Inner exception:"));
                     errors.Add(new ErrorInformation(ex.InnerException.Message));
+                }
+
+                if (dataConnectionProvider != null)
+                {
+                    dataConnectionProvider.Dispose(); // Dispose of the data connection
                 }
 
                 return new PostEntryResponse<TimeEntry>(errors, new TimeSpan(0, 5, 0), new List<string>());
@@ -130,16 +141,18 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
             // The OBO is running in an extension assembly used by CRM. This means that none of the Sage 300 assemblies are where they would normally be found.
             // We therefore need to set an AssemblyResolve handler to locate the referenced component assemblies.
             AppDomain current = AppDomain.CurrentDomain;
+            current.AssemblyResolve -= CloudUtility.AssemblyResolveHandler;
             current.AssemblyResolve += CloudUtility.AssemblyResolveHandler;
 
             List<ErrorInformation> entryErrors = new List<ErrorInformation>();
             List<string> traces = new List<string>();
 
             bool postSucceeded = true;
+            DataConnectionProvider dataConnectionProvider = null;
             try
             {
                 // Establish the connection we need.
-                DataConnectionProvider dataConnectionProvider = new DataConnectionProvider(userName, password, dataFolderPath);
+                dataConnectionProvider = new DataConnectionProvider(userName, password, dataFolderPath);
                 bool connectionEstablished = false;
 
                 using (JobCostService jcSrvc = new JobCostService(userName, password.ToUnencryptedString(), dataFolderPath))
@@ -170,6 +183,10 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                         {
                             CloudUtility.FormatExceptionText(ex, String.Empty, ref entryErrors, ref traces);
                             postSucceeded = false;
+                            if (!connectionEstablished)
+                            {
+                                dataConnectionProvider.Dispose(); // Dispose of the data connection
+                            }
                         }
                         finally
                         {
@@ -203,6 +220,11 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                 {
                     errors.Add(new ErrorInformation("***Inner exception:"));
                     errors.Add(new ErrorInformation(ex.InnerException.Message));
+                }
+
+                if (dataConnectionProvider != null)
+                {
+                    dataConnectionProvider.Dispose(); // Dispose of the data connection
                 }
 
                 return new PostEntryResponse<ProductionUnit2>(errors, new TimeSpan(0, 5, 0), new List<string>());
