@@ -49,6 +49,10 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             }
             catch (Exception e)
             {
+                if (ws != null)
+                {
+                    ws.Dispose();
+                }
                 LogExceptionAndThrow(e, "retrieving person contacts");
             }
 
@@ -92,6 +96,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                         additional = " " + contactId + ".";
                     }
 
+                    ws.Dispose();
                     LogExceptionAndThrow(e, "reading data for AB Person Contact" + additional);
                 }
             }
@@ -123,6 +128,10 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             }
             catch (Exception e)
             {
+                if (ws != null)
+                {
+                    ws.Dispose();
+                }
                 LogExceptionAndThrow(e, "retrieving company contacts");
             }
 
@@ -132,6 +141,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             }
             catch (Exception e)
             {
+                ws.Dispose();
                 LogExceptionAndThrow(e, "retrieving Trades");
             }
 
@@ -141,6 +151,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             }
             catch (Exception e)
             {
+                ws.Dispose();
                 LogExceptionAndThrow(e, "retrieving Address information");
             }
 
@@ -204,6 +215,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                         additional = " " + id + ".";
                     }
 
+                    ws.Dispose();
                     LogExceptionAndThrow(e, "reading data for AB Company Contact" + additional);
                 }
             }
