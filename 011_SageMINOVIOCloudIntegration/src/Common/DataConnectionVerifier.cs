@@ -22,6 +22,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 		public ValidApplicationAdministratorResponse ValidApplicationAdministrator(string username)
 		{
 			AppDomain currentDomain = AppDomain.CurrentDomain;
+			currentDomain.AssemblyResolve -= new ResolveEventHandler (AssemblyResolveHandler);
 			currentDomain.AssemblyResolve += new ResolveEventHandler (AssemblyResolveHandler);
 
 			List<string> traces = new List<string>();
@@ -52,6 +53,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 		public ValidApplicationAdministratorResponse ValidApplicationAdministrator(string username, SecureString password)
 		{
 			AppDomain currentDomain = AppDomain.CurrentDomain;
+			currentDomain.AssemblyResolve -= new ResolveEventHandler (AssemblyResolveHandler);
 			currentDomain.AssemblyResolve += new ResolveEventHandler (AssemblyResolveHandler);
 			
 			List<string> traces = new List<string>();
@@ -105,6 +107,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 		public ValidCredentialsResponse ValidCredentials(string username, SecureString password)
 		{
 			AppDomain currentDomain = AppDomain.CurrentDomain;
+			currentDomain.AssemblyResolve -= new ResolveEventHandler (AssemblyResolveHandler);
 			currentDomain.AssemblyResolve += new ResolveEventHandler (AssemblyResolveHandler);
 			
             List<string> traces = new List<string>();
@@ -145,6 +148,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 		public ValidConnectionsForCredentialsResponse ValidConnectionsForCredentials(string username, SecureString password)
         {
 			AppDomain currentDomain = AppDomain.CurrentDomain;
+			currentDomain.AssemblyResolve -= new ResolveEventHandler (AssemblyResolveHandler);
 			currentDomain.AssemblyResolve += new ResolveEventHandler (AssemblyResolveHandler);
 			
 			List<string> traces = new List<string>();
@@ -164,6 +168,10 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 			catch (Exception ex)
 			{
                 CloudUtility.FormatExceptionText(ex, "", ref errors, ref traces);
+				if (bConnectionEstablished)
+				{
+					connectionHelper.Dispose();
+				}
 				bConnectionEstablished = false;
 			}
 			finally
@@ -187,6 +195,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 		public ValidateConnectionResponse ValidateConnection(string username, SecureString password, string connectionString)
         {
 			AppDomain currentDomain = AppDomain.CurrentDomain;
+			currentDomain.AssemblyResolve -= new ResolveEventHandler (AssemblyResolveHandler);
 			currentDomain.AssemblyResolve += new ResolveEventHandler (AssemblyResolveHandler);
 			
 			List<string> traces = new List<string>();
@@ -250,6 +259,10 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                                 fullProductVersion = simManagedProduct.Version;
                                 break;
                             }
+                        }
+                        if (!string.IsNullOrEmpty(fullProductVersion))
+                        {
+                            break;
                         }
                     }
                 }
