@@ -20,8 +20,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             CoreCommandProvider command = new CoreCommandProvider();
             WorkingSet ws = new WorkingSet();
 
-            dt = da.GetDataTable(command.Command("GetSecurityRoleActivitiesForCompany"), ws);
-            ws.Dispose();
+            try
+            {
+                dt = da.GetDataTable(command.Command("GetSecurityRoleActivitiesForCompany"), ws);
+            }
+            finally
+            {
+                ws.Dispose();
+            }
 
             return dt;
         }
@@ -35,8 +41,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 
             ws.AddValue("@SecurityUserName", username);
 
-            dt = da.GetDataTable(command.Command("GetRolesForSecurityUser [!String:SecurityUserName:Default:@SecurityUserName]"), ws);
-            ws.Dispose();
+            try
+            {
+                dt = da.GetDataTable(command.Command("GetRolesForSecurityUser [!String:SecurityUserName:Default:@SecurityUserName]"), ws);
+            }
+            finally
+            {
+                ws.Dispose();
+            }
 
             return dt;
         }
@@ -95,8 +107,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
 
             ws.AddValue("@SecurityUserName", username);
 
-            dt = da.GetDataTable(command.Command("GetVisibleRolesForSecurityUser [!String:SecurityUserName:Default:@SecurityUserName]"), ws);
-            ws.Dispose();
+            try
+            {
+                dt = da.GetDataTable(command.Command("GetVisibleRolesForSecurityUser [!String:SecurityUserName:Default:@SecurityUserName]"), ws);
+            }
+            finally
+            {
+                ws.Dispose();
+            }
 
             return dt;
         }
@@ -134,8 +152,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 CommandProviderBase command = new PRCommandProvider();
                 WorkingSet ws = new WorkingSet();
 
-                dt = da.GetDataTable(command.Command("spLastPRBatch"), ws);
-                ws.Dispose();
+                try
+                {
+                    dt = da.GetDataTable(command.Command("spLastPRBatch"), ws);
+                }
+                finally
+                {
+                    ws.Dispose();
+                }
 
                 if (dt.Rows.Count > 0)
                 {
@@ -163,8 +187,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 WorkingSet ws = new WorkingSet();
                 ws.AddValue("@LASTBAT", batchId);
 
-                da.ExecuteNonQueryCommand(command.Command("spLastPRBatch_UPDATE [!String:@LASTBAT]"), ws);
-                ws.Dispose();
+                try
+                {
+                    da.ExecuteNonQueryCommand(command.Command("spLastPRBatch_UPDATE [!String:@LASTBAT]"), ws);
+                }
+                finally
+                {
+                    ws.Dispose();
+                }
 
             }
             catch (Exception ex)
@@ -188,8 +218,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 CommandProviderBase command = new JCCommandProvider();
                 WorkingSet ws = new WorkingSet();
 
-                dt = da.GetDataTable(command.Command("spLastBatch"), ws);
-                ws.Dispose();
+                try
+                {
+                    dt = da.GetDataTable(command.Command("spLastBatch"), ws);
+                }
+                finally
+                {
+                    ws.Dispose();
+                }
 
                 if (dt.Rows.Count > 0)
                 {
@@ -217,8 +253,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 WorkingSet ws = new WorkingSet();
                 ws.AddValue("@LASTBAT", batchId);
 
-                da.ExecuteNonQueryCommand(command.Command("spLastBatch_UPDATE [!String:@LASTBAT]"), ws);
-                ws.Dispose();
+                try
+                {
+                    da.ExecuteNonQueryCommand(command.Command("spLastBatch_UPDATE [!String:@LASTBAT]"), ws);
+                }
+                finally
+                {
+                    ws.Dispose();
+                }
 
             }
             catch (Exception ex)
