@@ -77,6 +77,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// <returns>the response object required by the interface</returns>
         public GetJobsResponse GetJobs(string username, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             Job[] jobs = null;
@@ -139,6 +140,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// <returns>the response object required by the interface</returns>
         public EntityContainer<SubJob> GetSubJobs(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             SubJob[] subJobs = null;
@@ -196,6 +198,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// the response object required by the interface
         public EntityContainer<CostCode> GetCostCodes(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             CostCode[] costCodes = null;
@@ -253,6 +256,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// the response object required by the interface
         public EntityContainer<Category> GetCategories(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             Category[] categories = null;
@@ -308,6 +312,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// the response object required by the interface
         public EntityContainer<Employee> GetEmployees(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             Employee[] employees = null;
@@ -364,6 +369,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// the response object required by the interface
         public EntityContainer<PayType> GetPayTypes(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             PayType[] payTypes = null;
@@ -427,6 +433,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
             string hashValue) {
 
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             Certification[] certifications = null;
@@ -503,6 +510,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
             string hashValue) {
 
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             Equipment[] equipments = null;
@@ -575,6 +583,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// <returns>the response object required by the interface</returns>
         public EntityContainer<EquipmentCostCode> GetEquipmentCostCodes(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             EquipmentCostCode[] equipmentCostCodes = null;
@@ -634,6 +643,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         public GetVendorsResponse GetVendors(string username, SecureString password, string dataFolderPath, string hashValue) {
 
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
 
@@ -693,6 +703,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         public GetContactsResponse GetContacts(string username, SecureString password, string dataFolderPath, string hashValue) {
 
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
 
@@ -757,6 +768,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common {
         /// the response object required by the interface
         public EntityContainer<CostCodeProductionUnit> GetCostCodeProductionUnits(string userName, SecureString password, string dataFolderPath, string hashValue) {
             AppDomain currentDomain = AppDomain.CurrentDomain;
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(AssemblyResolveHandler);
             currentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveHandler);
 
             CostCodeProductionUnit[] costCodeProductionUnits = null;
