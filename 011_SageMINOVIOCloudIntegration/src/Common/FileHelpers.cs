@@ -81,13 +81,13 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 string tFileNames = Marshal.PtrToStringAnsi(a_fileNames);
                 FreeTChar(out a_fileNames);
                 // Splits on '|'. For example, "A|B|A" adds "A" and then "B", and the last "A" is
-                // left for the step after the loop. If the string starts with a bar, the index is
-                // 0, so the loop ends at once and the whole string becomes one entry.
+                // left for the step after the loop. Empty pieces, such as those before a leading
+                // bar or between two bars, are skipped.
                 int splitIndex = tFileNames.IndexOf("|");
-                while (splitIndex > 0)
+                while (splitIndex >= 0)
                 {
                     string tFileName = tFileNames.Substring(0, splitIndex);
-                    if (tFileName != null)
+                    if (tFileName.Length > 0)
                     {
                         if (!fileNames.Contains(tFileName))
                         {
@@ -224,9 +224,12 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 // Lower-cases the text and then capitalizes its first character; for example,
                 // "PAYROLL" becomes "Payroll" and "job cost" becomes "Job cost".
                 fileDescriptor = fileDescriptor.ToLower();
-                string subStr = fileDescriptor.Substring(0, 1).ToUpper();
-                fileDescriptor = fileDescriptor.Remove(0, 1);
-                fileDescriptor = fileDescriptor.Insert(0, subStr);
+                if (fileDescriptor.Length > 0)
+                {
+                    string subStr = fileDescriptor.Substring(0, 1).ToUpper();
+                    fileDescriptor = fileDescriptor.Remove(0, 1);
+                    fileDescriptor = fileDescriptor.Insert(0, subStr);
+                }
             }
             return fileDescriptor;
         }
