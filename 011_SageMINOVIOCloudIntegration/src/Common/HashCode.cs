@@ -53,7 +53,7 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                                         i++;
                                         if (item != null)
                                         {
-                                            hash = hash + GetHashCode(item);
+                                            hash = hash + (item.GetType().GetProperties().Length == 0 ? item.GetHashCode() : GetHashCode(item));
                                         }
                                     }
                                 }
