@@ -18,8 +18,14 @@ namespace Sage.MINOVIO.CloudIntegration.Common
             CommandProviderBase command = new JCCommandProvider();
 
             WorkingSet ws = new WorkingSet();
-            _dtJCSettings = da.GetDataTable(command.Command("spJCCostControls"), ws);
-            ws.Dispose();
+            try
+            {
+                _dtJCSettings = da.GetDataTable(command.Command("spJCCostControls"), ws);
+            }
+            finally
+            {
+                ws.Dispose();
+            }
         }
 
         public bool UsingCategories()
