@@ -284,6 +284,9 @@ namespace Sage.MINOVIO.ReportAccessor
 
         public void LoadReport()
         {
+            if (_report != null)
+                _report.Dispose();
+
             _report = new Report();
 
             // The result of Load becomes the loaded flag. When Load fails, the description mode
@@ -317,9 +320,9 @@ namespace Sage.MINOVIO.ReportAccessor
 
         public void UnloadReport()
         {
-            // Does nothing unless a load succeeded; it also clears the path, so a later
+            // Does nothing unless a Report object exists; it also clears the path, so a later
             // parameterless LoadReport has no path until LoadReport(string) supplies one.
-            if (_reportLoaded && _report != null)
+            if (_report != null)
             {
                 _report.Dispose();
                 _report = null;
