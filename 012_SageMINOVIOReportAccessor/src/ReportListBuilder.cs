@@ -312,7 +312,15 @@ namespace Sage.MINOVIO.ReportAccessor
             // A temporary builder is created only to reach GetReportPathsToSearch. Resolving the
             // RPT location opens the data folder, so the credentials given here must be valid.
             ReportListBuilder builder = new ReportListBuilder(username, password, dataPath);
-            string[] pathList = builder.GetReportPathsToSearch();
+            string[] pathList;
+            try
+            {
+                pathList = builder.GetReportPathsToSearch();
+            }
+            finally
+            {
+                builder.Dispose();
+            }
 
             //  is the selected report missing because the designs have been
             //  installed in a different directory?
@@ -579,7 +587,6 @@ namespace Sage.MINOVIO.ReportAccessor
                         {
                             supportsJobFilter = crClassifier.SupportsJobFilter();
                             supportsVendorFilter = crClassifier.SupportsVendorFilter();
-                            crClassifier.UnloadReport();
                         }
                     }
                     catch (Exception ex)
@@ -587,6 +594,10 @@ namespace Sage.MINOVIO.ReportAccessor
                         string error = StringResource.FailedToLoadReportError + item.ReportPath + ".\r\n" + ex.Message;
                         ErrorInformation errorInfo = new ErrorInformation(error, error);
                         return new ReportDescriptor(id, displayName, errorInfo);
+                    }
+                    finally
+                    {
+                        crClassifier.UnloadReport();
                     }
                 }
                 else
@@ -781,222 +792,228 @@ namespace Sage.MINOVIO.ReportAccessor
             parameters = new List<ReportParam>();
 
             Report crReportDesign = new Report();
-            //  use Crystal to load the report
-            if (crReportDesign.Load(reportPath))
+            try
             {
-                //  if report needs the MINOVIO database, ensure that the database
-                //  matches the database in the AccountServer data folder.
-                if (crReportDesign.DescriptionMode == Sage.Data.DescriptionModeEnum.CloudLabel ||
-                        crReportDesign.DescriptionMode == Sage.Data.DescriptionModeEnum.CloudReference)
+                //  use Crystal to load the report
+                if (crReportDesign.Load(reportPath))
                 {
-                    // Cloud-mode designs read a database, so the data folder behind their
-                    // connection must be the folder this builder serves. An empty folder or a
-                    // different folder throws, and BuildOneReport turns that into an error
-                    // descriptor.
-                    string reportFolder = crReportDesign.GetDataFolderForReportDSN();
-                    if (string.IsNullOrEmpty(reportFolder))
-                        throw new Exception(string.Format(StringResource.InvalidDataFolderForReportError, dataFolderPath));
-                    // Both folders are compared as full paths, upper-cased and without a trailing
-                    // backslash. For example, c:\data\co\ and C:\Data\Co both become C:\DATA\CO
-                    // and match.
-                    string packageFolder = Path.GetFullPath(reportFolder).ToUpperInvariant().TrimEnd('\\');
-                    string serverFolder = Path.GetFullPath(dataFolderPath).ToUpperInvariant().TrimEnd('\\');
-                    if (packageFolder != serverFolder)
+                    //  if report needs the MINOVIO database, ensure that the database
+                    //  matches the database in the AccountServer data folder.
+                    if (crReportDesign.DescriptionMode == Sage.Data.DescriptionModeEnum.CloudLabel ||
+                            crReportDesign.DescriptionMode == Sage.Data.DescriptionModeEnum.CloudReference)
                     {
-                        throw new Exception(string.Format(StringResource.InvalidDataFolderForReportError, dataFolderPath));
-                    }
-                }
-
-                // parameters
-                int pCount = crReportDesign.Parameters.GetParameterCount();
-                // Only parameters that still need a current value become prompts. Parameters whose
-                // value the design already supplies are skipped.
-                for (int pIndex = 0; pIndex < pCount; ++pIndex)
-                {
-                    if (crReportDesign.Parameters.GetNeedsCurrentValue(pIndex))
-                    {
-                        //  build a descriptor for this parameter
-                        string name = crReportDesign.Parameters.GetParameterName(pIndex);
-                        string prompt = crReportDesign.Parameters.GetParameterPrompt(pIndex);
-                        Sage.Business.Reporting.Parameters.ValueType type = crReportDesign.Parameters.GetParameterValueType(pIndex);
-                        bool allowCustomValue = crReportDesign.Parameters.GetAllowCustomValue(pIndex);
-                        if (crReportDesign.Parameters.GetParameterType(pIndex) == Sage.Business.Reporting.Parameters.ParameterType.DiscreteValue)
+                        // Cloud-mode designs read a database, so the data folder behind their
+                        // connection must be the folder this builder serves. An empty folder or a
+                        // different folder throws, and BuildOneReport turns that into an error
+                        // descriptor.
+                        string reportFolder = crReportDesign.GetDataFolderForReportDSN();
+                        if (string.IsNullOrEmpty(reportFolder))
+                            throw new Exception(string.Format(StringResource.InvalidDataFolderForReportError, dataFolderPath));
+                        // Both folders are compared as full paths, upper-cased and without a trailing
+                        // backslash. For example, c:\data\co\ and C:\Data\Co both become C:\DATA\CO
+                        // and match.
+                        string packageFolder = Path.GetFullPath(reportFolder).ToUpperInvariant().TrimEnd('\\');
+                        string serverFolder = Path.GetFullPath(dataFolderPath).ToUpperInvariant().TrimEnd('\\');
+                        if (packageFolder != serverFolder)
                         {
-                            // Discrete parameters whose names begin with tsRange( are routed to a
-                            // separate handler. The check is case-sensitive and culture-invariant.
-                            if (name.StartsWith("tsRange(", false, System.Globalization.CultureInfo.InvariantCulture))
-                            {
-                                AddCrystalTSRangeParameter(parameters, name, prompt, allowCustomValue, type);
-                            }
-                            else
-                            {
-                                // Other discrete parameters become one prompt, offered as a
-                                // drop-down when the design lists more than one default value.
-                                AddCrystalDiscreteParameter(parameters, crReportDesign, pIndex, name, prompt, allowCustomValue, type);
-                            }
-                        }
-                        else // a range value
-                        {
-                            // A range parameter becomes two prompts, one for the start of the
-                            // range and one for the end.
-                            AddCrystalRangeParameter(parameters, crReportDesign, pIndex, name, prompt, allowCustomValue, type);
+                            throw new Exception(string.Format(StringResource.InvalidDataFolderForReportError, dataFolderPath));
                         }
                     }
-                }
 
-                //  add the file select boxes
-                if (crReportDesign.DescriptionMode != Sage.Data.DescriptionModeEnum.CloudLabel
-                        && crReportDesign.DescriptionMode != Sage.Data.DescriptionModeEnum.CloudReference)
-                {
-                    // File selection boxes are offered only for designs that are not in cloud
-                    // mode. Cloud-mode designs were already tied to this data folder above.
-                    Array parameterArray;
-                    crReportDesign.GetAskFileList(out parameterArray);
-                    // Each ask-file entry is either a bare name or a name followed by a
-                    // parenthesized, comma-separated list of codes.
-                    if (parameterArray != null && parameterArray.GetLength(0) > 0)
+                    // parameters
+                    int pCount = crReportDesign.Parameters.GetParameterCount();
+                    // Only parameters that still need a current value become prompts. Parameters whose
+                    // value the design already supplies are skipped.
+                    for (int pIndex = 0; pIndex < pCount; ++pIndex)
                     {
-                        for (int i = 0; i < parameterArray.GetLength(0); ++i)
+                        if (crReportDesign.Parameters.GetNeedsCurrentValue(pIndex))
                         {
-                            string tableName = parameterArray.GetValue(i).ToString();
-                            string currentTableName = tableName;
-                            List<KeyName> selectableData = new List<KeyName>();
-
-                            // Parses an entry such as PRM(A, B). The table name becomes PRM, and
-                            // the remaining text "A, B)" is split at commas into the codes A and
-                            // B. An entry with no parenthesis, or one that starts with it, gets no
-                            // choices and so no box.
-                            int selectableBeginningIndex = tableName.IndexOf('(');
-                            if (selectableBeginningIndex > 0)
+                            //  build a descriptor for this parameter
+                            string name = crReportDesign.Parameters.GetParameterName(pIndex);
+                            string prompt = crReportDesign.Parameters.GetParameterPrompt(pIndex);
+                            Sage.Business.Reporting.Parameters.ValueType type = crReportDesign.Parameters.GetParameterValueType(pIndex);
+                            bool allowCustomValue = crReportDesign.Parameters.GetAllowCustomValue(pIndex);
+                            if (crReportDesign.Parameters.GetParameterType(pIndex) == Sage.Business.Reporting.Parameters.ParameterType.DiscreteValue)
                             {
-                                currentTableName = tableName.Substring(0, selectableBeginningIndex);
-                                tableName = tableName.Substring(selectableBeginningIndex + 1);
-
-                                selectableBeginningIndex = tableName.IndexOf(',');
-                                List<string> rawCodes = new List<string>();
-                                while (selectableBeginningIndex > 0)
+                                // Discrete parameters whose names begin with tsRange( are routed to a
+                                // separate handler. The check is case-sensitive and culture-invariant.
+                                if (name.StartsWith("tsRange(", false, System.Globalization.CultureInfo.InvariantCulture))
                                 {
-                                    string code = tableName.Substring(0, selectableBeginningIndex);
-                                    code = code.Trim();
-                                    rawCodes.Add(code);
-                                    tableName = tableName.Remove(0, selectableBeginningIndex + 1);
-                                    selectableBeginningIndex = tableName.IndexOf(',');
+                                    AddCrystalTSRangeParameter(parameters, name, prompt, allowCustomValue, type);
                                 }
-                                // After the last comma, the closing parenthesis and the spaces are
-                                // stripped, and what remains is the final code.
-                                tableName = tableName.TrimEnd(')');
-                                tableName = tableName.Trim();
-                                rawCodes.Add(tableName);
-
-                                List<string> fileNames = new List<string>();
-                                foreach (string code in rawCodes)
+                                else
                                 {
-                                    // Every code's file names are merged into one list. Duplicates
-                                    // and blank names are dropped, and the list is sorted
-                                    // case-insensitively in the current culture.
-                                    List<string> ret = FileHelpers.GetFileNamesForFileExtensionAndCode(currentTableName, code);
-                                    foreach (string s in ret)
+                                    // Other discrete parameters become one prompt, offered as a
+                                    // drop-down when the design lists more than one default value.
+                                    AddCrystalDiscreteParameter(parameters, crReportDesign, pIndex, name, prompt, allowCustomValue, type);
+                                }
+                            }
+                            else // a range value
+                            {
+                                // A range parameter becomes two prompts, one for the start of the
+                                // range and one for the end.
+                                AddCrystalRangeParameter(parameters, crReportDesign, pIndex, name, prompt, allowCustomValue, type);
+                            }
+                        }
+                    }
+
+                    //  add the file select boxes
+                    if (crReportDesign.DescriptionMode != Sage.Data.DescriptionModeEnum.CloudLabel
+                            && crReportDesign.DescriptionMode != Sage.Data.DescriptionModeEnum.CloudReference)
+                    {
+                        // File selection boxes are offered only for designs that are not in cloud
+                        // mode. Cloud-mode designs were already tied to this data folder above.
+                        Array parameterArray;
+                        crReportDesign.GetAskFileList(out parameterArray);
+                        // Each ask-file entry is either a bare name or a name followed by a
+                        // parenthesized, comma-separated list of codes.
+                        if (parameterArray != null && parameterArray.GetLength(0) > 0)
+                        {
+                            for (int i = 0; i < parameterArray.GetLength(0); ++i)
+                            {
+                                string tableName = parameterArray.GetValue(i).ToString();
+                                string currentTableName = tableName;
+                                List<KeyName> selectableData = new List<KeyName>();
+
+                                // Parses an entry such as PRM(A, B). The table name becomes PRM, and
+                                // the remaining text "A, B)" is split at commas into the codes A and
+                                // B. An entry with no parenthesis, or one that starts with it, gets no
+                                // choices and so no box.
+                                int selectableBeginningIndex = tableName.IndexOf('(');
+                                if (selectableBeginningIndex > 0)
+                                {
+                                    currentTableName = tableName.Substring(0, selectableBeginningIndex);
+                                    tableName = tableName.Substring(selectableBeginningIndex + 1);
+
+                                    selectableBeginningIndex = tableName.IndexOf(',');
+                                    List<string> rawCodes = new List<string>();
+                                    while (selectableBeginningIndex > 0)
                                     {
-                                        if (!fileNames.Contains(s)
-                                                && s != "")
+                                        string code = tableName.Substring(0, selectableBeginningIndex);
+                                        code = code.Trim();
+                                        rawCodes.Add(code);
+                                        tableName = tableName.Remove(0, selectableBeginningIndex + 1);
+                                        selectableBeginningIndex = tableName.IndexOf(',');
+                                    }
+                                    // After the last comma, the closing parenthesis and the spaces are
+                                    // stripped, and what remains is the final code.
+                                    tableName = tableName.TrimEnd(')');
+                                    tableName = tableName.Trim();
+                                    rawCodes.Add(tableName);
+
+                                    List<string> fileNames = new List<string>();
+                                    foreach (string code in rawCodes)
+                                    {
+                                        // Every code's file names are merged into one list. Duplicates
+                                        // and blank names are dropped, and the list is sorted
+                                        // case-insensitively in the current culture.
+                                        List<string> ret = FileHelpers.GetFileNamesForFileExtensionAndCode(currentTableName, code);
+                                        foreach (string s in ret)
                                         {
-                                            fileNames.Add(s);
+                                            if (!fileNames.Contains(s)
+                                                    && s != "")
+                                            {
+                                                fileNames.Add(s);
+                                            }
                                         }
+                                    }
+                                    fileNames.Sort(StringComparer.CurrentCultureIgnoreCase);
+
+                                    foreach (string fileName in fileNames)
+                                    {
+                                        selectableData.Add(new KeyName(fileName, fileName));
+                                    }
+                                }
+
+                                // More than one file always shows a box. Exactly one file shows a box
+                                // only when the file extension's ask state says so. No files means no
+                                // box.
+                                bool showParameter = selectableData.Count > 1;
+                                if (!showParameter && selectableData.Count == 1)
+                                    showParameter = FileHelpers.GetAskFileStateForFileExtension(currentTableName);
+                                if (showParameter)
+                                {
+                                    // The parameter name is <SINGLE_FILE> followed by the table name.
+                                    // The prompt is the table name's first two characters plus its
+                                    // file descriptor, so table names need at least two characters.
+                                    string fileSelectParamName = "<SINGLE_FILE>" + currentTableName;
+                                    string fileSelectParamPrompt = currentTableName.Substring(0, 2)
+                                            + " " + FileHelpers.GetFileDescriptorForFileExtension(currentTableName);
+                                    parameters.Add(new SingleSelectReportParam(fileSelectParamName,
+                                            fileSelectParamPrompt,
+                                            true, "FILES", "", selectableData, false));
+                                }
+                            }
+                        }
+
+                        //  add file select control for all table names
+                        List<string> fileTypes = new List<string>();
+                        // The types covered by ask-file entries are recorded by their first three
+                        // characters, so the table loop below does not offer them a second time.
+                        // Entries therefore need at least three characters.
+                        if (parameterArray != null && parameterArray.Length > 0)
+                        {
+                            foreach (string fileType in parameterArray)
+                            {
+                                string shortFileType = fileType.Substring(0, 3);
+                                if (!fileTypes.Contains(shortFileType))
+                                {
+                                    fileTypes.Add(shortFileType);
+                                }
+                            }
+                        }
+
+                        // Each table whose file type is not yet covered gets a box built from the
+                        // default file names for that type, using the same show rule as above.
+                        string[] tableNames = crReportDesign.GetTableNames(true);
+                        foreach (string tableName in tableNames)
+                        {
+                            string fileType = crReportDesign.GetFileType(tableName);
+                            // Recording the type here also stops two tables of the same type from
+                            // producing two boxes.
+                            if (!fileTypes.Contains(fileType))
+                            {
+                                fileTypes.Add(fileType);
+                                List<string> fileNames = new List<string>();
+                                List<string> ret = FileHelpers.GetDefaultFileNamesForFileExtension(fileType);
+                                foreach (string s in ret)
+                                {
+                                    if (!fileNames.Contains(s)
+                                            && s != "")
+                                    {
+                                        fileNames.Add(s);
                                     }
                                 }
                                 fileNames.Sort(StringComparer.CurrentCultureIgnoreCase);
 
+                                List<KeyName> selectableData = new List<KeyName>();
                                 foreach (string fileName in fileNames)
                                 {
                                     selectableData.Add(new KeyName(fileName, fileName));
                                 }
-                            }
 
-                            // More than one file always shows a box. Exactly one file shows a box
-                            // only when the file extension's ask state says so. No files means no
-                            // box.
-                            bool showParameter = selectableData.Count > 1;
-                            if (!showParameter && selectableData.Count == 1)
-                                showParameter = FileHelpers.GetAskFileStateForFileExtension(currentTableName);
-                            if (showParameter)
-                            {
-                                // The parameter name is <SINGLE_FILE> followed by the table name.
-                                // The prompt is the table name's first two characters plus its
-                                // file descriptor, so table names need at least two characters.
-                                string fileSelectParamName = "<SINGLE_FILE>" + currentTableName;
-                                string fileSelectParamPrompt = currentTableName.Substring(0, 2)
-                                        + " " + FileHelpers.GetFileDescriptorForFileExtension(currentTableName);
-                                parameters.Add(new SingleSelectReportParam(fileSelectParamName,
-                                        fileSelectParamPrompt,
-                                        true, "FILES", "", selectableData, false));
-                            }
-                        }
-                    }
-
-                    //  add file select control for all table names
-                    List<string> fileTypes = new List<string>();
-                    // The types covered by ask-file entries are recorded by their first three
-                    // characters, so the table loop below does not offer them a second time.
-                    // Entries therefore need at least three characters.
-                    if (parameterArray != null && parameterArray.Length > 0)
-                    {
-                        foreach (string fileType in parameterArray)
-                        {
-                            string shortFileType = fileType.Substring(0, 3);
-                            if (!fileTypes.Contains(shortFileType))
-                            {
-                                fileTypes.Add(shortFileType);
-                            }
-                        }
-                    }
-
-                    // Each table whose file type is not yet covered gets a box built from the
-                    // default file names for that type, using the same show rule as above.
-                    string[] tableNames = crReportDesign.GetTableNames(true);
-                    foreach (string tableName in tableNames)
-                    {
-                        string fileType = crReportDesign.GetFileType(tableName);
-                        // Recording the type here also stops two tables of the same type from
-                        // producing two boxes.
-                        if (!fileTypes.Contains(fileType))
-                        {
-                            fileTypes.Add(fileType);
-                            List<string> fileNames = new List<string>();
-                            List<string> ret = FileHelpers.GetDefaultFileNamesForFileExtension(fileType);
-                            foreach (string s in ret)
-                            {
-                                if (!fileNames.Contains(s)
-                                        && s != "")
+                                bool showParameter = selectableData.Count > 1;
+                                if (!showParameter && selectableData.Count == 1)
+                                    showParameter = FileHelpers.GetAskFileStateForFileExtension(fileType);
+                                if (showParameter)
                                 {
-                                    fileNames.Add(s);
+                                    string fileSelectParamName = "<SINGLE_FILE>" + fileType;
+                                    string fileSelectParamPrompt = fileType.Substring(0, 2)
+                                            + " " + FileHelpers.GetFileDescriptorForFileExtension(fileType);
+                                    parameters.Add(new SingleSelectReportParam(fileSelectParamName,
+                                            fileSelectParamPrompt,
+                                            true, "FILES", "", selectableData, false));
                                 }
-                            }
-                            fileNames.Sort(StringComparer.CurrentCultureIgnoreCase);
-
-                            List<KeyName> selectableData = new List<KeyName>();
-                            foreach (string fileName in fileNames)
-                            {
-                                selectableData.Add(new KeyName(fileName, fileName));
-                            }
-
-                            bool showParameter = selectableData.Count > 1;
-                            if (!showParameter && selectableData.Count == 1)
-                                showParameter = FileHelpers.GetAskFileStateForFileExtension(fileType);
-                            if (showParameter)
-                            {
-                                string fileSelectParamName = "<SINGLE_FILE>" + fileType;
-                                string fileSelectParamPrompt = fileType.Substring(0, 2)
-                                        + " " + FileHelpers.GetFileDescriptorForFileExtension(fileType);
-                                parameters.Add(new SingleSelectReportParam(fileSelectParamName,
-                                        fileSelectParamPrompt,
-                                        true, "FILES", "", selectableData, false));
                             }
                         }
                     }
                 }
             }
-            // Releases the Crystal design once its parameters and file lists have been read.
-            crReportDesign.Dispose();
+            finally
+            {
+                // Releases the Crystal design once its parameters and file lists have been read.
+                crReportDesign.Dispose();
+            }
         }
 
         private static void GenerateFileListForSolvinorReport(string strFilesXML, out List<MultiSelectReportParam> multiFileSelectionList, out List<SingleSelectReportParam> singleFileSelectionList)
