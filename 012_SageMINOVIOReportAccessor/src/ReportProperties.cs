@@ -33,11 +33,16 @@ namespace Sage.MINOVIO.ReportAccessor
 
             Sage.AOF.WorkingSet ws = new Sage.AOF.WorkingSet();
 
-            ws.AddValue("@SecurityRoleId", roleID);
+            try
+            {
+                ws.AddValue("@SecurityRoleId", roleID);
 
-            dt = dta.GetDataTable(cp.Command("GetReportsForSecurityRole [!String:SecurityRoleId:Default:@SecurityRoleId]"), ws);
-
-            ws.Dispose();
+                dt = dta.GetDataTable(cp.Command("GetReportsForSecurityRole [!String:SecurityRoleId:Default:@SecurityRoleId]"), ws);
+            }
+            finally
+            {
+                ws.Dispose();
+            }
 
             return dt;
         }
