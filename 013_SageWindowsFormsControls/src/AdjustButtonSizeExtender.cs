@@ -291,6 +291,7 @@ namespace Sage.Windows.Forms.Controls
             // With AutoSize on, the label's Width follows its text once Text is set. The label is
             // never shown, so it serves only to measure the text.
             label.AutoSize = true;
+            label.Font = sourceButton.Font;
 
             //Set our label's text to the button's text so we can determine the
             //width based on the text.
@@ -298,6 +299,7 @@ namespace Sage.Windows.Forms.Controls
 
             //Set initial width
             nWidth = label.Width + 10;
+            label.Dispose();
 
             //Don't set the width unless the calculated width is greater than the
             //minimum width, because we don't want to make a button smaller than that.
