@@ -188,8 +188,8 @@ namespace Sage.Windows.Forms.Controls
                 e.Handled = true;
                 return;
             }
-            // Allow backspace
-            if (e.KeyChar == 8)
+            // Allow backspace and the copy (Ctrl+C), paste (Ctrl+V) and cut (Ctrl+X) shortcuts
+            if (e.KeyChar == 8 || e.KeyChar == 3 || e.KeyChar == 22 || e.KeyChar == 24)
                 return;
             // A plain space is allowed when AllowSpace is set, separately from the group separator
             // check.
