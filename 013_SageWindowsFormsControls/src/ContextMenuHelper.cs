@@ -38,11 +38,13 @@ namespace Sage.Windows.Forms.Controls
             IntPtr parent = GetPidl(desktop, parentPath);
 
             IShellFolder parentFolder = BindToDesktop(desktop, parent);
+            Marshal.FreeCoTaskMem(parent);
 
             IntPtr pidl = GetPidl(parentFolder, fileName);
             IntPtr[] pidlArray = new IntPtr[] { pidl };
 
             IContextMenu iContextMenu = GetIContextMenu(parentFolder, pidlArray);
+            Marshal.FreeCoTaskMem(pidl);
             IntPtr popupMenu = User32.CreatePopupMenu();
 
             // Command ids are assigned from 1 up to 0x7FFF, inserted at menu position 0, and
@@ -64,14 +66,18 @@ namespace Sage.Windows.Forms.Controls
                                 screenPt.X,
                                 screenPt.Y,
                                 parentCtrl.Handle, IntPtr.Zero);
+            DestroyMenu(popupMenu);
 
             // The first id of 1 is subtracted to get the offset the context menu expects. For
             // example, a chosen id of 5 is invoked as offset 4.
             if (nCmd >= 1)
             {
-                InvokeCommand(iContextMenu, nCmd - 1, parentPath, new System.Drawing.Point(xPos, yPos));
+                InvokeCommand(iContextMenu, nCmd - 1, parentPath, screenPt);
             }
         }
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyMenu(IntPtr hMenu);
 
         /// <summary>
         /// Binds a child item ID list to its IShellFolder. It works for any folder passed in, not
@@ -85,7 +91,9 @@ namespace Sage.Windows.Forms.Controls
             parentFolder.BindToObject(ppidlParent, IntPtr.Zero, ref User32.IID_IShellFolder, out ppv);
             Marshal.ThrowExceptionForHR(Marshal.GetLastWin32Error());
 
-            return (IShellFolder)Marshal.GetTypedObjectForIUnknown(ppv, typeof(IShellFolder));
+            IShellFolder folder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(ppv, typeof(IShellFolder));
+            Marshal.Release(ppv);
+            return folder;
         }
 
         /// <summary>
