@@ -23,10 +23,10 @@ namespace Sage.Windows.Forms.Controls
         #region Fields
 
         /// <summary>
-        /// Keys use the default string comparer, so a lookup matches only a scheme spelled exactly
-        /// as it was registered.
+        /// Keys use an ordinal case-insensitive comparer, so a lookup matches a scheme regardless
+        /// of the letter case it was registered with.
         /// </summary>
-        private Dictionary<string, NavigationEventHandler> _customNavigationEvents = new Dictionary<string, NavigationEventHandler>();
+        private Dictionary<string, NavigationEventHandler> _customNavigationEvents = new Dictionary<string, NavigationEventHandler>(StringComparer.OrdinalIgnoreCase);
         /// <summary>
         /// Set to true only by the Load handler; it decides whether Html talks to the browser or to
         /// the _html buffer.
@@ -117,11 +117,11 @@ namespace Sage.Windows.Forms.Controls
 
                 if (_controlLoaded)
                 {
-                    // With three or more registered schemes, the HTML goes in through DocumentText
-                    // with navigation allowed. With two or fewer, the current document is reopened
-                    // and rewritten in place. For example, registering three schemes switches
+                    // With one or more registered schemes, the HTML goes in through DocumentText
+                    // with navigation allowed. With none, the current document is reopened
+                    // and rewritten in place. For example, registering one scheme switches
                     // every later assignment to the DocumentText path.
-                    if (_customNavigationEvents.Count > 2)
+                    if (_customNavigationEvents.Count > 0)
                     {
                         // Under IE7, IE must be allowed to navigate in order for the custom navigation events to
                         // get handled. However, this will prevent the Document property from recognizing the variables
