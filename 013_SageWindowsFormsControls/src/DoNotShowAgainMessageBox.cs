@@ -85,6 +85,7 @@ namespace Sage.Windows.Forms.Controls
 				MessageBox.MessageText = msg;
 				result = MessageBox.ShowDialog(owner);
 			}
+			MessageBox.Dispose();
 			return result;
 		}
 
@@ -104,6 +105,7 @@ namespace Sage.Windows.Forms.Controls
 			MessageBox.DialogTitle = caption;
 			MessageBox.MessageText = msg;
 			MessageBox.ShowDialog(owner);
+			MessageBox.Dispose();
 		}
 
 		/// <summary>
