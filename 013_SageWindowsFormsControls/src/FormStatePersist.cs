@@ -40,25 +40,31 @@ namespace Sage.Windows.Forms.Controls
 				throw new ArgumentNullException("form");
 			}
 			StateSerializer serializer = new StateSerializer(form.Name, instanceId);
-			FormPos     pos = new FormPos();
-			
-			if (pos.Deserialize(serializer)) 
+			try
 			{
-				// A manual start position makes Windows Forms honour the Location set below
-				// instead of its default placement; the window state is reset so the stored normal
-				// bounds apply.
-				form.StartPosition = FormStartPosition.Manual;
-				form.WindowState = FormWindowState.Normal;
-				
-				if (bLoadSize) 
+				FormPos     pos = new FormPos();
+			
+				if (pos.Deserialize(serializer)) 
 				{
-					// The stored size is the client area, which excludes the title bar and
-					// borders.
-					form.ClientSize = pos.ClientSize;
+					// A manual start position makes Windows Forms honour the Location set below
+					// instead of its default placement; the window state is reset so the stored normal
+					// bounds apply.
+					form.StartPosition = FormStartPosition.Manual;
+					form.WindowState = FormWindowState.Normal;
+				
+					if (bLoadSize) 
+					{
+						// The stored size is the client area, which excludes the title bar and
+						// borders.
+						form.ClientSize = pos.ClientSize;
+					}
+					form.Location = pos.Location;
 				}
-				form.Location = pos.Location;
 			}
-			serializer.Close();
+			finally
+			{
+				serializer.Close();
+			}
 		}
 
 		/// <summary>
