@@ -83,12 +83,14 @@ namespace Sage.Windows.Forms.Controls
 
 			// A client height of 0 makes Height equal to just the title bar and borders, the base
 			// that the panel heights are added to.
-			ClientSize = new System.Drawing.Size(this.Width, 0);
+			ClientSize = new System.Drawing.Size(this.ClientSize.Width, 0);
 			int height = this.Height;
 
 			//Set the reusable stuff in the dialog box
 			this.Text = sTitle;
+			System.Drawing.Image oldImage = pctImage.Image;
 			pctImage.Image = icon.ToBitmap();
+			if (oldImage != null) oldImage.Dispose();
 
 			//Set up the state of the option control, determining if to display it
 			pnlCheckOption.Visible = bAllowCheckoption;
@@ -151,6 +153,7 @@ namespace Sage.Windows.Forms.Controls
 		{
 			if( disposing )
 			{
+				if (pctImage.Image != null) pctImage.Image.Dispose();
 				pctImage.Dispose();
 
 				if(components != null) components.Dispose();
