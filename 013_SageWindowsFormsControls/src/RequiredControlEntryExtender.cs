@@ -29,6 +29,7 @@ namespace Sage.Windows.Forms.Controls
         /// in GetRequired.
         /// </summary>
         private Hashtable _htRequired;
+        private Hashtable _htDefaultEnabledColors;
         private Color _requiredTintingColor;
         private Color _defaultEnabledTintingColor;
         private Color _defaultDisabledTintingColor;
@@ -74,6 +75,7 @@ namespace Sage.Windows.Forms.Controls
         {
             _recentResults = new Hashtable();
             _htRequired = new Hashtable();
+            _htDefaultEnabledColors = new Hashtable();
             _collectionRequiredControls = new ArrayList();
 
             //set defaults
@@ -386,9 +388,9 @@ namespace Sage.Windows.Forms.Controls
         {
             if (ctrl != null)
             {
-                // These defaults are single fields shared by all controls, so the color of the
-                // most recently registered or recolored control is the one restored.
-                _defaultEnabledTintingColor = ctrl.BackColor;
+                // The enabled color is kept per control, and the tint is not taken as that color.
+                if (!_htDefaultEnabledColors.Contains(ctrl) || ctrl.BackColor != _requiredTintingColor)
+                    _htDefaultEnabledColors[ctrl] = ctrl.BackColor;
                 _defaultDisabledTintingColor = System.Drawing.SystemColors.Control;
             }
         }
@@ -408,7 +410,7 @@ namespace Sage.Windows.Forms.Controls
                 {
                     if (ctrl.Enabled)
                     {
-                        ctrl.BackColor = _defaultEnabledTintingColor;
+                        ctrl.BackColor = (Color)_htDefaultEnabledColors[ctrl];
                     }
                     else
                     {
@@ -508,7 +510,7 @@ namespace Sage.Windows.Forms.Controls
                                 _FailedValidateAllControl = null;
                                 // The call blocks until the box is dismissed; focus is then put
                                 // back on the empty field.
-                                MessageBox(Process.GetCurrentProcess().MainWindowHandle, _requiredErrorMessage, _requiredErrorMessageTitle, 0x0010 | 0x2000 | 0x00010000 | 0x00040000);
+                                MessageBox(Process.GetCurrentProcess().MainWindowHandle, _requiredErrorMessage, _requiredErrorMessageTitle, (int)_requiredErrorMessageIcon | 0x2000 | 0x00010000 | 0x00040000);
                                 ctrl.Focus();
                             }
                             return true;
@@ -547,7 +549,7 @@ namespace Sage.Windows.Forms.Controls
                 // The flag is cleared before the blocking box so a later Enter does not show it
                 // again, and so FailedValidate resumes checking.
                 _displayErrorOnActivate = false;
-                MessageBox(Process.GetCurrentProcess().MainWindowHandle, this._requiredErrorMessage, this._requiredErrorMessageTitle, 0x0010 | 0x2000 | 0x00010000 | 0x00040000);
+                MessageBox(Process.GetCurrentProcess().MainWindowHandle, this._requiredErrorMessage, this._requiredErrorMessageTitle, (int)this._requiredErrorMessageIcon | 0x2000 | 0x00010000 | 0x00040000);
             }
         }
 
@@ -560,7 +562,7 @@ namespace Sage.Windows.Forms.Controls
                 // remembered enabled color.
                 if (c.Enabled && c.BackColor != _requiredTintingColor)
                 {
-                    _defaultEnabledTintingColor = c.BackColor;
+                    _htDefaultEnabledColors[c] = c.BackColor;
                 }
                 if (!c.Enabled)
                 {
@@ -598,6 +600,13 @@ namespace Sage.Windows.Forms.Controls
             // Only records the message; returning false lets it be dispatched normally.
             _message = m;
             return false;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                Application.RemoveMessageFilter(this);
+            base.Dispose(disposing);
         }
     }
 }
