@@ -128,6 +128,7 @@ namespace Sage.Windows.Forms.Controls
             Marshal.StructureToPtr(fmtRange, lparam, false);
 
             res = SendMessage(this.Handle, EM_FORMATRANGE, wparam, lparam);
+            SendMessage(this.Handle, EM_FORMATRANGE, IntPtr.Zero, IntPtr.Zero);
 
             Marshal.FreeCoTaskMem(lparam);
             e.Graphics.ReleaseHdc(hdc);
@@ -176,10 +177,14 @@ namespace Sage.Windows.Forms.Controls
                     _contextMenu.MenuItems.Clear();
                     // The Print item runs OnPrint, which shows the print dialog.
                     _contextMenu.MenuItems.Add(new MenuItem(PRINT_MENU_ITEM, new System.EventHandler(this.OnPrint)));
-                    // Assigning replaces any ContextMenu already set on the control.
-                    this.ContextMenu = _contextMenu;
                 }
+                // Assigning replaces any ContextMenu already set on the control.
+                this.ContextMenu = _contextMenu;
 
+            }
+            else if (_contextMenu != null && this.ContextMenu == _contextMenu)
+            {
+                this.ContextMenu = null;
             }
         }
 
