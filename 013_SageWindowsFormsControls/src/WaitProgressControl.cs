@@ -332,7 +332,10 @@ namespace Sage.Windows.Forms.Controls
                     // so the labels are not repainted on every frame.
                     RectangleF invalidRectangle = _animatedImage.GetBounds( ref unit );
                     invalidRectangle.Offset( _gifPoint.X, _gifPoint.Y );
-                    this.Invalidate( new Region( invalidRectangle ) );
+                    using ( Region invalidRegion = new Region( invalidRectangle ) )
+                    {
+                        this.Invalidate( invalidRegion );
+                    }
                 }
             }
         }
