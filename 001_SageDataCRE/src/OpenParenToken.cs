@@ -17,7 +17,7 @@ namespace Sage.Data.CRE
         {
             string temp = expression.TrimStart(' ');
 
-            if (temp[0] == '(')
+            if (temp.Length > 0 && temp[0] == '(')
             {
                 expression = temp;
                 expression = expression.Substring(1, expression.Length - 1);
