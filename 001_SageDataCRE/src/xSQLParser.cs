@@ -389,8 +389,8 @@ namespace Sage.Data.CRE
 				if (ContainsSubQuery(rawProc.WhereClause))
 					rawProc.ErrorList.Add( ProviderResources.SubqueriesNotSupported );
 
-				// translate quotation marks
-				rawProc.WhereClause = rawProc.WhereClause.Replace("\"", "\\\"");
+				// translate backslashes and quotation marks
+				rawProc.WhereClause = rawProc.WhereClause.Replace("\\", "\\\\").Replace("\"", "\\\"");
 			}
 		}
 
