@@ -602,9 +602,9 @@ namespace Sage.Data.CRE
 			TextReader stringReader;
 			string textToLoad;
 
-			resourceStream = GetType().Assembly.GetManifestResourceStream(streamid);
-			stringReader = new StreamReader(resourceStream);
-			textToLoad = stringReader.ReadToEnd();
+			using (resourceStream = GetType().Assembly.GetManifestResourceStream(streamid))
+			using (stringReader = new StreamReader(resourceStream))
+				textToLoad = stringReader.ReadToEnd();
 			if (replacements != null)
 			{
 				for (int i = 0; i < replacements.Length; i++)
