@@ -353,10 +353,9 @@ namespace Sage.Data.CRE.Transactional
 						result = MoveFile (false);
 					}
 					break;
-				// Once the cursor is AtEnd, stepping back does nothing; FetchLast or FetchFirst is
-				// needed to enter the files again.
+				// Once the cursor is AtEnd, stepping back enters the last file again.
 				case CursorPosition.AtEnd: 
-					// do nothing
+					result = MoveFile (false);
 					break;
 			}
 			// return whether or not movement worked (record found or not)
