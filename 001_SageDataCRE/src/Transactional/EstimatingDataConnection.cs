@@ -390,8 +390,14 @@ namespace Sage.Data.CRE.Transactional
 
 			TsioDataFile tf = new TsioDataFile(null);
 			// open and close to create file
-			tf.Create(filename, dictionaryname, 0, 0, this.TransactionGroup, CursorMode.ReadOnly);
-			tf.Close();
+			try
+			{
+				tf.Create(filename, dictionaryname, 0, 0, this.TransactionGroup, CursorMode.ReadOnly);
+			}
+			finally
+			{
+				tf.Close();
+			}
 			// reset connection (this resets the schema too)
 			this.ResetConnection ();
 		}

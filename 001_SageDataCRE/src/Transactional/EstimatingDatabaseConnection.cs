@@ -450,8 +450,14 @@ namespace Sage.Data.CRE.Transactional
 			dictionaryname					= Paths.EstimatingPaths.DictionariesFolderItem(dictionaryname);
 
 			TsioDataFile data				= new TsioDataFile((IVirtualDataFolder)null);
-			data.Create(filename, dictionaryname, 0, 0, this.TransactionGroup, CursorMode.ReadWrite);
-			data.Close();
+			try
+			{
+				data.Create(filename, dictionaryname, 0, 0, this.TransactionGroup, CursorMode.ReadWrite);
+			}
+			finally
+			{
+				data.Close();
+			}
 			ResetConnection();
 		}
 
