@@ -180,12 +180,18 @@ namespace Sage.Business.Reporting
                         Thread.Sleep(1000);
                     }
                 }
+                catch
+                {
+                    if (bFileOpen)
+                        Close();
+                    throw;
+                }
             }
             if (bFileOpen)
                 Close();
 
             // Normal return if successfully created file.
-            return true;
+            return bFileRead;
         }
 
         // Open the .inq file for read, write or both	
