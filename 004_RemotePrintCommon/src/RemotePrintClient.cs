@@ -169,14 +169,16 @@ namespace RemotePrintCommon
                 return result;
             }
 
+            RemotePrintServiceReference.RemotePrintClient c = null;
             try
             {
-                var c = new RemotePrintServiceReference.RemotePrintClient(GetBinding(), new EndpointAddress(_uri));
+                c = new RemotePrintServiceReference.RemotePrintClient(GetBinding(), new EndpointAddress(_uri));
                 result = c.Execute(app, workingDirectory, macro, userID, password);
                 c.Close();
             }
             catch (Exception e)
             {
+                c?.Abort();
                 result = e.Message;
             }
 
@@ -266,6 +268,7 @@ namespace RemotePrintCommon
             var ret = true;
             var frm = new AvailablePrintersForm();
             frm.ShowDialog();
+            frm.Dispose();
             return ret;
         }
 
