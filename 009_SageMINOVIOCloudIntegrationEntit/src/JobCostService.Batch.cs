@@ -69,7 +69,9 @@ namespace Sage.MINOVIO.CloudIntegration.EntityPosting
                 m_requireResolver.SetDataFileResolver(m_dfResolver);
                 m_dfmControl = (Interop.tsDataFileManager.IDataFileManagerControl2)m_dfmResources;
                 m_dfmControl.OpenDataFilesWithNoAutoUpgradeOption((short)3400, true);
-
+            }
+            if (m_transManager == null)
+            {
                 m_transManager = (Interop.TSTRANSMGRINTERFACESLib.ITransactionManager)m_objFactory.CreateObject("Solvinor.JobCost.JCTransactionManager");
                 m_transManager.ReserveResources();
 
