@@ -152,10 +152,10 @@ namespace Sage.MINOVIO.CloudIntegration.Common
                 FreeTChar(out a_fileNames);
                 // For example, "X|Y|X" yields "X" and "Y".
                 int splitIndex = tFileNames.IndexOf("|");
-                while (splitIndex > 0)
+                while (splitIndex >= 0)
                 {
                     string tFileName = tFileNames.Substring(0, splitIndex);
-                    if (tFileName != null)
+                    if (tFileName.Length > 0)
                     {
                         if (!fileNames.Contains(tFileName))
                         {
