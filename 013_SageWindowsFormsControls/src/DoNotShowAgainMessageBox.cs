@@ -167,7 +167,7 @@ namespace Sage.Windows.Forms.Controls
 		{
 			// A client height of 0 leaves Height equal to the title bar and border thickness, the
 			// base that the fixed parts are added to.
-			ClientSize = new System.Drawing.Size(this.Width, 0);
+			ClientSize = new System.Drawing.Size(this.ClientSize.Width, 0);
 			int height = this.Height;
 
 			if (ctrl.Text.Length > 0)
