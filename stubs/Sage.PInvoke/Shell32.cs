@@ -102,7 +102,7 @@ namespace Sage.PInvoke
             public void ParseDisplayName(IntPtr hwnd, IntPtr pbc, string pszDisplayName, out uint pchEaten, out IntPtr ppidl, ref uint pdwAttributes)
             {
                 pchEaten = (uint)pszDisplayName.Length;
-                ppidl = Marshal.StringToHGlobalUni(Path.Combine(_path, pszDisplayName));
+                ppidl = Marshal.StringToCoTaskMemUni(Path.Combine(_path, pszDisplayName));
                 Succeeded(0);
             }
 

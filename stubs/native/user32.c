@@ -92,6 +92,8 @@ BOOL DeleteMenu(menu *m, unsigned id, unsigned flags)
 	return 1;
 }
 
+BOOL DestroyMenu(menu *m) { int i; if (!m) return 0; for (i = 0; i < m->count; i++) free(m->items[i].text); free(m); return 1; }
+
 unsigned TrackPopupMenuEx(menu *m, unsigned flags, int x, int y, void *hwnd, void *params) { return 0; }
 
 #define EM_FORMATRANGE (0x400 + 57)
