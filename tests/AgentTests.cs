@@ -51,6 +51,12 @@ namespace Tests
             Assert.Throws<RowColumnException>(() => new MetaDataTableValidatorAgent { DataTableName = "Table", SourceTableName = Jobs }.Activate(_ws));
             _table.Rows[1]["JOBDESC"] = "Short";
             new MetaDataTableValidatorAgent { DataTableName = "Table", SourceTableName = Jobs }.Activate(_ws);
+            // An added row's untouched default is no change and is not validated.
+            _table.Columns["STATUS"].DefaultValue = 9;
+            DataRow added = _table.NewRow();
+            added["JOB"] = "400";
+            _table.Rows.Add(added);
+            new MetaDataTableValidatorAgent { DataTableName = "Table", SourceTableName = Jobs }.Activate(_ws);
         }
 
         [Fact]
@@ -62,6 +68,8 @@ namespace Tests
             Assert.Equal("4000555", new FormattingService().UnformatText(Jobs, "GLACCT", "4000-555"));
             _table.Rows[1]["GLACCT"] = "400-05556";
             Assert.Equal("4000-5556", _table.Rows[1]["GLACCT"]);
+            _table.Rows[1]["GLACCT"] = System.DBNull.Value;
+            Assert.Equal(System.DBNull.Value, _table.Rows[1]["GLACCT"]);
         }
 
         [Fact]
@@ -192,6 +200,10 @@ namespace Tests
             Assert.Equal(PervasiveFileOpenerStatus.Success, other.OpenDataFile("JOBS.JCM", false));
             Assert.Equal(PervasiveFileOpenerStatus.Success, other.OpenOrCreateDataFile("NEW.JCM", false, 0));
             Assert.True(File.Exists(Path.Combine(_folder, "NEW.JCM")));
+            PervasiveFileOpener twice = new PervasiveFileOpener(_folder, "", "", true);
+            Assert.Equal(PervasiveFileOpenerStatus.Success, twice.OpenDataFile("JOBS.JCM", false));
+            Assert.Equal(PervasiveFileOpenerStatus.Success, twice.OpenDataFile("JOBS.JCM", false));
+            twice.ReleaseFiles();
         }
     }
 }

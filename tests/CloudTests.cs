@@ -111,7 +111,8 @@ namespace Tests
         {
             string manifest = Path.Combine(Dir, "ProductManifest.xml");
             File.WriteAllText(manifest, "<ProductManifest><Suite Name='Other' Version='1'><SIMManagedProducts><SIMManagedProduct Name='Accounting' Version='7'/></SIMManagedProducts></Suite>" +
-                "<Suite Name='Solvinor Office' Version='2.0'><SIMManagedProducts><SIMManagedProduct Name='Accounting' Version='2.0.3.4'/></SIMManagedProducts></Suite></ProductManifest>");
+                "<Suite Name='Solvinor Office' Version='2.0'><SIMManagedProducts><SIMManagedProduct Name='Accounting' Version='2.0.3.4'/></SIMManagedProducts></Suite>" +
+                "<Suite Name='Solvinor Office Extras' Version='1.0'><SIMManagedProducts><SIMManagedProduct Name='Accounting' Version='1.0.0.1'/></SIMManagedProducts></Suite></ProductManifest>");
             Environment.SetEnvironmentVariable("PRODUCT_MANIFEST", manifest);
             VersionInfo host = new VersionInfo();
             Assert.Equal("2.0.3.4", host.GetProductVersion().ProductVersion);

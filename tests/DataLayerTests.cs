@@ -40,6 +40,7 @@ namespace Tests
             Assert.True(parsed.DisableCacheCoherencyManager);
             Assert.Contains("dbq=/data/a<semi-colon>b<equal>c", cs.Value);
             Assert.Throws<ArgumentOutOfRangeException>(() => cs.Provider = "Spreadsheet");
+            Assert.Equal("a=b", new tsDbConnectionString("provider=Core;pwd=a=b").Password);
 
             tsDbConnection con = new tsDbConnection();
             con.ConnectionString = "provider=Spreadsheet;dbq=/tmp";
@@ -133,6 +134,9 @@ namespace Tests
                 Assert.Equal(2, Scan(con, "JCM_JOBS_MASTER_JOB", "STATUS = 1 OR STATUS = 3").Rows.Count);
                 Assert.Equal(1, Scan(con, "JCM_JOBS_MASTER_JOB", "STATUS >= 2 AND CONTRACT < 5000").Rows.Count);
                 Assert.Single(Scan(con, "JCM_JOBS_CONTROL").Rows);
+                Assert.Equal("Invalid filters - unable to validate.", Assert.Throws<Exception>(() => Scan(con, "JCM_JOBS_MASTER_JOB", "JOB = '100' ) OR ( JOB = '200'")).Message);
+                DataTable sorted = con.DataBridge.ExecuteScan("JCM_JOBS_MASTER_JOB", "", null, null, null, null, LockAction.None, "JOBDESC ASC  ");
+                Assert.Equal(new object[] { "300", "200", "100" }, Array.ConvertAll(sorted.Select(), r => r["JOB"]));
             }
         }
 
@@ -151,6 +155,16 @@ namespace Tests
                 Assert.Equal("Job access", Scan(con, "DATA_DCT_AUTH_DEFS").Rows[0]["AUTH_DESCRIPTION"]);
                 Assert.Equal(2, Scan(con, "ZZ_FILE_SCAN_DATA").Rows.Count);
                 Assert.Single(Scan(con, "ZZ_TABLE_FILE_SCAN_DATA").Select("FILENAME = 'JCM_R001'"));
+                // A filter set after some rows were read walks its file from the first row.
+                using (IDataCursor fields = con.Transactional.CreateCursor("DATA_DCT_FIELD_DEFS", CursorMode.ReadOnly, true))
+                {
+                    Assert.True(fields.FetchFirst() && fields.FetchNext() && fields.FetchNext());
+                    ((IDataFilter)fields).SetFilter(Filter(fields, "FILE_ID", FilterCompareOperator.EQ, 2), true);
+                    int count = 0;
+                    while (fields.FetchNext())
+                        count++;
+                    Assert.Equal(44, count);
+                }
             }
             tsDbConnection system = new tsDbConnection();
             system.ConnectionString = "provider=System;dbq=local";

@@ -66,6 +66,8 @@ namespace Tests
             Assert.Equal($"net.tcp://127.0.0.1:{service.Port}/RemotePrint", Uri(client));
             client.SetURI("net.tcp://localhost:9/Other");
             Assert.Equal("net.tcp://127.0.0.1:9/Other", Uri(client));
+            client.SetURI("net.tcp://localhost/RemotePrint");
+            Assert.Equal("net.tcp://127.0.0.1/RemotePrint", Uri(client));
         }
 
         [Fact]

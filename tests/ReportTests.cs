@@ -199,6 +199,7 @@ namespace Tests
             }
             ReportDescriptor items = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("CLERK", Admin("ap"), Vendors, "").Reports.Single(r => r.DisplayName == "Vendor Items");
             Assert.EndsWith("The file type XYZ is not registered.", items.ErrorInformation.UserFacingErrorMessage);
+            Assert.Equal("", FileHelpers.GetFileDescriptorForFileExtension("XYZ"));
 
             string output = Path.Combine(Dir, "items.txt");
             RequestReportResponse response = new Sage.MINOVIO.CloudIntegration.ReportRequest().RequestReport("CLERK", Admin("ap"), Vendors, items.Id, output, null, null);

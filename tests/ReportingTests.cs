@@ -70,7 +70,9 @@ namespace Tests
         public void CleaningUserMenusTakesOutTheStandardFormsOfThatMenu()
         {
             string ap = Write(Report("APUSER.MNU"), true, D("1099s", "Forms"), D("My Aging", "Custom"), D("Lien Waivers", "Forms"));
+            File.AppendAllText(ap, "DESIGNDATA");
             Assert.True(new tsMnuFile().OpenCleanClose(ap, "APUSER.MNU"));
+            Assert.EndsWith("DESIGNDATA", File.ReadAllText(ap));
             Assert.Equal(new[] { "Custom|My Aging|2|" }, Lines(new MnuDesignProvider().DesignsFromFileAndPath(ap)));
             Assert.False(File.Exists(Report("APUSERSave.MNU")));
 

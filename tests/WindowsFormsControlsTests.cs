@@ -103,6 +103,7 @@ namespace Tests
             }, () => result = box.DisplayDialog(null, true, "Delete?", "Also the history", SystemIcons.Warning, "title")));
             Assert.Equal(DialogResult.No, result);
             Assert.True(box.OptionChecked);
+            Assert.Equal(380, box.ClientSize.Width);
             Assert.Throws<ArgumentNullException>(() => box.DisplayDialog(null, true, "x", "y", null, "t"));
         }
 
@@ -244,6 +245,7 @@ namespace Tests
             Assert.True(required.ValidateAllControls());
             required.SetRequired(empty, false);
             Assert.False(required.GetRequired(empty));
+            Assert.Equal(SystemColors.Window, empty.BackColor);
             form.Close();
         }
 

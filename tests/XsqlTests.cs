@@ -106,6 +106,8 @@ namespace Tests
                     Assert.Equal("Dock", reader["JOBDESC"]);
                     Assert.Equal(1, reader.RecordsAffected);
                 }
+                Assert.Equal(1, Command(con, "update " + Jobs + " set JOBDESC = 'C:\\tmp \"x\"' where JOB = '400'").ExecuteNonQuery());
+                Assert.Equal("400", Command(con, "select JOB from " + Jobs + " where JOBDESC = 'C:\\tmp \"x\"'").ExecuteScalar());
                 Assert.Equal(2, Command(con, "delete from " + Jobs + " where STATUS = 1").ExecuteNonQuery());
                 Assert.Equal("200,300", Column(Rows(Command(con, "select JOB from " + Jobs)), "JOB"));
 
@@ -145,6 +147,9 @@ namespace Tests
                 tsDbCommand compiled = Command(con, dll + ";Jobs.Procedures.JobQueries;spJobsByStatus", "@Status", 3);
                 compiled.CommandType = CommandType.StoredProcedure;
                 Assert.Equal("Airport", Column(Rows(compiled), "JOBDESC"));
+                compiled.CommandText = dll + ";Jobs.Procedures.JobQueries;spJobCount";
+                compiled.Parameters.Clear();
+                Assert.Equal(3, compiled.ExecuteScalar());
 
                 tsDbCommand stream = Command(con, resourceDll + ";stream;Jobs.xsql;spJobCount");
                 stream.CommandType = CommandType.StoredProcedure;
@@ -253,6 +258,7 @@ namespace Tests
         [InlineData("select sum(JOBDESC) from " + Jobs, "JOBDESC cannot be used with SUM")]
         [InlineData("select count(JOB, STATUS) from " + Jobs, "Aggregate functions may only contain 1 parameter")]
         [InlineData("select JOB from " + Jobs + " where NOTES = 'x'", "NOTES")]
+        [InlineData("update " + Jobs + " set JOBDESC = 'x' where JOB = '100' select_back_columns = JOBDESC as Integer by JOB as String", "Integer is not a valid System type")]
         public void StatementsTheParserOrGeneratorRefuse(string statement, string message)
         {
             using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
