@@ -1,5 +1,5 @@
 // Build step (run by Enterprise.csproj under Mono's csharp shell, with Enterprise.dll referenced and TSPATH_ROOT
-// set): compiles each procedure library source 0*/src/**/<library>.xsql with the repo's own xSQLController into
+// set): compiles each procedure library source src/**/<library>.xsql with the repo's own xSQLController into
 // tsPath://Shared/<library>.dll. The source's first line is "-- <namespace>.<class> [<provider> <data folder>]"; without a
 // provider, the data files its procedures read are made, empty, from the shipped dictionaries (EXT_FILE_… from EXT.DCT,
 // with TS.CTL) in a scratch folder, so that the code generator reads their fields from an "Accounting Data" connection;
@@ -15,7 +15,7 @@ using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
 Directory.CreateDirectory(Sage.Configuration.PathRegistrar.ResolveUrl("tsPath://Shared"));
 try
 {
-    foreach (string source in Directory.GetDirectories(".", "0*").SelectMany(d => Directory.GetFiles(d, "*.xsql", SearchOption.AllDirectories)).OrderBy(s => s))
+    foreach (string source in Directory.GetFiles("src", "*.xsql", SearchOption.AllDirectories).OrderBy(s => s))
     {
         string text = File.ReadAllText(source);
         string[] header = text.Substring(2, text.IndexOf('\n') - 2).Trim().Split(' ');
