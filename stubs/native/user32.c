@@ -10,7 +10,7 @@
  * - Icons (shell32 ExtractIconEx, user32 DestroyIcon): there are no Windows icon handles here, so no icon
  *   is extracted (0) and the caller keeps its default icon.
  * - keybd_event: there is no system input queue to synthesize a key into; the call is accepted and
- *   no key reaches any window.
+ *   no key reaches any window. VkKeyScanW maps a typed character to its key on a US layout.
  * - SendMessage: EM_FORMATRANGE lays the whole range out on one page (returns its end); the rich-edit
  *   layout and drawing engine is Windows' own, so nothing is drawn. Other messages return 0.
  */
@@ -112,3 +112,15 @@ void SetLastError(unsigned code) { errno = (int)code; }
 unsigned ExtractIconEx(const char *file, int index, void **large, void **small, unsigned n) { return 0; }
 BOOL DestroyIcon(void *icon) { return icon != NULL; }
 void keybd_event(unsigned char vk, unsigned char scan, unsigned flags, uintptr_t extra) { }
+
+/* The virtual key of a typed character on a US layout, with the shift state (0x100) in the high byte; -1 if none. */
+short VkKeyScanW(unsigned short ch)
+{
+	static const char punct[] = ";=,-./`", punctVk[] = { 0xBA, 0xBB, 0xBC, 0xBD, 0xBE, 0xBF, 0xC0 };
+	const char *p;
+	if (ch >= 'a' && ch <= 'z') return (short)(ch - 'a' + 'A');
+	if (ch >= 'A' && ch <= 'Z') return (short)(0x100 | ch);
+	if ((ch >= '0' && ch <= '9') || ch == ' ') return (short)ch;
+	if (ch && ch < 0x80 && (p = strchr(punct, (char)ch)) != NULL) return (short)(unsigned char)punctVk[p - punct];
+	return -1;
+}
