@@ -308,7 +308,7 @@ namespace Sage.Data.CRE
                 sList.Add(fieldName.Trim());
             }
             results = new DataSet();
-            results.Tables.Add(dbConnection.ExecuteScan(__paramTableName, string.Format("{0} like '{1}%'", __paramFieldName, formattedText),
+            results.Tables.Add(dbConnection.ExecuteScan(__paramTableName, string.Format("{0} like '{1}%'", __paramFieldName, formattedText.Replace("'", "''")),
                                                                         null,
                                                                         null,
                                                                         sList,
