@@ -333,10 +333,10 @@ namespace Sage.Windows.Forms.CRE.Controls {
 				// and position it appropriately within its bounds:
 				switch ( cellStyle.Alignment ) {
 
-					// Only Y moves here, and top alignment leaves it unchanged. Example: bounds
+					// Y moves here, and top alignment leaves it unchanged. Example: bounds
 					// height 30 and font height 13 give an ideal height of 16. Middle alignment
 					// then moves Y down by (30 - 16) / 2 = 7, and bottom alignment moves it down
-					// by 14.
+					// by 14; the height then becomes 16.
 					case DataGridViewContentAlignment.TopCenter:
 					case DataGridViewContentAlignment.TopLeft:
 					case DataGridViewContentAlignment.TopRight:
@@ -356,6 +356,8 @@ namespace Sage.Windows.Forms.CRE.Controls {
 						editingControlBounds.Y += editingControlBounds.Height - idealEditingControlHeight;
 						break;
 				}
+
+				editingControlBounds.Height = idealEditingControlHeight;
 			}
 
 			return editingControlBounds;
