@@ -125,7 +125,11 @@ namespace Tests
         [Fact]
         public void BridgeScansApplyFiltersAndReadHeaders()
         {
-            using (tsDbConnection con = CompanyFolder.Open(CompanyFolder.Create()))
+            string dir = CompanyFolder.Create();
+            string dct = Path.Combine(dir, "PVData", "JOBS_JCM", "JCM.DCT");
+            File.WriteAllText(dct, File.ReadAllText(dct).Replace("</Dictionary>", "<Key RECORD_NUM=\"1\" NUM_FIELDS=\"2\" FIELD_NUM_1=\"3\" FIELD_NUM_2=\"2\" DUPLICATES=\"1\" />"
+                + "<Key RECORD_NUM=\"1\" NUM_FIELDS=\"2\" FIELD_NUM_1=\"2\" FIELD_NUM_2=\"3\" DUPLICATES=\"1\" /></Dictionary>"));
+            using (tsDbConnection con = CompanyFolder.Open(dir))
             {
                 Assert.Equal(2, Scan(con, "JCM_JOBS_MASTER_JOB", "CONTRACT > 2000").Rows.Count);
                 Assert.Equal("Bridge", Scan(con, "JCM_JOBS_MASTER_JOB", "JOB = '200'").Rows[0]["JOBDESC"]);
@@ -136,6 +140,9 @@ namespace Tests
                 Assert.Single(Scan(con, "JCM_JOBS_CONTROL").Rows);
                 Assert.Equal("Invalid filters - unable to validate.", Assert.Throws<Exception>(() => Scan(con, "JCM_JOBS_MASTER_JOB", "JOB = '100' ) OR ( JOB = '200'")).Message);
                 DataTable sorted = con.DataBridge.ExecuteScan("JCM_JOBS_MASTER_JOB", "", null, null, null, null, LockAction.None, "JOBDESC ASC  ");
+                Assert.Equal(new object[] { "300", "200", "100" }, Array.ConvertAll(sorted.Select(), r => r["JOB"]));
+                // Of two keys on STATUS and JOBDESC, the sort takes the one in its own order.
+                sorted = con.DataBridge.ExecuteScan("JCM_JOBS_MASTER_JOB", "", null, null, null, null, LockAction.None, "JOBDESC, STATUS");
                 Assert.Equal(new object[] { "300", "200", "100" }, Array.ConvertAll(sorted.Select(), r => r["JOB"]));
             }
         }

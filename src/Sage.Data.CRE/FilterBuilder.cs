@@ -744,7 +744,7 @@ namespace Sage.Data.CRE
 			{
 				List<int> sortFieldNumbers = new List<int>();
 				sortFieldNumbers = ParseSortClause(fieldSchema, sortClause);
-				sortable = DetermineIndexEligability(sortFieldNumbers, indexSchema, Index, ref recommendedIndex);
+				sortable = DetermineIndexEligability(sortFieldNumbers, indexSchema, Index, ref recommendedIndex, true);
 			}
 			return sortable;
 		}
@@ -776,14 +776,14 @@ namespace Sage.Data.CRE
 			return sortable;
 		}
 
-		private static bool DetermineIndexEligability(List<int> fieldNumbers, IDataIndexSchema schema, int Index, ref int currentRecommendation)
+		private static bool DetermineIndexEligability(List<int> fieldNumbers, IDataIndexSchema schema, int Index, ref int currentRecommendation, bool ordered = false)
 		{
 			bool sortable = false;
 			currentRecommendation = Index;
 			for(int i = 0; i < schema.IndexCount; i++)
 			{
 				int CORE_index = schema.GetIndexNumByOrdinal(i);
-				sortable = DetermineIndexEligability(fieldNumbers, schema,CORE_index);
+				sortable = DetermineIndexEligability(fieldNumbers, schema,CORE_index, ordered);
 				if(sortable)
 				{
 					currentRecommendation = CORE_index;
@@ -793,7 +793,7 @@ namespace Sage.Data.CRE
 			return sortable;
 		}
 
-		private static bool DetermineIndexEligability(List<int> fieldNumbers, IDataIndexSchema schema, int Index)
+		private static bool DetermineIndexEligability(List<int> fieldNumbers, IDataIndexSchema schema, int Index, bool ordered = false)
 		{
 			bool sortable = true;
 			ArrayList LIndexFields = new ArrayList(schema.GetIndexFieldNumbers(Index));
@@ -804,7 +804,7 @@ namespace Sage.Data.CRE
 
 			foreach (int indexName in LIndexFields)
 			{
-				if(!fieldNumbers.Contains(indexName))
+				if(!fieldNumbers.Contains(indexName) || (ordered && fieldNumbers.IndexOf(indexName) != LIndexFields.IndexOf(indexName)))
 				{
 					sortable = false;
 					break;
