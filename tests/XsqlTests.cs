@@ -275,6 +275,7 @@ namespace Tests
                 tsDbCommand call = Command(con, "sp_getFieldDefinitions", "@Table", Jobs);
                 call.CommandType = CommandType.StoredProcedure;
                 Assert.Contains("@TableName not found", Assert.Throws<tsDbDataParameterException>(() => call.ExecuteReader()).Message);
+                Assert.Equal(DbType.Binary, new tsDbDataParameter("@Data", new byte[] { 1, 2 }).DbType);
             }
         }
     }

@@ -474,6 +474,10 @@ namespace Sage.Data.CRE
 				{
 					type					= "Byte"; 
 				}
+				else if (type.CompareTo("Byte[]") == 0)
+				{
+					type					= "Binary";
+				}
 
 				// The enum type contains QualifiedName variables, just weird; we need to extract
 				// a field using GetField. 
