@@ -189,6 +189,29 @@ namespace Tests
         }
 
         [Fact]
+        public void DiscreteDefaultsAreReadAsTheirKindAndAnEmptyOneIsNone()
+        {
+            string list = Path.Combine(Dir, "List.rpt"), saved = File.ReadAllText(list);
+            XElement design = XElement.Parse(saved);
+            foreach (string[] p in new[] { new[] { "AsOf", "Date", "2026-06-30" }, new[] { "Since", "Date", null }, new[] { "Count", "Number", null }, new[] { "Final", "Boolean", null } })
+                design.Add(new XElement("Parameter", new XAttribute("Name", p[0]), new XAttribute("ValueType", p[1]), new XElement("Default", p[2] == null ? null : new XAttribute("Value", p[2]))));
+            design.Save(list);
+            try
+            {
+                ReportParam[] prompts = new Sage.MINOVIO.CloudIntegration.ReportRequest().ReportList("ADMIN", Admin(), Company, "").Reports.Single().ReportParams.ToArray();
+                Assert.Equal(new[] { "Title", "AsOf", "Since", "Count", "Final" }, prompts.Select(r => r.Name));
+                Assert.StartsWith("DateReportParam AsOf \"AsOf\" PARAM required: " + new DateTime(2026, 6, 30) + ",", prompts[1].ToString());
+                Assert.EndsWith(", True", prompts[2].ToString());
+                Assert.StartsWith("DecimalReportParam Count \"Count\" PARAM: 0.0,", prompts[3].ToString());
+                Assert.EndsWith(": False", prompts[4].ToString());
+            }
+            finally
+            {
+                File.WriteAllText(list, saved);
+            }
+        }
+
+        [Fact]
         public void DesignOnAnUnregisteredFileTypeIsAnErrorOfTheList()
         {
             using (DataConnectionProvider connection = new DataConnectionProvider("CLERK", Admin("ap"), Vendors))

@@ -2073,12 +2073,12 @@ namespace Sage.MINOVIO.ReportAccessor
 
             try
             {
-                // A range half passes its raw default and a discrete parameter a KeyName: the date and time
-                // branches read the raw value, the others a KeyName.
+                // A range half passes its raw default and a discrete parameter a KeyName (empty for a null
+                // default, which counts as none): the date and time branches read the raw value, the others a KeyName.
                 bool isDateOrTime = type == Sage.Business.Reporting.Parameters.ValueType.Date || type == Sage.Business.Reporting.Parameters.ValueType.DateTime
                     || type == Sage.Business.Reporting.Parameters.ValueType.Time;
                 if (isDateOrTime && defaultValue is KeyName)
-                    defaultValue = type == Sage.Business.Reporting.Parameters.ValueType.Time ? (object)TimeSpan.Parse(((KeyName)defaultValue).Name) : DateTime.Parse(((KeyName)defaultValue).Name);
+                    defaultValue = ((KeyName)defaultValue).Name.Length == 0 ? null : type == Sage.Business.Reporting.Parameters.ValueType.Time ? (object)TimeSpan.Parse(((KeyName)defaultValue).Name) : DateTime.Parse(((KeyName)defaultValue).Name);
                 else if (!isDateOrTime && defaultValue != null && !(defaultValue is KeyName))
                     defaultValue = new KeyName(defaultValue.ToString(), defaultValue.ToString());
 
@@ -2097,7 +2097,7 @@ namespace Sage.MINOVIO.ReportAccessor
                             var kn = defaultValue as KeyName;
                             // True only when the default is a KeyName whose Name parses as true. A
                             // missing default gives false.
-                            return new BooleanReportParam(name, prompt, true, "PARAM", kn != null && bool.Parse(kn.Name));
+                            return new BooleanReportParam(name, prompt, true, "PARAM", kn != null && kn.Name.Length > 0 && bool.Parse(kn.Name));
                         }
                     case Sage.Business.Reporting.Parameters.ValueType.Date:
                     case Sage.Business.Reporting.Parameters.ValueType.DateTime:
@@ -2138,14 +2138,14 @@ namespace Sage.MINOVIO.ReportAccessor
                             // The default is the KeyName's Name parsed as decimal, or 0.0 when
                             // there is none. The parameter is not required and uses 2 decimal
                             // places and 12 digits.
-                            var currencyDefaultValue = decimal.Parse(kn == null ? "0.0" : kn.Name);
+                            var currencyDefaultValue = decimal.Parse(kn == null || kn.Name.Length == 0 ? "0.0" : kn.Name);
 
                             return new CurrencyReportParam(name, prompt, false, "PARAM", currencyDefaultValue, 2, 12, new decimal(-1, -1, -1, true, 0), new decimal(-1, -1, -1, false, 0), ReportParameterIntegerTypes.Normal, true, false, false);
                         }
                     case Sage.Business.Reporting.Parameters.ValueType.Number:
                         {
                             var kn = defaultValue as KeyName;
-                            var doubleDefaultValue = decimal.Parse(kn == null ? "0.0" : kn.Name);
+                            var doubleDefaultValue = decimal.Parse(kn == null || kn.Name.Length == 0 ? "0.0" : kn.Name);
 
                             return new DecimalReportParam(name, prompt, false, "PARAM", doubleDefaultValue, 2, 12, new decimal(-1, -1, -1, true, 0), new decimal(-1, -1, -1, false, 0), ReportParameterIntegerTypes.Normal, true, false, false);
                         }
