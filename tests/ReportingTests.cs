@@ -75,6 +75,7 @@ namespace Tests
             Assert.EndsWith("DESIGNDATA", File.ReadAllText(ap));
             Assert.Equal(new[] { "Custom|My Aging|2|" }, Lines(new MnuDesignProvider().DesignsFromFileAndPath(ap)));
             Assert.False(File.Exists(Report("APUSERSave.MNU")));
+            Assert.False(new tsMnuFile().OpenCleanClose(Report("PMUSER.MNU"), "PMUSER.MNU"));
 
             // PR forms count only under Government Reporting; an AP form name is no PR form.
             string pr = Write(Report("PRUSER.MNU"), true, D("Form 941", "Government Reporting"), D("Form 941", "Forms"), D("1099s", "Forms"));

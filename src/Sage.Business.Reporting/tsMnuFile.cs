@@ -143,7 +143,7 @@ namespace Sage.Business.Reporting
 				System.IO.File.Delete(newFileNameAndPath);
 			}
 
-			return true;
+			return opened;
 		}
 
 		public bool OpenReadClose()
